@@ -1,0 +1,47 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+
+using System.Runtime.InteropServices;//用于后面的  COPYDATASTRUCT结构
+
+namespace ImeDecrypt
+{
+    public class WinMessageHelper
+    {
+        [DllImport("User32.dll", EntryPoint = "SendMessage")]
+        private static extern int SendMessage(
+            int hWnd, // handle to destination window
+            int Msg, // message
+            int wParam, // first message parameter
+            ref COPYDATASTRUCT lParam // second message parameter
+        );
+        [DllImport("User32.dll", EntryPoint = "FindWindow")]
+        private static extern int FindWindow(string lpClassName, string lpWindowName);
+
+        public const int WM_COPYDATA = 0x004A;//String msg
+
+        public static void Send(string windowReceiveTitle, string strData)
+        {
+            int rtn = FindWindow(null, windowReceiveTitle);
+            if (rtn != 0)
+            {
+                byte[] sarr = System.Text.Encoding.Default.GetBytes(strData);
+                int len = sarr.Length + 1;
+                COPYDATASTRUCT cdata;
+                cdata.dwData = (IntPtr)100;
+                cdata.lpData = strData;
+                cdata.cbData = len;
+                rtn = SendMessage(rtn, WM_COPYDATA, 0, ref cdata);
+            }
+        }
+
+        public static string Receive(ref Message m)
+        {
+            COPYDATASTRUCT cdata = new COPYDATASTRUCT();
+            Type mytype = cdata.GetType();
+            cdata = (COPYDATASTRUCT)m.GetLParam(mytype);
+            return cdata.lpData;
+        }
+
+    }
+}

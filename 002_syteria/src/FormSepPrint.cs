@@ -1,0 +1,456 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
+using System.Management;
+using System.Security.Cryptography;
+using System.Drawing.Imaging;
+
+
+namespace syteria
+{
+    public partial class FormSepPrint : Form
+    {   
+        private Autodesk.AutoCAD.Interop.AcadApplication acadApplication;
+        /// <summary>
+        /// Lower-left and upper-right corners of the reference frame from the last successful text
+        /// selection.
+        /// </summary>
+        private Autodesk.AutoCAD.Geometry.Point3d selectionMin = new Autodesk.AutoCAD.Geometry.Point3d();
+        private Autodesk.AutoCAD.Geometry.Point3d selectionMax = new Autodesk.AutoCAD.Geometry.Point3d();
+        private DateTime creationDate;
+        /// <summary>
+        /// Texts from the last successful selection, with their positions as fractions of the
+        /// reference frame.
+        /// </summary>
+        private List<recText> selectedTexts = new List<recText>();
+        private System.ComponentModel.IContainer components;
+        private ColumnHeader sourceHeader;
+        private ColumnHeader targetHeader;
+        private ColumnHeader countHeader;
+        private ColumnHeader statusHeader;
+        private TabControl mainTabs;
+        private TabPage framesTab;
+        private TabPage attributesTab;
+        private TabPage textsTab;
+        private TabPage settingsTab;
+        private GroupBox framesGroup;
+        private Button addFrameButton;
+        private Button pickBlockButton;
+        private Button removeFrameButton;
+        private ListView blockListView;
+        private ColumnHeader frameHeader;
+        private GroupBox groupPlotSetup;
+        private CheckBox autoNumberCheck;
+        private CheckBox fitToPageCheck;
+        private CheckBox centerOnPageCheck;
+        private Button browseFolderButton;
+        private RadioButton portraitRadio;
+        private RadioButton RadioWholeExtents;
+        private CheckBox checkWatermarkText;
+        private Button buttonWatermarkBrowse;
+        private CheckBox CheckExportInfo;
+        private CheckBox checkOptionEnabled;
+        private Button selectTextsButton;
+        private Button clearTextsButton;
+        private Button printButton;
+        private ListView FileListView;
+        private ColumnHeader listHeader;
+        private RadioButton RadioFileList;
+        private RadioButton RadioActiveDrawing;
+        private Button loadAttributesButton;
+        private RadioButton AutoFitRadio;
+        private Label labelFileOptions;
+        private TextBox NumberTextBox;
+        private Label unitLabel;
+        private Button browseButton;
+        private RadioButton Rotate90Radio;
+        private RadioButton Rotate0Radio;
+        private TextBox OutputDirectoryBox;
+        private Label labelOutputFolder;
+        private ComboBox PaperSizeCombo;
+        private Label labelMediaName;
+        private ComboBox ComboTarget;
+        private Label layoutLabel;
+        private GroupBox GroupBoxRange;
+        private GroupBox GroupBoxGrid;
+        private DataGridView textGrid;
+        private Button resetButton;
+        private Label blockNameLabel;
+        private DataGridView attributeGrid;
+        private Button exportButton;
+        private RadioButton RadioSplitNone;
+        private RadioButton RadioSplitGrid;
+        private RadioButton RadioSplitRange;
+        private ColumnHeader minScaleHeader;
+        private ColumnHeader maxScaleHeader;
+        private Button moveUpButton;
+        private Button moveDownButton;
+        private FolderBrowserDialog folderBrowser;
+        private GroupBox filesGroup;
+        private OpenFileDialog fileDialog;
+        private CheckBox UsePaperSizeCheck;
+        private GroupBox prefixGroup;
+        private TextBox TextExportPath;
+        private Label prefixLabel;
+        private Button addPrefixButton;
+        private CheckBox suffixCheck;
+        private WaterMarkTextBox TextWatermark;
+        private DataGridViewTextBoxColumn textColumn;
+        private DataGridViewTextBoxColumn valueColumn;
+        private DataGridViewComboBoxColumn styleColumn;
+        private DataGridViewTextBoxColumn heightColumn;
+        private DataGridViewButtonColumn deleteColumn;
+        private DataGridViewComboBoxColumn alignColumn;
+        private DataGridViewTextBoxColumn fontColumn;
+        private DataGridViewTextBoxColumn widthColumn;
+        private DataGridViewTextBoxColumn rotationColumn;
+        private DataGridViewTextBoxColumn layerColumn;
+        private DataGridViewTextBoxColumn colorColumn;
+
+        public FormSepPrint(DateTime dtn1) {
+            // Controls must exist before LoadPlotDevices fills ComboTarget.
+            InitializeComponent();
+            LoadPlotDevices();
+            creationDate = dtn1;
+        }
+
+        /// <summary>
+        /// Fills the plotter list from the active layout through the COM interface. Any failure is
+        /// swallowed, so the combo box stays empty or partly filled.
+        /// </summary>
+        private void LoadPlotDevices() {
+            try
+            {
+                // Through COM the host application comes back as object. The as cast gives null on
+                // a mismatch, and the following access then throws into the catch.
+                acadApplication = Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication as Autodesk.AutoCAD.Interop.AcadApplication;
+                Autodesk.AutoCAD.Interop.Common.AcadLayout oLayout = (Autodesk.AutoCAD.Interop.Common.AcadLayout)acadApplication.ActiveDocument.ActiveLayout;
+                string[] plotterList = (string[])oLayout.GetPlotDeviceNames();
+                ComboTarget.Items.Clear();
+                foreach (string pName in plotterList){
+                    ComboTarget.Items.Add(pName);
+                }
+                // Selects the first device. With no devices this throws and the catch leaves
+                // nothing selected.
+                ComboTarget.SelectedIndex = 0;
+            } catch{}
+        }
+
+        private void OnPlaceholderClick(object sender, EventArgs e)
+        {
+            
+        }
+
+
+        private void OnRemoveSelectedClick(object sender, EventArgs e)
+        {
+            foreach (ListViewItem item in FileListView.SelectedItems)
+            {
+                FileListView.Items.Remove(item);
+            }
+        }
+
+        private void OnAddFrameManuallyClick(object sender, EventArgs e)
+        {
+            // The form is hidden while the user works in the drawing and is shown again once
+            // addFrameManully returns.
+            this.Hide();
+            SeperateClass sc = new SeperateClass();
+            sc.addFrameManully();
+            this.Show();
+        }
+
+        private void OnPreviewClick(object sender, EventArgs e)
+        {
+        }
+
+        private void OnPickBlockNameClick(object sender, EventArgs e)
+        {
+            this.Hide();
+            string btnName = "";
+            btnName =  PickBlockName();
+            // An empty name means the prompt was cancelled or nothing was picked, so the list is
+            // left untouched.
+            if(btnName != string.Empty && btnName !="")
+            {
+                bool flag = false;
+                // Each block name is listed only once. The comparison is exact and case-sensitive.
+                for (int i = 0; i < blockListView.Items.Count; i++) 
+                {
+                    if (blockListView.Items[i].Text == btnName)
+                    {
+                        flag = true;
+                        break;
+                    }
+                }
+                if(!flag)
+                blockListView.Items.Add(btnName);   
+            }
+            this.Show();
+        }
+        /// <summary>
+        /// Prompts for a block reference and returns its definition's name. On cancel or a non-OK
+        /// result it returns an empty string.
+        /// </summary>
+        private string PickBlockName() {
+            string btnName = string.Empty;
+            Autodesk.AutoCAD.DatabaseServices.Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
+            Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+            using (Autodesk.AutoCAD.DatabaseServices.Transaction myT = db.TransactionManager.StartTransaction())
+            {
+                BlockTable bt = (BlockTable)myT.GetObject(db.BlockTableId, OpenMode.ForRead);
+                Autodesk.AutoCAD.EditorInput.PromptEntityOptions peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n请选择图框内图块：");
+                peo.SetRejectMessage("\n只能选择图块");
+                // Only block references may be picked. The false argument rejects subclasses, so
+                // only plain BlockReference entities are accepted.
+                peo.AddAllowedClass(typeof(BlockReference), false);
+                Autodesk.AutoCAD.EditorInput.PromptEntityResult per = ed.GetEntity(peo);
+                if (per.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+                {
+                    BlockReference brf = (BlockReference)myT.GetObject(per.ObjectId, OpenMode.ForRead);
+                    BlockTableRecord newTable = (BlockTableRecord)(myT.GetObject(brf.BlockTableRecord, OpenMode.ForRead));
+                    btnName = newTable.Name;
+                }
+            }
+            return btnName;
+        }
+
+        private void OnClearFramesClick(object sender, EventArgs e)
+        {
+            FileListView.Items.Clear();
+        }
+
+        private void OnBrowseClick(object sender, EventArgs e)
+        {
+        }
+
+        private void OnAddPrefixClick(object sender, EventArgs e)
+        {
+        }
+
+        private void OnLoadAttributesClick(object sender, EventArgs e)
+        {
+            this.Hide();
+            Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+            Autodesk.AutoCAD.EditorInput.PromptEntityOptions peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n请选择图框内图块：");
+            peo.SetRejectMessage("\n只能选择图块");
+            peo.AddAllowedClass(typeof(BlockReference), false);
+            Autodesk.AutoCAD.EditorInput.PromptEntityResult per = ed.GetEntity(peo);
+            if (per.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+            {
+                Autodesk.AutoCAD.DatabaseServices.Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
+                using (Autodesk.AutoCAD.DatabaseServices.Transaction myT = db.TransactionManager.StartTransaction())
+                {
+                    BlockReference brf = (BlockReference)myT.GetObject(per.ObjectId, OpenMode.ForRead);
+                    BlockTableRecord newTable = (BlockTableRecord)(myT.GetObject(brf.BlockTableRecord, OpenMode.ForRead));
+                    // The name shown is that of the definition the picked reference points at.
+                    blockNameLabel.Text = "所选动态图块名："+newTable.Name;
+                    AttributeCollection attCol = brf.AttributeCollection;  //每种动态块都有的属性，用来获取属性值
+                    // Old rows are cleared only when the picked block has attributes. A block with
+                    // none leaves the previous rows in the grid.
+                    if (attCol.Count > 0)
+                    {
+                        attributeGrid.Rows.Clear();
+                    }
+                    // Maps each attribute definition's tag to its prompt, so each reference row
+                    // can show the prompt next to its tag.
+                    SortedList<string, string> propertyDic = new SortedList<string, string>();
+                    foreach (ObjectId id in newTable)//每种动态块都有的属性，用来获取属性定义
+                    {
+                        AttributeDefinition attDef = myT.GetObject(id, OpenMode.ForRead) as  AttributeDefinition;
+                        if (attDef != null)
+                        {
+                            // SortedList.Add throws if the same tag appears twice among the
+                            // definitions.
+                            propertyDic.Add(attDef.Tag, attDef.Prompt);
+                        }
+                    }
+                    foreach (ObjectId id in attCol)
+                    {
+                        AttributeReference attRef = (AttributeReference)myT.GetObject(id, OpenMode.ForRead);
+                        int rowIndex = attributeGrid.Rows.Add();
+                        DataGridViewRow row = attributeGrid.Rows[rowIndex];
+                        row.Cells[0].Value = attRef.Tag;
+                        // The indexer throws if a reference carries a tag that has no matching
+                        // definition in the block's definition.
+                        row.Cells[1].Value = propertyDic[attRef.Tag];
+                    }
+                }
+            }
+            this.Show();
+        }
+
+        private void OnSelectTextsClick(object sender, EventArgs e)
+        {
+            // The form is hidden so the user can pick in the drawing. It is shown again after all
+            // prompts finish.
+            this.Hide();
+            Autodesk.AutoCAD.Geometry.Point3d mTop = new Autodesk.AutoCAD.Geometry.Point3d();
+            Autodesk.AutoCAD.Geometry.Point3d mLow =  new Autodesk.AutoCAD.Geometry.Point3d();
+            List<recText> pickedTexts = new List<recText>();
+            Autodesk.AutoCAD.DatabaseServices.Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
+            Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+            // Objects are only opened for read, so the transaction is never committed. Disposing
+            // it ends it.
+            using (Autodesk.AutoCAD.DatabaseServices.Transaction myT = db.TransactionManager.StartTransaction())
+            {
+                Autodesk.AutoCAD.DatabaseServices.BlockTable bt = (Autodesk.AutoCAD.DatabaseServices.BlockTable)myT.GetObject(db.BlockTableId, OpenMode.ForRead);
+                Autodesk.AutoCAD.EditorInput.PromptPointOptions ppo = new Autodesk.AutoCAD.EditorInput.PromptPointOptions("\n请选择参考图框左下角点：");
+                Autodesk.AutoCAD.EditorInput.PromptPointResult ppr = ed.GetPoint(ppo);
+                if (ppr.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+                {
+                    Autodesk.AutoCAD.Geometry.Point3d pt = ppr.Value;
+                    Autodesk.AutoCAD.EditorInput.PromptCornerOptions pco = new Autodesk.AutoCAD.EditorInput.PromptCornerOptions("\n请选择参考图框右上角点：", pt);
+                    Autodesk.AutoCAD.EditorInput.PromptPointResult pcr = ed.GetCorner(pco);
+                    if (pcr.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+                    {
+                        Autodesk.AutoCAD.Geometry.Point3d pt2 = pcr.Value;
+                        // Whatever order the corners were picked in, mTop takes the smaller X and
+                        // Y and mLow the larger, so mTop is the lower-left corner and mLow the
+                        // upper-right. The Z of both is forced to 0.
+                        mTop = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(pt.X, pt2.X), Math.Min(pt.Y, pt2.Y), 0);
+                        mLow = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(pt.X, pt2.X), Math.Max(pt.Y, pt2.Y), 0);
+                        // When both corners share an X or a Y, this is zero. Double division then
+                        // gives infinity or NaN rather than throwing.
+                        double refWidth = mLow.X - mTop.X;
+                        double refHeight = mLow.Y - mTop.Y;
+                        bool flag = true;
+                        Autodesk.AutoCAD.EditorInput.PromptEntityOptions peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n选择需识别文字：");
+                        peo.SetRejectMessage("\n只能选择文字");
+                        peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.MText), false);
+                        peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.DBText), false);
+                        // Any prompt that does not return OK ends the loop, whether it is a cancel
+                        // or an empty pick. Texts already added are kept.
+                        while (flag)
+                        {
+                            Autodesk.AutoCAD.EditorInput.PromptEntityResult per = ed.GetEntity(peo);
+                            if (per.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+                            {
+                                Autodesk.AutoCAD.DatabaseServices.Entity ent = (Autodesk.AutoCAD.DatabaseServices.Entity)myT.GetObject(per.ObjectId, OpenMode.ForRead);
+                                // The test uses the point where the user clicked, not the text's
+                                // own position. A point lying exactly on the frame edge counts as
+                                // inside.
+                                if (per.PickedPoint.X > mLow.X || per.PickedPoint.X < mTop.X || per.PickedPoint.Y > mLow.Y || per.PickedPoint.Y < mTop.Y)
+                                {
+                                    ed.WriteMessage("\n选择文字在参考图框外");
+                                    // This restores the normal prompt, because an earlier
+                                    // duplicate may have left the retry message in peo.
+                                    peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n选择需识别文字：");
+                                    peo.SetRejectMessage("\n只能选择文字");
+                                    peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.MText), false);
+                                    peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.DBText), false);
+                                    continue;
+                                }
+                                recText curText = new recText();
+                                string txt = "";
+                                if (ent is Autodesk.AutoCAD.DatabaseServices.MText)
+                                {
+                                    Autodesk.AutoCAD.DatabaseServices.MText mText = (Autodesk.AutoCAD.DatabaseServices.MText)ent;
+                                    txt = mText.Text;
+                                }
+                                else if (ent is Autodesk.AutoCAD.DatabaseServices.DBText)
+                                {
+                                    Autodesk.AutoCAD.DatabaseServices.DBText dbText = (Autodesk.AutoCAD.DatabaseServices.DBText)ent;
+                                    txt = dbText.TextString;
+                                }
+                                // Duplicates are found by text string, not by entity. Two
+                                // different texts with the same content count as one. Only texts
+                                // picked in this run are compared, not the earlier selectedTexts.
+                                bool findFlag = false;
+                                for (int i = 0; i < pickedTexts.Count; i++)
+                                {
+                                    if (pickedTexts[i].textContent == txt)
+                                    {
+                                        findFlag = true;
+                                        break;
+                                    }
+                                }
+                                if (findFlag)
+                                {
+                                    peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n重复文字，请重选：");
+                                    peo.SetRejectMessage("\n只能选择文字");
+                                    peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.MText), false);
+                                    peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.DBText), false);
+                                    continue;
+                                }
+                                else
+                                {
+                                    curText.textContent = txt;
+                                    Autodesk.AutoCAD.EditorInput.PromptPointOptions ppo1 = new Autodesk.AutoCAD.EditorInput.PromptPointOptions("\n请选择识别文字框左下角点：");
+                                    Autodesk.AutoCAD.EditorInput.PromptPointResult ppr1 = ed.GetPoint(ppo1);
+                                    if (ppr1.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+                                    {
+                                        Autodesk.AutoCAD.Geometry.Point3d curTopPt = ppr1.Value;
+                                        Autodesk.AutoCAD.EditorInput.PromptCornerOptions pco1 = new Autodesk.AutoCAD.EditorInput.PromptCornerOptions("\n请选择识别文字框右上角点：", curTopPt);
+                                        Autodesk.AutoCAD.EditorInput.PromptPointResult pcr1 = ed.GetCorner(pco1);
+                                        if (pcr1.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+                                        {
+                                            Autodesk.AutoCAD.Geometry.Point3d curLowPt = pcr1.Value;
+                                            Autodesk.AutoCAD.Geometry.Point3d mTop2 = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(curTopPt.X, curLowPt.X), Math.Min(curTopPt.Y, curLowPt.Y), 0);
+                                            Autodesk.AutoCAD.Geometry.Point3d mLow2 = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(curTopPt.X, curLowPt.X), Math.Max(curTopPt.Y, curLowPt.Y), 0);
+                                            // The picked box is stored as fractions of the
+                                            // reference frame, measured from its lower-left
+                                            // corner. With the frame from (100,50) to (520,347),
+                                            // the width is 420 and the height 297. A text box from
+                                            // (400,60) to (500,90) then gives minScaleX 300/420 ≈
+                                            // 0.714, minScaleY 10/297 ≈ 0.034, maxScaleX 400/420 ≈
+                                            // 0.952 and maxScaleY 40/297 ≈ 0.135. The text box
+                                            // corners are not checked against the frame, so a box
+                                            // reaching past the frame yields values below 0 or
+                                            // above 1.
+                                            curText.minScaleX = (mTop2.X - mTop.X)/refWidth ;
+                                            curText.minScaleY = (mTop2.Y - mTop.Y) / refHeight;
+                                            curText.maxScaleX = (mLow2.X - mTop.X) / refWidth;
+                                            curText.maxScaleY = (mLow2.Y - mTop.Y) / refHeight;
+                                            pickedTexts.Add(curText);
+
+                                        }
+                                        else
+                                        {
+                                            // Cancelling the second corner ends the whole
+                                            // selection. Only the text in progress is dropped.
+                                            flag = false;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        flag = false;
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                flag = false;
+                            }
+                        }
+                    }
+                }
+            }
+            // The stored frame, the stored texts and the grid are replaced only when at least one
+            // text was picked. Cancelling straight away leaves the previous selection as it was.
+            if (pickedTexts.Count > 0)
+            {
+                // These are the reference frame corners used to compute the fractions, so they
+                // must be kept together with selectedTexts.
+                selectionMin = mTop;
+                selectionMax = mLow;
+                selectedTexts = pickedTexts;
+                textGrid.Rows.Clear();
+                for (int i = 0; i < selectedTexts.Count; i++)
+                {
+                    recText curData = selectedTexts[i];
+                    int rowIndex = textGrid.Rows.Add();
+                    DataGridViewRow row = textGrid.Rows[rowIndex];
+                    row.Cells[0].Value = curData.textContent;
+                    row.Cells[1].Value = curData.minScaleX;
+                    row.Cells[2].Value = curData.minScaleY;
+                    row.Cells[3].Value = curData.maxScaleX;
+                    row.Cells[4].Value = curData.maxScaleY;
+                }
+            }
+        this.Show();
+        }
+
+    }
+}

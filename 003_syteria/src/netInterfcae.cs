@@ -1,0 +1,88 @@
+using Newtonsoft.Json.Linq;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
+using System.Timers;
+
+namespace syteria
+{
+	/// <summary>
+	/// Reports usage time to the server, with one method per identity: guests are keyed by Macc,
+	/// logged-in users by ucId.
+	/// </summary>
+	public class netInterfcae {
+
+        /// <summary>
+        /// Sends numseconds for a guest. Every failure, including a timeout, is swallowed, so the
+        /// caller never learns of it.
+        /// </summary>
+        public void sendLogTimeGuest(int numseconds) {
+		 		  
+			try {
+				string text = GlobalV.dUrtwj8Xbu2O03MnSYfq;
+				text += GlobalV.drawUrlroot;
+				text += "/wxmdloggin/logtimeguest?";
+			   
+				text = text + GlobalV.Macc + "&time=" + numseconds.ToString () + GlobalV.signAndtime ();
+				text += GlobalV.signAndtime();
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create (text);
+				// GetResponse throws after 1000 ms without a reply, and the empty catch turns that
+				// into a silent skip.
+				httpWebRequest.Timeout = 1000;
+				httpWebRequest.Method = "get";
+				httpWebRequest.ContentType = "form/data; capastate=set";
+				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse ();
+				httpWebResponse.GetResponseStream ();
+				string text2 = string.Empty;
+				Encoding encoding = Encoding.GetEncoding ("UTF-8");
+				using (Stream responseStream = httpWebResponse.GetResponseStream ())
+				{
+					StreamReader streamReader = new StreamReader (responseStream, encoding);
+					text2 = streamReader.ReadToEnd ();
+					// A reply that is not JSON, or that lacks "result", throws here and is ignored
+					// like a network error.
+					JObject jObject = JObject.Parse (text2);
+					if (jObject ["result"].ToString () == "yes") {
+					}
+				}
+			} catch {
+			}
+		}
+
+        /// <summary>
+        /// Works like sendLogTimeGuest, but keys the request by ucId for a logged-in user.
+        /// </summary>
+        public void sendLogTime(int numseconds) {
+		 		  
+			try {
+				string text = GlobalV.dUrtwj8Xbu2O03MnSYfq;
+				text += GlobalV.drawUrlroot;
+				text += "/wxmdloggin/logtime?";
+			   
+				text = text + GlobalV.ucId + "&time=" + numseconds.ToString () + GlobalV.signAndtime ();
+				text += GlobalV.signAndtime();
+				
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create (text);
+				httpWebRequest.Timeout = 1000;
+				httpWebRequest.Method = "get";
+				httpWebRequest.ContentType = "form/data; capastate=set";
+				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse ();
+				httpWebResponse.GetResponseStream ();
+				string text2 = string.Empty;
+				Encoding encoding = Encoding.GetEncoding ("UTF-8");
+				using (Stream responseStream = httpWebResponse.GetResponseStream ())
+				{
+					StreamReader streamReader = new StreamReader (responseStream, encoding);
+					text2 = streamReader.ReadToEnd ();
+					JObject jObject = JObject.Parse (text2);
+					if (jObject ["result"].ToString () == "yes") {
+					}
+				}
+			} catch {
+			}
+		}
+	}
+}
