@@ -11,7 +11,7 @@ namespace ImeDecrypt
     public class GlobalV
     {
         static string gPath = "", getappPath = "", getMac = "";
-        public static string userCenterId = "";
+        public static string ucId = "";
         public static bool getPermission = false;
 
         public static string folderPath

@@ -44,4 +44,12 @@ namespace ImeDecrypt
         }
 
     }
+
+    public struct COPYDATASTRUCT
+    {
+        public IntPtr dwData;
+        public int cbData;
+        [MarshalAs(UnmanagedType.LPStr)]
+        public string lpData;
+    }
 }
