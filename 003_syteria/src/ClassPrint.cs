@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Interop;
 
 using Newtonsoft.Json;
-using ThoughtWorks.QRCode.Codec;
 
 
 using Autodesk.AutoCAD.EditorInput;
