@@ -410,7 +410,8 @@ using System.Runtime.CompilerServices;
 					{
 						if (this.textNameList[i].textContent == this.dataGridView1.Rows[e.RowIndex].Cells[0].Value.ToString())
 						{
-							// The new record has no target name, and cell 2 is left as it was.
+							// The new record keeps the row's target name, which cell 2 still shows.
+							recText.imeName = this.textNameList[i].imeName;
 							this.textNameList[i] = recText;
 							break;
 						}
@@ -481,7 +482,7 @@ using System.Runtime.CompilerServices;
 			if (this.curIndex == 2)
 			{
 				this.curIndex = 1;
-				this.btnLast.Enabled = true;
+				this.btnLast.Enabled = false;
 				// This mirrors step 1→2: [tabPage1] becomes [tabPage3].
 				this.TabControl1.TabPages.Insert(1, this.tabPage3);
 				this.TabControl1.TabPages.Remove(tabPage1);

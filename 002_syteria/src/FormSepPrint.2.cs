@@ -239,7 +239,7 @@ namespace syteria
                             if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
                             {
                                 drawingInfo item2 = new drawingInfo();
-                                ProcessDrawing(item2, extents3d.MinPoint, extents3d.MaxPoint, i + 1);
+                                CollectDrawingInfo(item2, extents3d.MinPoint, extents3d.MaxPoint, i + 1);
                                 list.Add(item2);
                             }
                         }
@@ -284,7 +284,7 @@ namespace syteria
                                     if (CheckExportInfo.Checked)
                                     {
                                         drawingInfo item5 = new drawingInfo();
-                                        ProcessDrawing(item5, extents3d2.MinPoint, extents3d2.MaxPoint, j + 1);
+                                        CollectDrawingInfo(item5, extents3d2.MinPoint, extents3d2.MaxPoint, j + 1);
                                         list.Add(item5);
                                     }
                                 }

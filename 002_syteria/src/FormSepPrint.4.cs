@@ -402,7 +402,7 @@ namespace syteria
                             Extents3d extents3d = list[i];
                             // The view is reset to extents before each window is plotted.
                             acadApplication.ZoomExtents();
-                            PlotWindowRange(acadDocument, extents3d.MinPoint, extents3d.MaxPoint);
+                            PreviewWindow(acadDocument, extents3d.MinPoint, extents3d.MaxPoint);
                         }
                     }
                 }
@@ -431,7 +431,7 @@ namespace syteria
                             {
                                 Extents3d extents3d2 = list2[i];
                                 acadApplication.ZoomExtents();
-                                PlotWindowRange(acadDocument, extents3d2.MinPoint, extents3d2.MaxPoint);
+                                PreviewWindow(acadDocument, extents3d2.MinPoint, extents3d2.MaxPoint);
                             }
                         }
                     }

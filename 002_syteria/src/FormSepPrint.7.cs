@@ -463,7 +463,7 @@ namespace syteria
 
         private void OnPlotButtonClick(object sender, EventArgs e)
         {
-            PlotDrawings();
+            RunSeparatePrint();
         }
 
         private void OnMediaVisibilityChanged(object sender, EventArgs e)

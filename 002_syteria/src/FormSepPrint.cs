@@ -137,6 +137,14 @@ namespace syteria
             } catch{}
         }
 
+        /// <summary>
+        /// The plot style table the plug-in plots with (ClassPrint and the window plot use the same).
+        /// </summary>
+        private string acadIniFile()
+        {
+            return "monochrome.ctb";
+        }
+
         private void OnPlaceholderClick(object sender, EventArgs e)
         {
             

@@ -432,10 +432,11 @@ namespace syteria
         private void button1_Click(object sender, EventArgs e)
         {
             int result = 1;
-            // Only an XConfig device keeps the output folder and skips the copy count, so its
-            // plots use one copy. For every other device the folder is cleared, which makes
-            // PrintFile call PlotToDevice.
-            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.XConfig))
+            // The file-output devices (the ones cmbPlotConfigName_SelectedIndexChanged shows the
+            // folder for) keep the output folder and skip the copy count, so their plots use one
+            // copy. For every other device the folder is cleared, which makes PrintFile call
+            // PlotToDevice.
+            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.XConfig) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
             {
                 if (this.txtFolder.Text == "")
                 {
