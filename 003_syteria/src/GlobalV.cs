@@ -1,0 +1,10 @@
+namespace syteria
+{
+    /// <summary>
+    /// The plug-in's view of ImeDecrypt.GlobalV, with the scheme its server calls begin with.
+    /// </summary>
+    public class GlobalV : ImeDecrypt.GlobalV
+    {
+        public static string dUrtwj8Xbu2O03MnSYfq = "http://";
+    }
+}
