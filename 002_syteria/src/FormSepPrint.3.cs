@@ -123,7 +123,7 @@ namespace syteria
                                         {
                                             drawingInfo dgr = new drawingInfo();
                                             dgr.dSize = size;
-                                            AttributeCollection attCol = blockRef.AttributeCollection;
+                                            Autodesk.AutoCAD.DatabaseServices.AttributeCollection attCol = blockRef.AttributeCollection;
                                             foreach (ObjectId attId in attCol)
                                             {
                                                 AttributeReference AttributeRef = (AttributeReference)trans.GetObject(attId, OpenMode.ForRead);

@@ -301,7 +301,7 @@ namespace syteria
                             }
                             // TextWatermark.Text is used as the output folder. The two forms of
                             // the name differ only by the orientation marker.
-                            fileName = ((!flag) ? (TextWatermark.Text + "/" + fileName + "/.dwg") : (TextWatermark.Text + "/" + fileName + "-.dwg"));
+                            fileName = ((!flag) ? (TextWatermark.Text + "/" + fileName + ".dwg") : (TextWatermark.Text + "/" + fileName + "-.dwg"));
                             if (CheckExportInfo.Checked)
                             {
                                 // The new database gets a default drawing skeleton and no

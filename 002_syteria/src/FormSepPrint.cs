@@ -153,9 +153,9 @@ namespace syteria
 
         private void OnRemoveSelectedClick(object sender, EventArgs e)
         {
-            foreach (ListViewItem item in FileListView.SelectedItems)
+            foreach (ListViewItem item in blockListView.SelectedItems)
             {
-                FileListView.Items.Remove(item);
+                blockListView.Items.Remove(item);
             }
         }
 
@@ -226,7 +226,7 @@ namespace syteria
 
         private void OnClearFramesClick(object sender, EventArgs e)
         {
-            FileListView.Items.Clear();
+            blockListView.Items.Clear();
         }
 
         private void OnBrowseClick(object sender, EventArgs e)
