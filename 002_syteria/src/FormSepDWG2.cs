@@ -459,9 +459,11 @@ using System.Runtime.CompilerServices;
 			{
 				this.btnLast.Enabled = true;
 				this.curIndex = 2;
-				// Inserting before removing keeps the tab control from ever being empty. At step 1
-				// the pages are [tabPage3], and they become [tabPage1].
+				// Inserting before removing keeps the tab control from ever being empty, and the
+				// inserted page is selected so it shows. At step 1 the pages are [tabPage3], and
+				// they become [tabPage1].
 				this.TabControl1.TabPages.Insert(1, this.tabPage1);
+				this.TabControl1.SelectedTab = this.tabPage1;
 				this.TabControl1.TabPages.Remove(tabPage3);
 				
 			}
@@ -485,6 +487,7 @@ using System.Runtime.CompilerServices;
 				this.btnLast.Enabled = false;
 				// This mirrors step 1→2: [tabPage1] becomes [tabPage3].
 				this.TabControl1.TabPages.Insert(1, this.tabPage3);
+				this.TabControl1.SelectedTab = this.tabPage3;
 				this.TabControl1.TabPages.Remove(tabPage1);
 			}
 			else if (this.curIndex == 3)
@@ -544,6 +547,14 @@ using System.Runtime.CompilerServices;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoSetOutputDir_CheckedChanged(object sender, EventArgs e)
 		{
+			if (this.rdoSetOutputDir.Checked)
+			{
+				this.gbSetAuto.Visible = true;
+				this.gb_BlockList.Visible = false;
+				return;
+			}
+			this.gbSetAuto.Visible = false;
+			this.gb_BlockList.Visible = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]private void btnHelp_Click(object sender, EventArgs e)
@@ -684,7 +695,7 @@ using System.Runtime.CompilerServices;
 								this.lbSelectedBlockList.Items.Add(outNameNode.Attributes["srcName"].Value.ToString());
 							}
 						}
-						// OutSetting "0" restores the attribute mapping from fieldpattern, and "1"
+						// OutSetting "0" restores the 按图块属性 mode and its mapping from fieldpattern, and "1"
 						// restores the text mapping from MapNames. Any other value, including the
 						// "" that LoadXML writes when there is nothing to map, restores neither.
 						string value = xmlNode.Attributes["OutSetting"].Value.ToString();
@@ -692,6 +703,7 @@ using System.Runtime.CompilerServices;
 						{
 							if (xmlNode.SelectSingleNode("fieldpattern") != null)
 							{
+								this.rdoSetOutputDir.Checked = true;
 								this.blockName = xmlNode.SelectSingleNode("fieldpattern").Attributes["blockname"].Value;
 								this.lblCurBlockName.Text = "名称：" + this.blockName;
 								XmlNodeList childNodes = xmlNode.SelectSingleNode("fieldpattern").ChildNodes;
@@ -1395,6 +1407,7 @@ using System.Runtime.CompilerServices;
 			this.gbSetAuto.Size = new Size(532, 271);
 			this.gbSetAuto.TabIndex = 9;
 			this.gbSetAuto.TabStop = false;
+			this.gbSetAuto.Visible = false;
 			this.lsvOutputBlockList.Columns.AddRange(new ColumnHeader[]
 			{
 				this.columnHeader1

@@ -136,31 +136,31 @@ namespace syteria
                                                 // exception, so it reaches the outer bare catch:
                                                 // nothing is saved, no message is shown, and the
                                                 // transaction is never committed.
-                                                if (sltDg[AttributeRef.Tag] == "图号")
+                                                if (sltDg[AttributeRef.Tag] == "否订")
                                                 {
                                                     dgr.drawingNumber = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "图名")
+                                                if (sltDg[AttributeRef.Tag] == "模具名称")
                                                 {
                                                     dgr.drawingName = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "材料")
+                                                if (sltDg[AttributeRef.Tag] == "材料规格")
                                                 {
                                                     dgr.dMaterial = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "版本")
+                                                if (sltDg[AttributeRef.Tag] == "版次")
                                                 {
                                                     dgr.version = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "比率")
+                                                if (sltDg[AttributeRef.Tag] == "比例")
                                                 {
                                                     dgr.dscale = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "绘图人")
+                                                if (sltDg[AttributeRef.Tag] == "设计")
                                                 {
                                                     dgr.drawer = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "绘图日期")
+                                                if (sltDg[AttributeRef.Tag] == "日期")
                                                 {
                                                     dgr.drawdate = AttributeRef.TextString;
                                                 }
@@ -203,23 +203,22 @@ namespace syteria
                                     {
                                         Point3d minPoint = new Point3d();
                                         minPoint = basePoint.Add(new Vector3d(width * rect.minScaleX, height * rect.minScaleY, 0));
-                                        // maxPoint is measured from minPoint, not from basePoint,
-                                        // so maxScaleX and maxScaleY act as the area's size. With
-                                        // basePoint (0,0), a 420 x 297 frame, min scales 0.8/0.1
-                                        // and max scales 0.2/0.05, the area runs from (336, 29.7)
-                                        // to (420, 44.55).
-                                        Point3d maxPoint = minPoint.Add(new Vector3d(width * rect.maxScaleX, height * rect.maxScaleY, 0));
+                                        // Both corners are measured from basePoint. With basePoint
+                                        // (0,0), a 420 x 297 frame, min scales 0.8/0.1 and max
+                                        // scales 1.0/0.15, the area runs from (336, 29.7) to
+                                        // (420, 44.55).
+                                        Point3d maxPoint = basePoint.Add(new Vector3d(width * rect.maxScaleX, height * rect.maxScaleY, 0));
                                         double[] dsdae = maxPoint.ToArray();
                                         double[] dstre = minPoint.ToArray();
                                         // Window selections only find what is on screen, so the
                                         // area is zoomed into view before the crossing selection.
                                         acadApp.ZoomWindow(dsdae, dstre);
                                         TypedValue[] values = new TypedValue[4] {
-                            new TypedValue(-4,"<AND"),
+                            new TypedValue(-4,"<OR"),
                             new TypedValue(0, "MTEXT"),
                             new TypedValue(0, "TEXT"),
     
-                            new TypedValue(-4,"AND>")
+                            new TypedValue(-4,"OR>")
                         };
 
                                         SelectionFilter filter = new SelectionFilter(values);
@@ -253,19 +252,19 @@ namespace syteria
                                                 // nor DBText writes an empty string.
                                                 switch (rect.imeName)
                                                 {
-                                                    case "图号": e.drawingNumber = txt;
+                                                    case "否订": e.drawingNumber = txt;
                                                         break;
-                                                    case "图名": e.drawingName = txt;
+                                                    case "模具名称": e.drawingName = txt;
                                                         break;
-                                                    case "材料": e.dMaterial = txt;
+                                                    case "材料规格": e.dMaterial = txt;
                                                         break;
-                                                    case "版本": e.version = txt;
+                                                    case "版次": e.version = txt;
                                                         break;
-                                                    case "比率": e.dscale = txt;
+                                                    case "比例": e.dscale = txt;
                                                         break;
-                                                    case "绘图人": e.drawer = txt;
+                                                    case "设计": e.drawer = txt;
                                                         break;
-                                                    case "绘图日期": e.drawdate = txt;
+                                                    case "日期": e.drawdate = txt;
                                                         break;
                                                     case "客户1": e.customer1 = txt;
                                                         break;

@@ -47,8 +47,8 @@ namespace syteria
                         {
                             string text = "";
                             Point3d point3d = default(Point3d);
-                            double num = 0.0;
-                            double num2 = 0.0;
+                            double num = End.X - Start.X;
+                            double num2 = End.Y - Start.Y;
                             bool flag = false;
                             // A frame wider than it is tall sets flag, which later adds "-" before
                             // the extension. Example: Start (0,0), End (420,297) gives width 420 >
@@ -189,7 +189,7 @@ namespace syteria
                                     }
                                     Point3d point3d2 = default(Point3d);
                                     point3d2 = Start.Add(new Vector3d(num * recText.minScaleX, num2 * recText.minScaleY, 0.0));
-                                    Point3d corner = point3d2.Add(new Vector3d(num * recText.maxScaleX, num2 * recText.maxScaleY, 0.0));
+                                    Point3d corner = Start.Add(new Vector3d(num * recText.maxScaleX, num2 * recText.maxScaleY, 0.0));
                                     double[] point4 = corner.ToArray();
                                     double[] point5 = point3d2.ToArray();
                                     acadApplication.ZoomWindow(point4, point5);
@@ -199,12 +199,12 @@ namespace syteria
                                     {
                                         new TypedValue(-4, "<or"),
                                         new TypedValue(0, "MTEXT"),
-                                        new TypedValue(0, "DBTEXT"),
+                                        new TypedValue(0, "TEXT"),
                                         new TypedValue(-4, "or>")
                                     };
                                     SelectionFilter filter = new SelectionFilter(filterlist);
                                     bool flag2 = false;
-                                    PromptSelectionResult promptSelectionResult2 = editor.SelectCrossingWindow(CoordinateConverter.Wcs2Ucs(Start), CoordinateConverter.Wcs2Ucs(End), filter);
+                                    PromptSelectionResult promptSelectionResult2 = editor.SelectCrossingWindow(CoordinateConverter.Wcs2Ucs(point3d2), CoordinateConverter.Wcs2Ucs(corner), filter);
                                     if (promptSelectionResult2.Status == PromptStatus.OK)
                                     {
                                         ObjectId[] objectIds2 = promptSelectionResult2.Value.GetObjectIds();
@@ -282,7 +282,7 @@ namespace syteria
                                         text += "(桌ヽ洟苔絶増徒❤)";
                                     }
                                 }
-                                text = (text.StartsWith("(桌ヽ洟苔絶増徒❤)") ? text.Substring(1) : text);
+                                text = (text.StartsWith("(桌ヽ洟苔絶増徒❤)") ? text.Substring("(桌ヽ洟苔絶増徒❤)".Length) : text);
                             }
                             FileInfo fileInfo = new FileInfo(name);
                             // Drops the last four characters, the ".dwg" extension: "A1.dwg"

@@ -460,5 +460,16 @@ namespace syteria
         this.Show();
         }
 
+        /// <summary>
+        /// The field chosen in a row of textGrid names what that row's text cell fills.
+        /// </summary>
+        private void OnTextFieldChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex >= 0 && e.ColumnIndex == alignColumn.Index)
+            {
+                selectedTexts[e.RowIndex].imeName = (string)textGrid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+            }
+        }
+
     }
 }

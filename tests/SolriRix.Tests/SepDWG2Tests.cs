@@ -170,14 +170,23 @@ TEXT 40 1000,40 5 ""框外""
                 Func<string> pages = () => string.Join(",", tabs.TabPages.Cast<TabPage>().Select(p => p.Name));
                 Func<string, bool> on = n => Field<Button>(f, n).Enabled;
                 Assert.Equal(("tabPage3", false, true, false), (pages(), on("btnLast"), on("nextButton"), on("btnFinished")));
+                Func<string, bool> shows = n => Field<Control>(f, n).Visible;
+                Assert.True(shows("checkBox3"));
                 Click(f, "nextButton_Click");
                 Assert.Equal(("tabPage1", true, true, false), (pages(), on("btnLast"), on("nextButton"), on("btnFinished")));
+                // Step 2 shows the group of the checked mode: 按名称文字 (default), then 按图块属性, then back.
+                Assert.Equal((true, true, false), (shows("btnScanNames"), shows("dataGridView1"), shows("btnGetCur_C3DPatternBlock")));
+                Field<RadioButton>(f, "rdoSetOutputDir").Checked = true;
+                Assert.Equal((false, true, true), (shows("btnScanNames"), shows("btnGetCur_C3DPatternBlock"), shows("dataGridView2")));
+                Field<RadioButton>(f, "rdoSetAttri").Checked = true;
+                Assert.Equal((true, false), (shows("btnScanNames"), shows("btnGetCur_C3DPatternBlock")));
                 Click(f, "nextButton_Click");
                 Assert.Equal(("tabPage2", true, false, true), (pages(), on("btnLast"), on("nextButton"), on("btnFinished")));
                 Click(f, "btnLast_Click");
                 Assert.Equal(("tabPage1", true, true, false), (pages(), on("btnLast"), on("nextButton"), on("btnFinished")));
                 Click(f, "btnLast_Click");
                 Assert.Equal(("tabPage3", false, true, 1), (pages(), on("btnLast"), on("nextButton"), Field<int>(f, "curIndex")));
+                Assert.True(shows("checkBox3"));
                 // Cancel closes; the usage seconds go to the server (sendLogTime with a ucId, else the
                 // guest call), which fails quietly here: its address is hidden.
                 Assert.Empty(Click(f, "btnOuputDwg_Click"));
@@ -235,7 +244,8 @@ TEXT 40 1000,40 5 ""框外""
             {
                 Assert.Equal("名称：A3F", Field<Label>(f, "lblCurBlockName").Text);
                 Assert.Equal(new[] { "图号|LINE", "日期|" }, Field<DataGridView>(f, "dataGridView2").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value));
-                Field<RadioButton>(f, "rdoSetOutputDir").Checked = true;
+                // The mode comes back with its mapping, so the next 完成 keeps naming from the attribute.
+                Assert.True(Field<RadioButton>(f, "rdoSetOutputDir").Checked);
                 Call(f, "LoadXML");
             }
             Assert.Equal("0", Root(Settings).GetAttribute("OutSetting"));

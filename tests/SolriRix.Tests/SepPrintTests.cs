@@ -64,6 +64,13 @@ ATTRIB 22 图名 ""二层平面""
 MTEXT 23 600,380 5 ""二号楼""
 ";
 
+        // A row of A3 frames, each with its number (TEXT) and name (MTEXT) in title cells at the right and a note at the left.
+        static string Sheets(int count) => string.Concat(Enumerable.Range(1, count).Select(n => $@"LWPOLYLINE {n}0 closed {500 * n - 500},0 {500 * n - 80},0 {500 * n - 80},297 {500 * n - 500},297
+TEXT {n}1 {500 * n - 160},30 5 ""A-0{n}""
+MTEXT {n}2 {500 * n - 160},8 5 ""{n}层""
+TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
+"));
+
         public SepPrintTests()
         {
             Directory.CreateDirectory(dir);
@@ -309,16 +316,29 @@ MTEXT 23 600,380 5 ""二号楼""
             Assert.Equal("Extents", Field(record, "plot type"));
             Assert.False(File.Exists(csv));
 
-            // Grid mode per frame: texts picked in a reference frame; one info row per frame.
+            // Grid mode per frame: the number and name cells picked in a reference frame and given their
+            // fields; each frame of a row of four is named from its own cells and has its info row.
+            AcApp.DocumentManager.Open(Write(Sheets(4), "sheets.dwg"));
             Check("portraitRadio", true);
             Check("CheckExportInfo", true);
             Check("RadioSplitGrid", true);
-            Answers("0,0", "420,297", "13 340,40", "330,30", "420,60", "");
+            Check("suffixCheck", true);
+            Answers("0,0", "420,297", "11 341,31", "330,20", "420,50", "12 341,6", "330,0", "420,20", "");
             Click("OnSelectTextsClick");
+            var rows = Get<DataGridView>("textGrid").Rows;
+            rows[0].Cells[5].Value = "否订";
+            rows[1].Cells[5].Value = "模具名称";
+            Func<IEnumerable<string>> info = () => File.ReadAllLines(csv).Skip(1).Select(l => string.Join(",", l.Split(',').Take(4)));
             Dismissing(() => Click("btnPrint_Click"));
-            Assert.Equal(new[] { "1,,,", "2,,," }, File.ReadAllLines(csv).Skip(1).Select(l => l.Substring(0, 4)));
-            Assert.Equal(2, Directory.GetFiles(dwg).Length);
-            Assert.Equal(new[] { "比例必须为数字", "打印完成", "打印完成" }, messages);
+            Assert.Equal(Enumerable.Range(1, 4).Select(n => $"{n},,A-0{n},{n}层"), info());
+            Assert.Equal(Enumerable.Range(1, 4).Select(n => $"A-0{n}(桌ヽ洟苔絶増徒❤){n}层-.dwg"), Directory.GetFiles(dwg).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+
+            // The whole drawing reads the same cells from its outline; a note right of it stays out.
+            AcApp.DocumentManager.Open(Write(Sheets(1) + "TEXT 99 520,30 5 \"框外\"\n", "one.dwg"));
+            Check("RadioWholeExtents", true);
+            Dismissing(() => Click("btnPrint_Click"));
+            Assert.Equal(new[] { "0,,A-01,1层" }, info());
+            Assert.Equal(new[] { "比例必须为数字", "打印完成", "打印完成", "打印完成" }, messages);
         }
 
         [Fact]
@@ -347,7 +367,9 @@ MTEXT 23 600,380 5 ""二号楼""
             Assert.Contains("重复文字，请重选：", console.ToString());
             var texts = Get<DataGridView>("textGrid").Rows.Cast<DataGridViewRow>().ToList();
             Assert.Single(texts);
-            Assert.Equal(new object[] { "一号楼", 330 / 420.0, 30 / 297.0, 1.0, 60 / 297.0 }, texts[0].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
+            // A new pick starts with no field; only the field column is editable.
+            Assert.Equal(new object[] { "一号楼", 330 / 420.0, 30 / 297.0, 1.0, 60 / 297.0, null }, texts[0].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
+            Assert.Equal(new[] { true, true, true, true, true, false }, texts[0].Cells.Cast<DataGridViewCell>().Select(c => c.ReadOnly));
             Answers("");
             Click("OnSelectTextsClick");
             Assert.Single(Get<DataGridView>("textGrid").Rows);
