@@ -121,7 +121,7 @@ namespace syteria
                                         // match part of a longer name in the label.
                                         if (blockNameLabel.Text.Substring(4).Contains(Name))
                                         {
-                                            drawingInfo dgr = new drawingInfo();
+                                            drawingInfo dgr = e;
                                             dgr.dSize = size;
                                             Autodesk.AutoCAD.DatabaseServices.AttributeCollection attCol = blockRef.AttributeCollection;
                                             foreach (ObjectId attId in attCol)

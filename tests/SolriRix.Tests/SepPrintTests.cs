@@ -296,7 +296,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
         }
     
         [Fact]
-        public void ExportWholeDrawingCopiesGridModeInfoAndNonNumberRefused()
+        public void ExportWholeDrawingCopiesGridAndAttributeInfoAndNonNumberRefused()
         {
             Open(TwoFrames);
             var (pdf, dwg, csv) = Export();
@@ -338,7 +338,18 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Check("RadioWholeExtents", true);
             Dismissing(() => Click("btnPrint_Click"));
             Assert.Equal(new[] { "0,,A-01,1层" }, info());
-            Assert.Equal(new[] { "比例必须为数字", "打印完成", "打印完成", "打印完成" }, messages);
+
+            // 属性识别 on the whole drawing: the picked title block's attributes fill the row.
+            AcApp.DocumentManager.Open(Write(TwoFrames, "titled.dwg"));
+            Check("RadioSplitRange", true);
+            Answers("10 100,100");
+            Click("OnLoadAttributesClick");
+            var tags = Get<DataGridView>("attributeGrid").Rows;
+            tags[0].Cells[2].Value = "否订";
+            tags[1].Cells[2].Value = "模具名称";
+            Dismissing(() => Click("btnPrint_Click"));
+            Assert.Equal(new[] { "0,,A-001,一层平面" }, info());
+            Assert.Equal(new[] { "比例必须为数字", "打印完成", "打印完成", "打印完成", "打印完成" }, messages);
         }
 
         [Fact]
