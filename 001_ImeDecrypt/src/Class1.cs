@@ -191,7 +191,7 @@ namespace ImeDecrypt
                 int readLen = stream.Read(data, 0, 1024);
                 while (readLen > 0)
                 {
-                    byte[] v = Decrypt(data, bytes);
+                    byte[] v = Decrypt(data.Take(readLen).ToArray(), bytes);
                     bw.Write(v);
                     readLen = stream.Read(data, 0, 1024);
                 }

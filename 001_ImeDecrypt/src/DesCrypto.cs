@@ -63,7 +63,7 @@ namespace ImeDecrypt
             byte[] bytesOut = ms.ToArray();
             ms.Close();
 
-            return System.Text.Encoding.Unicode.GetString(bytesOut);
+            return Convert.ToBase64String(bytesOut);
 
 
         }
@@ -86,7 +86,7 @@ namespace ImeDecrypt
             System.Text.ASCIIEncoding.ASCII.GetBytes(strDESIV);
 
             //将字符串(密文)转换为byte数组
-            byte[] bytesIn = System.Text.Encoding.Unicode.GetBytes(strCipher);
+            byte[] bytesIn = Convert.FromBase64String(strCipher);
 
             //实例DES解密类
             DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();

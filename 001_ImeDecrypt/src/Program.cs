@@ -57,7 +57,7 @@ namespace ImeDecrypt
             foreach (Process process in Process.GetProcessesByName(current.ProcessName))
             {
                 //Loop through the Processes, checking to see if their .Id and Module name match
-                if ((process.Id != current.Id) && (Assembly.GetExecutingAssembly().Location == current.MainModule.FileName))
+                if ((process.Id != current.Id) && (Assembly.GetExecutingAssembly().Location == process.MainModule.FileName))
                 {
                     //返回第一个成功找到
                     return process;

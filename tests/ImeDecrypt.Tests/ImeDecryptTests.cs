@@ -134,6 +134,10 @@ namespace ImeDecrypt.Tests
             Assert.True(DecryptFunc.DecryptFile(good.originalfile, Key, good.extension, dir));
             Assert.Equal(plain, File.ReadAllBytes(Path.Combine(dir, "plan.dwg")));
             Assert.False(DecryptFunc.DecryptFile(good.originalfile, null, good.extension, dir));
+
+            byte[] shortTail = plain.Take(1040).ToArray();   // last read is shorter than the 1024-byte buffer
+            Assert.True(DecryptFunc.DecryptFile(WriteEncrypted("tail.enc", shortTail), Key, "dwg", dir));
+            Assert.Equal(shortTail, File.ReadAllBytes(Path.Combine(dir, "tail.dwg")));
         }
 
         [Fact]
@@ -145,6 +149,8 @@ namespace ImeDecrypt.Tests
             Assert.Equal("abc", DesCrypto.EncryptDES("abc", "short"));
             Assert.Equal(enc, DesCrypto.DecryptDES(enc, ""));
             Assert.Equal("not base64!", DesCrypto.DecryptDES("not base64!", "12345678"));
+            var des = new DesCrypto();   // this plain text's cipher bytes hold an unpaired UTF-16 surrogate
+            Assert.Equal("drawing-16", des.DESDecrypt(des.DESEncrypt("drawing-16", "abcdefgh", "12345678"), "abcdefgh", "12345678"));
         }
     }
 }
