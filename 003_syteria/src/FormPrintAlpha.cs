@@ -174,7 +174,7 @@ namespace syteria
                     listViewItem.SubItems.Add(xmlNode.Attributes["layout_tab_name"].Value);
                     string str = xmlNode.Attributes["file_path"].Value;
                     // Duplicate file paths get a running suffix so each row keeps a distinct
-                    // output name. Three entries "x" become "x", "x|2" and "x|3": the first is
+                    // output name. Three entries "x" become "x", "x_2" and "x_3": the first is
                     // stored with count 1, and each repeat bumps the count before using it.
                     if (this._nameList.ContainsKey(str))
                     {
@@ -182,7 +182,7 @@ namespace syteria
                         string key;
                         int index = (key = str) == null ? 0 : nameList[key] + 1;
                         nameList[key] = index;
-                        str = str + "|" + (object) this._nameList[str];
+                        str = str + "_" + (object) this._nameList[str];
                     }
                     else
                         this._nameList.Add(str, 1);
@@ -464,8 +464,18 @@ namespace syteria
                     {
                         // The drawing is opened read-only (second argument) and closed below
                         // without saving, so layout changes never reach it. The source file is
-                        // deleted after closing whether or not PrintFile succeeded.
-                        AcadDocument dwg = (AcadDocument) this.acadApp.Documents.Open(path, (object) true, Type.Missing);
+                        // deleted after closing whether or not PrintFile succeeded. A drawing that
+                        // cannot be opened is reported and kept, and the next row goes on.
+                        AcadDocument dwg;
+                        try
+                        {
+                            dwg = (AcadDocument) this.acadApp.Documents.Open(path, (object) true, Type.Missing);
+                        }
+                        catch
+                        {
+                            int num = (int) MessageBox.Show("图纸打开失败：" + path);
+                            continue;
+                        }
                         if (this.PrintFile(dwg, this.txtFolder.Text, result, listViewItem.SubItems[4].Text))
                             listViewItem.SubItems[2].Text = "成功";
                         dwg.Close((object) false, Type.Missing);
@@ -484,19 +494,19 @@ namespace syteria
                     XmlNode selectSingleNode = xmlDocument1.SelectSingleNode("print_alpha");
                     if (selectSingleNode != null)
                     {
-                        // If either combo box has SelectedIndex -1, Items[-1] throws. The catch
-                        // then skips the save, and the form stays open. The media combo is read
-                        // only for radAutoOrientation or radQuickMode.
-                        selectSingleNode.Attributes["plot_config_name"].Value = this.cmbPlotConfigName.Items[this.cmbPlotConfigName.SelectedIndex].ToString();
+                        // The combo boxes' texts are saved, the device and media PrintFile used
+                        // (also when typed, with no item selected). The media combo is read only
+                        // for radAutoOrientation or radQuickMode.
+                        selectSingleNode.Attributes["plot_config_name"].Value = this.cmbPlotConfigName.Text;
                         if (this.radAutoOrientation.Checked)
                         {
                             selectSingleNode.Attributes["auto_flag"].Value = "横放";
-                            selectSingleNode.Attributes["canonical_config"].Value = this.cmbCanonicalMediaName.Items[this.cmbCanonicalMediaName.SelectedIndex].ToString();
+                            selectSingleNode.Attributes["canonical_config"].Value = this.cmbCanonicalMediaName.Text;
                         }
                         else if (this.radQuickMode.Checked)
                         {
                             selectSingleNode.Attributes["auto_flag"].Value = "竖放";
-                            selectSingleNode.Attributes["canonical_config"].Value = this.cmbCanonicalMediaName.Items[this.cmbCanonicalMediaName.SelectedIndex].ToString();
+                            selectSingleNode.Attributes["canonical_config"].Value = this.cmbCanonicalMediaName.Text;
                         }
                         else
                             selectSingleNode.Attributes["auto_flag"].Value = "A0L0";
@@ -512,8 +522,9 @@ namespace syteria
                 Thread.Sleep(1000);
                 this.Close();
             }
-            catch
+            catch (Exception ex)
             {
+                int num = (int) MessageBox.Show("打印出错：" + ex.Message);
             }
         }
 

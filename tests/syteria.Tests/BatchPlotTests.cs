@@ -118,8 +118,12 @@ namespace syteria.Tests
         {
             string src = Path.GetDirectoryName(Drawing(Path.Combine("src", "a.dwg"), Wide));
             Drawing(Path.Combine("src", "b.dwg"), Tall);
+            Drawing(Path.Combine("src", "c.dwg"), Tall);
+            Drawing(Path.Combine("src", "d.dwg"), "LINE 30");
             string outDir = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
-            string xml = Params(device, "1", outDir, new[] { "一层平面", "a.dwg", "plan-a", src }, new[] { "二层平面", "b.dwg", "plan-b", src });
+            // An unreadable drawing (d) is reported and kept while the rows after it still plot; a repeated file_path gets "_2".
+            string xml = Params(device, "1", outDir, new[] { "一层平面", "a.dwg", "plan-a", src }, new[] { "坏图", "d.dwg", "plan-d", src },
+                new[] { "二层平面", "b.dwg", "plan-b", src }, new[] { "二层平面副本", "c.dwg", "plan-b", src });
             string[] statuses = null;
 
             var run = RunCommand(f =>
@@ -130,10 +134,11 @@ namespace syteria.Tests
                 statuses = Field<ListView>(f, "listView1").Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text).ToArray();
             });
 
-            Assert.Empty(run.messages);
+            Assert.Equal(new[] { "图纸打开失败：" + src + "\\d.dwg" }, run.messages);
             Assert.False(run.leftOpen);
-            Assert.Equal(new[] { "成功", "成功" }, statuses);
-            foreach (var (name, handle) in new[] { ("plan-a", "LWPOLYLINE 10"), ("plan-b", "LWPOLYLINE 20") })
+            Assert.Equal(new[] { "成功", "", "成功", "成功" }, statuses);
+            Assert.Equal(new[] { "plan-a", "plan-b", "plan-b_2" }, Directory.GetFiles(outDir).Select(Path.GetFileNameWithoutExtension).OrderBy(n => n));
+            foreach (var (name, handle) in new[] { ("plan-a", "LWPOLYLINE 10"), ("plan-b", "LWPOLYLINE 20"), ("plan-b_2", "LWPOLYLINE 20") })
             {
                 string record = File.ReadAllText(Path.Combine(outDir, name + extension));
                 Assert.Contains("device: " + device, record);
@@ -142,12 +147,25 @@ namespace syteria.Tests
                 Assert.Contains("style sheet: monochrome.ctb", record);
                 Assert.Contains(handle, record);
             }
-            Assert.Empty(Directory.GetFiles(src));
+            Assert.Equal(new[] { Path.Combine(src, "d.dwg") }, Directory.GetFiles(src));
             XElement saved = XElement.Load(xml);
             Assert.Equal(device, (string)saved.Attribute("plot_config_name"));
             Assert.Equal("竖放", (string)saved.Attribute("auto_flag"));
             Assert.Equal("ISO_A3_(297.00_x_420.00_MM)", (string)saved.Attribute("canonical_config"));
             Assert.Equal(outDir, (string)saved.Attribute("folder"));
+
+            // A media typed into the box (none of the listed ones selected) is plotted and saved.
+            Drawing(Path.Combine("src", "a.dwg"), Wide);
+            Params(device, "1", outDir, new[] { "一层平面", "a.dwg", "plan-a", src });
+            RunCommand(f =>
+            {
+                Field<RadioButton>(f, "radQuickMode").Checked = true;
+                Field<ComboBox>(f, "cmbCanonicalMediaName").SelectedIndex = -1;
+                Field<ComboBox>(f, "cmbCanonicalMediaName").Text = "ISO_A2_(420.00_x_594.00_MM)";
+                Field<Button>(f, "button1").PerformClick();
+            });
+            Assert.Contains("media: ISO_A2_(420.00_x_594.00_MM)", File.ReadAllText(Path.Combine(outDir, "plan-a" + extension)));
+            Assert.Equal("ISO_A2_(420.00_x_594.00_MM)", (string)XElement.Load(xml).Attribute("canonical_config"));
         }
 
         /// <summary>Each refusal leaves the drawing in place, unplotted; the usage seconds are sent after either (guest, signed in).</summary>
