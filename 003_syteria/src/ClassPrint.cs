@@ -63,6 +63,7 @@ namespace syteria
                             {
                                 Curve curve1 = curves[i];
                                 RecordR(curve1, ref minX, ref minY, ref maxX, ref maxY);
+                                curve1.Dispose();
                             }
                         }
                         else if (entity is Curve)
@@ -94,12 +95,17 @@ namespace syteria
                     // Nested references are exploded again rather than measured as a whole.
                     // Non-curve entities, such as text, are ignored.
                     ExplodeBlock(tempBlockReference);
+                    tempBlockReference.Dispose();
                 }
                 else
                 {
                     if (!(entity is Leader) && entity is Curve)
                     {
                         curves.Add(entity as Curve);
+                    }
+                    else
+                    {
+                        dbObj.Dispose();
                     }
                 }
             }

@@ -27,7 +27,6 @@ namespace syteria
 				text += "/wxmdloggin/logtimeguest?";
 			   
 				text = text + GlobalV.Macc + "&time=" + numseconds.ToString () + GlobalV.signAndtime ();
-				text += GlobalV.signAndtime();
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create (text);
 				// GetResponse throws after 1000 ms without a reply, and the empty catch turns that
 				// into a silent skip.
@@ -63,7 +62,6 @@ namespace syteria
 				text += "/wxmdloggin/logtime?";
 			   
 				text = text + GlobalV.ucId + "&time=" + numseconds.ToString () + GlobalV.signAndtime ();
-				text += GlobalV.signAndtime();
 				
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create (text);
 				httpWebRequest.Timeout = 1000;
