@@ -332,6 +332,8 @@ namespace syteria
                                     // exists in the new database instead of the source version,
                                     // which is why text styles are synced below.
                                     db.Wblock(tempDatabase, blocks, basePoint, DuplicateRecordCloning.Ignore);
+                                    // Its objects open through a transaction of its own.
+                                    using Transaction tempTrans = tempDatabase.TransactionManager.StartTransaction();
                                     //获取临时数据库的文字样式表
                                     TextStyleTable textTable = (TextStyleTable)tempDatabase.TextStyleTableId.GetObject(OpenMode.ForWrite);
                                     //遍历源数据库的文字样式表
@@ -360,8 +362,10 @@ namespace syteria
                                             newRecord.CopyFrom(record);
                                             //将新的文字样式表记录添加到文字样式表中
                                             textTable.Add(newRecord);
+                                            tempTrans.AddNewlyCreatedDBObject(newRecord, true);
                                         }
                                     }
+                                    tempTrans.Commit();
                                     // When checkWatermarkText is ticked the file is written in the
                                     // AC1015 (AutoCAD 2000) format; otherwise it is written in
                                     // AC1027.

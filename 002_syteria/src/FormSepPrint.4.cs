@@ -315,6 +315,8 @@ namespace syteria
                                     // record already present in the target instead of replacing
                                     // it.
                                     database.Wblock(database2, objectIdCollection, point3d, DuplicateRecordCloning.Ignore);
+                                    // Its objects open through a transaction of its own.
+                                    using Transaction transaction2 = database2.TransactionManager.StartTransaction();
                                     // Text styles that Wblock carried over are overwritten with
                                     // the source font settings, and missing ones are cloned. This
                                     // way text in the new file uses the same fonts and sizes as
@@ -338,8 +340,10 @@ namespace syteria
                                             TextStyleTableRecord textStyleTableRecord3 = new TextStyleTableRecord();
                                             textStyleTableRecord3.CopyFrom(textStyleTableRecord);
                                             textStyleTable.Add(textStyleTableRecord3);
+                                            transaction2.AddNewlyCreatedDBObject(textStyleTableRecord3, true);
                                         }
                                     }
+                                    transaction2.Commit();
                                     // checkWatermarkText selects the older AC1015 DWG format.
                                     // Otherwise the file is saved as AC1027.
                                     if (checkWatermarkText.Checked)

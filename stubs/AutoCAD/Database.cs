@@ -89,7 +89,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Copies the entities into the block owner (of this or another database) with the block definitions and text styles they use; map gets each source id and its copy.</summary>
         public void WblockCloneObjects(ObjectIdCollection identifiers, ObjectId id, IdMapping mapping, DuplicateRecordCloning cloning, bool deferTranslation)
         {
-            var owner = (BlockTableRecord)id.GetObject(OpenMode.ForWrite);
+            var owner = (BlockTableRecord)id.Open(OpenMode.ForWrite);
             foreach (ObjectId source in identifiers)
                 if (source.obj is Entity e)
                 {

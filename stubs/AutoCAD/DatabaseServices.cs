@@ -41,9 +41,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Handle Handle => obj == null ? new Handle(0) : obj.Handle;
         public Database Database => obj?.Database;
         public RXClass ObjectClass => obj == null ? null : RXObject.GetClass(obj.GetType());
-        /// <summary>Opens the object (the stand-in keeps every object in memory, so any transaction sees it).</summary>
+        /// <summary>
+        /// Opens the object through the top transaction of its database, as AutoCAD does: with no
+        /// transaction open on that database it throws eNoActiveTransactions. (The stand-in keeps every
+        /// object in memory, so any transaction sees it.)
+        /// </summary>
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
         public DBObject GetObject(OpenMode mode, bool openErased)
+        {
+            if (obj?.Database != null && obj.Database.TransactionManager.TopTransaction == null) throw new AcException(ErrorStatus.NoActiveTransactions);
+            return Open(mode, openErased);
+        }
+        /// <summary>Opens the object with no transaction: Transaction.GetObject and the stand-in's own code.</summary>
+        internal DBObject Open(OpenMode mode, bool openErased = false)
         {
             if (obj == null) throw new AcException(ErrorStatus.NullObjectId);
             if (obj.IsErased && !openErased) throw new AcException(ErrorStatus.WasErased);
@@ -263,8 +273,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         bool ended;
         internal Transaction(TransactionManager m) { manager = m; }
         public TransactionManager TransactionManager => manager;
-        public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode, false);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.GetObject(mode, openErased);
+        public DBObject GetObject(ObjectId id, OpenMode mode) => id.Open(mode, false);
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.Open(mode, openErased);
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) { if (add) created.Add(obj); else created.Remove(obj); }
         public void Commit() { if (!ended) { ended = true; manager.End(this); } }
         public void Abort()

@@ -165,7 +165,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     };
                 case "ATTRIB":
                     var a = new AttributeReference { Tag = p[2], Position = insert?.Position ?? Point3d.Origin };
-                    var def = insert == null ? null : ((BlockTableRecord)insert.BlockTableRecord.GetObject(OpenMode.ForRead)).entities
+                    var def = insert == null ? null : ((BlockTableRecord)insert.BlockTableRecord.Open(OpenMode.ForRead)).entities
                         .OfType<AttributeDefinition>().FirstOrDefault(d => string.Equals(d.Tag, p[2], StringComparison.OrdinalIgnoreCase));
                     if (def != null) a.SetAttributeFromBlock(def, insert.BlockTransform);
                     a.TextString = p[3];

@@ -299,13 +299,13 @@ namespace Autodesk.AutoCAD.EditorInput
 
         IEnumerable<Entity> Candidates()
         {
-            var bt = (BlockTable)Document.Database.BlockTableId.GetObject(OpenMode.ForRead);
+            var bt = (BlockTable)Document.Database.BlockTableId.Open(OpenMode.ForRead);
             foreach (ObjectId btrId in bt)
             {
-                var btr = (BlockTableRecord)btrId.GetObject(OpenMode.ForRead);
+                var btr = (BlockTableRecord)btrId.Open(OpenMode.ForRead);
                 if (!btr.IsLayout) continue;
                 foreach (ObjectId id in btr)
-                    if (id.GetObject(OpenMode.ForRead) is Entity e && e.Visible) yield return e;
+                    if (id.Open(OpenMode.ForRead) is Entity e && e.Visible) yield return e;
             }
         }
 

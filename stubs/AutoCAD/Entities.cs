@@ -166,7 +166,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TextStyleId
         {
             get => Database?.Styles?.Find(styleName)?.ObjectId ?? ObjectId.Null;
-            set => styleName = ((TextStyleTableRecord)value.GetObject(OpenMode.ForRead)).Name;
+            set => styleName = ((TextStyleTableRecord)value.Open(OpenMode.ForRead)).Name;
         }
         public string TextStyleName => styleName;
         public override Extents3d GeometricExtents => ExtentsOf(Box(Position, Rotation, 0, 0, TextWidth(TextString, Height, WidthFactor), Height));
@@ -221,7 +221,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TextStyleId
         {
             get => Database?.Styles?.Find(styleName)?.ObjectId ?? ObjectId.Null;
-            set => styleName = ((TextStyleTableRecord)value.GetObject(OpenMode.ForRead)).Name;
+            set => styleName = ((TextStyleTableRecord)value.Open(OpenMode.ForRead)).Name;
         }
         /// <summary>The contents without format codes; paragraphs end with "\r\n".</summary>
         public string Text
@@ -281,7 +281,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Radians, counter-clockwise.</summary>
         public double Rotation { get; set; }
         public ObjectId BlockTableRecord { get; set; }
-        BlockTableRecord Definition => (BlockTableRecord)BlockTableRecord.GetObject(OpenMode.ForRead);
+        BlockTableRecord Definition => (BlockTableRecord)BlockTableRecord.Open(OpenMode.ForRead);
         public string Name => Definition.Name;
         public AttributeCollection AttributeCollection => new AttributeCollection(this);
         /// <summary>Block coordinates to drawing coordinates: move the block's origin to Position, scaled and rotated.</summary>

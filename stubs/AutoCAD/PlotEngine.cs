@@ -37,7 +37,7 @@ namespace Autodesk.AutoCAD.PlottingServices
         /// </summary>
         public void Validate(PlotInfo info)
         {
-            var layout = info.Layout.GetObject(OpenMode.ForRead) as Layout ?? throw new AcException(ErrorStatus.InvalidInput, "PlotInfo.Layout is no layout");
+            var layout = info.Layout.Open(OpenMode.ForRead) as Layout ?? throw new AcException(ErrorStatus.InvalidInput, "PlotInfo.Layout is no layout");
             var s = new PlotSettings(layout.ModelType);
             s.CopyFrom(info.OverrideSettings ?? layout);
             if (Array.IndexOf(PlotCatalog.MediaOf(s.PlotConfigurationName), s.CanonicalMediaName) < 0)

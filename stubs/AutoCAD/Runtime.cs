@@ -89,7 +89,7 @@ namespace Autodesk.AutoCAD.Runtime
     public enum ErrorStatus
     {
         OK = 0, NotApplicable, InvalidInput, InvalidExtents, KeyNotFound, DuplicateRecordName, DuplicateKey, NullObjectId,
-        WasErased, WrongDatabase, NotInDatabase, AlreadyInDb, FileNotFound, FilerError, BadDwgHeader, InvalidDwgVersion, NoDatabase
+        WasErased, WrongDatabase, NotInDatabase, AlreadyInDb, FileNotFound, FilerError, BadDwgHeader, InvalidDwgVersion, NoDatabase, NoActiveTransactions
     }
 
     /// <summary>AutoCAD's own exception, carrying an <see cref="ErrorStatus"/>.</summary>
