@@ -196,7 +196,7 @@ namespace syteria
             }
             // The form is hidden while the drawing is plotted and read. It is shown again at the
             // end on every path, because the catch below takes every exception. After a failure,
-            // neither the spreadsheet nor the completion message is produced.
+            // the error is shown instead of the spreadsheet and the completion message.
             Hide();
             try
             {
@@ -234,9 +234,9 @@ namespace syteria
                                 // returns them.
                                 PlotDocument(drawingDocument, extents3d.MinPoint, extents3d.MaxPoint, i + 1);
                             }
-                            // For the open drawing in split mode, details are collected only when
-                            // watermark text is given. The file-list branch has no such test.
-                            if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
+                            // Details are collected whether or not a DWG folder is given;
+                            // CollectDrawingInfo writes the frame's DWG only into a given folder.
+                            if (CheckExportInfo.Checked)
                             {
                                 drawingInfo item2 = new drawingInfo();
                                 CollectDrawingInfo(item2, extents3d.MinPoint, extents3d.MaxPoint, i + 1);
@@ -303,8 +303,9 @@ namespace syteria
                 }
                 MessageBox.Show(Language.GetString("printComplete"));
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("打印导出失败：" + ex.Message);
             }
             Show();
         }

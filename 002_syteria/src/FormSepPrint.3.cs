@@ -102,11 +102,10 @@ namespace syteria
                                 for (int i = 0; i < attributeGrid.Rows.Count; i++)
                                 {
                                     DataGridViewRow dr = attributeGrid.Rows[i];
-                                    // SortedList.Add throws on a repeated key, and an empty cell
-                                    // makes ToString fail. Either way the grid must hold unique,
-                                    // filled tags in column 0, or the whole run ends silently in
-                                    // the outer catch.
-                                    sltDg.Add(dr.Cells[0].Value.ToString(), dr.Cells[2].Value.ToString());
+                                    // SortedList.Add throws on a repeated key, so the grid must hold
+                                    // unique, filled tags in column 0, or the whole run ends in the
+                                    // outer catch. A tag with no field chosen maps to "".
+                                    sltDg.Add(dr.Cells[0].Value.ToString(), dr.Cells[2].Value == null ? "" : dr.Cells[2].Value.ToString());
                                 }
                                 foreach (ObjectId tbID in blocks)
                                 {
@@ -133,9 +132,9 @@ namespace syteria
                                                 // Indexing the SortedList throws
                                                 // KeyNotFoundException when a tag has no row in
                                                 // attributeGrid. That exception is not an AutoCAD
-                                                // exception, so it reaches the outer bare catch:
-                                                // nothing is saved, no message is shown, and the
-                                                // transaction is never committed.
+                                                // exception, so it reaches the outer catch, which
+                                                // shows it: nothing is saved, and the transaction is
+                                                // never committed.
                                                 if (sltDg[AttributeRef.Tag] == "否订")
                                                 {
                                                     dgr.drawingNumber = AttributeRef.TextString;
@@ -310,16 +309,17 @@ namespace syteria
                             if (isHorizontal)
                             {
                                 //横视角下
-                                srcDwgNames = TextWatermark.Text + '_' + srcDwgNames + ".dwg";
+                                srcDwgNames = TextWatermark.Text + '/' + srcDwgNames + ".dwg";
                             }
                             else
                             {
                                 //纵视角下
-                                srcDwgNames = TextWatermark.Text + '_' + srcDwgNames + ".dwg";
+                                srcDwgNames = TextWatermark.Text + '/' + srcDwgNames + ".dwg";
 
                             }
 
-                            if (CheckExportInfo.Checked && srcDwgNames.Length>0)
+                            // TextWatermark.Text is the DWG folder; with none chosen no DWG is written.
+                            if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
                             {
 
                                 //保存
@@ -387,7 +387,7 @@ namespace syteria
                         catch (Autodesk.AutoCAD.Runtime.Exception ex)
                         {
                             // Only AutoCAD runtime exceptions are reported here; other exceptions
-                            // go to the outer catch without a message.
+                            // go to the outer catch, which reports them without committing.
                             App.ShowAlertDialog(ex.ToString());
                         }
                         // Commit runs even after an AutoCAD exception has been shown, because the
@@ -398,9 +398,9 @@ namespace syteria
                 }
 
             }
-            catch
+            catch (System.Exception ex)
             {
-                //字典默认值处理不显示提示
+                App.ShowAlertDialog("拆分保存失败：" + ex.Message);
             }
         }
         #endregion

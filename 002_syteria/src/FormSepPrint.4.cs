@@ -23,9 +23,9 @@ namespace syteria
     {
         /// <summary>
         /// Reads the title-block fields of the frame between Start and End into drawingInfo. When
-        /// CheckExportInfo is checked, it also writes the entities crossing that frame to their own
-        /// DWG. dID is stored on the record and, unless suffixCheck is checked, becomes part of the
-        /// output file name.
+        /// CheckExportInfo is checked and a DWG folder is given, it also writes the entities crossing
+        /// that frame to their own DWG there. dID is stored on the record and, unless suffixCheck is
+        /// checked, becomes part of the output file name.
         /// </summary>
         private void CollectDrawingInfo(drawingInfo drawingInfo, Point3d Start, Point3d End, int dID)
         {
@@ -81,7 +81,7 @@ namespace syteria
                             {
                                 // Maps each attribute tag in column 0 to a field label in column
                                 // 2, and an empty label maps to "". SortedList.Add throws on a
-                                // repeated or null tag. The outer catch then swallows that, so the
+                                // repeated or null tag. The outer catch then shows that, and the
                                 // method ends with nothing read and nothing committed.
                                 SortedList<string, string> sortedList = new SortedList<string, string>();
                                 for (int j = 0; j < attributeGrid.Rows.Count; j++)
@@ -118,8 +118,8 @@ namespace syteria
                                         attributeReference.Tag.Replace("<", "").Replace(">", "");
                                         // The indexer throws KeyNotFoundException for a tag
                                         // missing from the grid. That is not an AutoCAD exception,
-                                        // so it skips the alert and the commit and ends in the
-                                        // outer catch. Every attribute tag of the matched block
+                                        // so it skips the commit and ends in the outer catch,
+                                        // which shows it. Every attribute tag of the matched block
                                         // must therefore be listed in the grid.
                                         if (sortedList[attributeReference.Tag] == "否订")
                                         {
@@ -300,9 +300,10 @@ namespace syteria
                                 fileName = fileName + "(桌ヽ洟苔絶増徒❤)" + dID;
                             }
                             // TextWatermark.Text is used as the output folder. The two forms of
-                            // the name differ only by the orientation marker.
+                            // the name differ only by the orientation marker. With no folder
+                            // chosen the record is still filled but no DWG is written.
                             fileName = ((!flag) ? (TextWatermark.Text + "/" + fileName + ".dwg") : (TextWatermark.Text + "/" + fileName + "-.dwg"));
-                            if (CheckExportInfo.Checked)
+                            if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
                             {
                                 // The new database gets a default drawing skeleton and no
                                 // document, so it can be written without opening it in the editor.
@@ -365,16 +366,17 @@ namespace syteria
                         }
                         catch (Autodesk.AutoCAD.Runtime.Exception exp)
                         {
-                            // Only AutoCAD runtime errors are shown to the user. In that case the
-                            // transaction is still committed below.
+                            // AutoCAD runtime errors are shown here, and the transaction is still
+                            // committed below. Other errors are shown by the outer catch.
                             Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog(exp.ToString());
                         }
                         transaction.Commit();
                     }
                 }
             }
-            catch
+            catch (System.Exception exp)
             {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog("拆分保存失败：" + exp.Message);
             }
         }
 

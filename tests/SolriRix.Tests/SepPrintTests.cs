@@ -142,6 +142,16 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             try { action(); } finally { timer.Dispose(); }
         }
 
+        /// <summary>Runs the action (dismissing message boxes) and returns what it printed: the host's alerts.</summary>
+        string Printed(Action action)
+        {
+            var console = new StringWriter();
+            TextWriter was = Console.Out;
+            Console.SetOut(console);
+            try { Dismissing(action); } finally { Console.SetOut(was); }
+            return console.ToString();
+        }
+
         [Fact]
         public void DeviceListFromLayoutAndMediaA0ToA4WithOutputFolderForFileDevices()
         {
@@ -293,6 +303,19 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             var dwgs = Directory.GetFiles(dwg, "*", SearchOption.AllDirectories).Select(f => f.Substring(dwg.Length + 1)).OrderBy(n => n).ToList();
             Assert.Equal(new[] { "plan(桌ヽ洟苔絶増徒❤)1-.dwg", "plan(桌ヽ洟苔絶増徒❤)2.dwg" }, dwgs);
             Assert.Contains("LWPOLYLINE", File.ReadAllText(Path.Combine(dwg, dwgs[1])));
+
+            // No DWG folder: the info rows are still written, no DWG. A tag left out of the grid stops
+            // each frame's record and says so; a spreadsheet that cannot be written says so.
+            File.Delete(csv);
+            Get<TextBox>("TextWatermark").Text = "";
+            Dismissing(() => Click("btnPrint_Click"));
+            Assert.Equal(3, File.ReadAllLines(csv).Length);
+            Assert.Equal(2, Directory.GetFiles(dwg, "*", SearchOption.AllDirectories).Length);
+            grid.Rows.RemoveAt(1);
+            Assert.Equal(2, Printed(() => Click("btnPrint_Click")).Split('\n').Count(l => l.StartsWith("[ALERT] 拆分保存失败：")));
+            Get<TextBox>("TextExportPath").Text = Path.Combine(dir, "none", "info.csv");
+            Dismissing(() => Click("btnPrint_Click"));
+            Assert.StartsWith("打印导出失败：", messages.Last());
         }
     
         [Fact]
@@ -338,6 +361,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Check("RadioWholeExtents", true);
             Dismissing(() => Click("btnPrint_Click"));
             Assert.Equal(new[] { "0,,A-01,1层" }, info());
+            Assert.Contains("A-01", File.ReadAllText(Path.Combine(dwg, "A-01_1层.dwg")));
 
             // 属性识别 on the whole drawing: the picked title block's attributes fill the row.
             AcApp.DocumentManager.Open(Write(TwoFrames, "titled.dwg"));
@@ -350,6 +374,12 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Dismissing(() => Click("btnPrint_Click"));
             Assert.Equal(new[] { "0,,A-001,一层平面" }, info());
             Assert.Equal(new[] { "比例必须为数字", "打印完成", "打印完成", "打印完成", "打印完成" }, messages);
+            // A tag with no field chosen is left out; a tag missing from the grid stops the run and says so.
+            tags[1].Cells[2].Value = null;
+            Dismissing(() => Click("btnPrint_Click"));
+            Assert.Equal(new[] { "0,,A-001," }, info());
+            tags.RemoveAt(1);
+            Assert.Contains("[ALERT] 拆分保存失败：", Printed(() => Click("btnPrint_Click")));
         }
 
         [Fact]
