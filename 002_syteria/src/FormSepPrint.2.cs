@@ -112,6 +112,11 @@ namespace syteria
                         options.AddAllowedClass(typeof(DBText), false);
                         continue;
                     }
+                    // A good pick restores the first prompt after a reselect or repeat hint.
+                    options = new PromptEntityOptions(Language.GetString("selectProtectionText"));
+                    options.SetRejectMessage(Language.GetString("selectionTypeNonSupport"));
+                    options.AddAllowedClass(typeof(MText), false);
+                    options.AddAllowedClass(typeof(DBText), false);
                     item.textContent = text;
                     PromptPointOptions pto = new PromptPointOptions(Language.GetString("PickRelativeTextPostionPointFirstHint"));
                     PromptPointResult promptPointResult = editor.GetPoint(pto);

@@ -386,8 +386,8 @@ namespace syteria
         /// </summary>
         private void RunSeparatePrint()
         {
-            // The form is hidden while plotting. Because the catch swallows every error, Show
-            // below always runs.
+            // The form is hidden while plotting. Because the catch takes every error and shows
+            // it, Show below always runs.
             Hide();
             try
             {
@@ -440,11 +440,14 @@ namespace syteria
                                 PreviewWindow(acadDocument, extents3d2.MinPoint, extents3d2.MaxPoint);
                             }
                         }
+                        // Each listed file is closed once its pages are previewed.
+                        acadDocument.Close(System.Reflection.Missing.Value, System.Reflection.Missing.Value);
                     }
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                MessageBox.Show("打印失败：" + ex.Message);
             }
             Show();
         }

@@ -134,7 +134,9 @@ namespace syteria
 
                             // Finds a line touching the base line's start point at either of its
                             // ends, within 0.1. Its other end becomes the far corner on that side.
-                            if (tagLines.StartPoint.DistanceTo(line.StartPoint) < 0.1 || tagLines.EndPoint.DistanceTo(line.StartPoint) < 0.1)
+                            // Once a perpendicular side is found, later lines at that point no
+                            // longer replace it.
+                            if (linesRightToLeft == null && (tagLines.StartPoint.DistanceTo(line.StartPoint) < 0.1 || tagLines.EndPoint.DistanceTo(line.StartPoint) < 0.1))
                             {
                                 if (tagLines.StartPoint.DistanceTo(line.StartPoint) < 0.1)
                                 {
@@ -159,7 +161,7 @@ namespace syteria
                             }
 
                             // The same search is repeated at the base line's end point.
-                            if (tagLines.StartPoint.DistanceTo(line.EndPoint) < 0.1 || tagLines.EndPoint.DistanceTo(line.EndPoint) < 0.1)
+                            if (linesBottomToTop == null && (tagLines.StartPoint.DistanceTo(line.EndPoint) < 0.1 || tagLines.EndPoint.DistanceTo(line.EndPoint) < 0.1))
                             {
                                 if (tagLines.StartPoint.DistanceTo(line.EndPoint) < 0.1)
                                 {

@@ -50,9 +50,10 @@ namespace syteria
                 String devicename = ComboTarget.Text.Trim().ToUpper();
 
                 bool isLandscape = false;
-                // Signed differences of the corners: (0,0) to (420,297) gives 420 > 297, so
-                // landscape. Equal width and height counts as portrait.
-                if (secondCorner.X - firstCorner.X > secondCorner.Y - firstCorner.Y)
+                // Sizes of the window, whatever order its corners come in: (0,0) to (420,297) or
+                // (420,297) to (0,0) gives 420 > 297, so landscape. Equal width and height counts
+                // as portrait.
+                if (Math.Abs(secondCorner.X - firstCorner.X) > Math.Abs(secondCorner.Y - firstCorner.Y))
                 {
                     isLandscape = true;
                 }

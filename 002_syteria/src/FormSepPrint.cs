@@ -255,12 +255,9 @@ namespace syteria
                     // The name shown is that of the definition the picked reference points at.
                     blockNameLabel.Text = "所选动态图块名："+newTable.Name;
                     AttributeCollection attCol = brf.AttributeCollection;  //每种动态块都有的属性，用来获取属性值
-                    // Old rows are cleared only when the picked block has attributes. A block with
-                    // none leaves the previous rows in the grid.
-                    if (attCol.Count > 0)
-                    {
-                        attributeGrid.Rows.Clear();
-                    }
+                    // Old rows are cleared on every pick, so a block with no attributes leaves the
+                    // grid empty.
+                    attributeGrid.Rows.Clear();
                     // Maps each attribute definition's tag to its prompt, so each reference row
                     // can show the prompt next to its tag.
                     SortedList<string, string> propertyDic = new SortedList<string, string>();
@@ -269,9 +266,9 @@ namespace syteria
                         AttributeDefinition attDef = myT.GetObject(id, OpenMode.ForRead) as  AttributeDefinition;
                         if (attDef != null)
                         {
-                            // SortedList.Add throws if the same tag appears twice among the
-                            // definitions.
-                            propertyDic.Add(attDef.Tag, attDef.Prompt);
+                            // A tag that appears twice among the definitions keeps the last
+                            // prompt.
+                            propertyDic[attDef.Tag] = attDef.Prompt;
                         }
                     }
                     foreach (ObjectId id in attCol)
@@ -280,9 +277,9 @@ namespace syteria
                         int rowIndex = attributeGrid.Rows.Add();
                         DataGridViewRow row = attributeGrid.Rows[rowIndex];
                         row.Cells[0].Value = attRef.Tag;
-                        // The indexer throws if a reference carries a tag that has no matching
-                        // definition in the block's definition.
-                        row.Cells[1].Value = propertyDic[attRef.Tag];
+                        // A reference may carry a tag that has no matching definition in the
+                        // block's definition (e.g. after a redefinition); its prompt stays empty.
+                        row.Cells[1].Value = propertyDic.TryGetValue(attRef.Tag, out string prompt) ? prompt : "";
                     }
                 }
             }
@@ -384,6 +381,12 @@ namespace syteria
                                 }
                                 else
                                 {
+                                    // A good pick restores the normal prompt after an earlier
+                                    // duplicate.
+                                    peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n选择需识别文字：");
+                                    peo.SetRejectMessage("\n只能选择文字");
+                                    peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.MText), false);
+                                    peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.DBText), false);
                                     curText.textContent = txt;
                                     Autodesk.AutoCAD.EditorInput.PromptPointOptions ppo1 = new Autodesk.AutoCAD.EditorInput.PromptPointOptions("\n请选择识别文字框左下角点：");
                                     Autodesk.AutoCAD.EditorInput.PromptPointResult ppr1 = ed.GetPoint(ppo1);

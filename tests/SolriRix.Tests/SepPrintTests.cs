@@ -215,6 +215,10 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Answers("5420,297", "5000,0");
             Click("OnAddFrameManuallyClick");
             Assert.Contains("5000,0 5420,297", Frames_().Select(Box));
+
+            // A line continuing a side past a corner, drawn after the sides, leaves the line rectangle found.
+            AcApp.DocumentManager.Open(Write("LINE 1 0,0 420,0\nLINE 2 420,0 420,297\nLINE 3 420,297 0,297\nLINE 4 0,297 0,0\nLINE 5 0,0 -20,0\n", "lines.dwg"));
+            Assert.Equal(new[] { "0,0 420,297" }, Frames_().Select(Box));
         }
     
         static string Field(string record, string name) =>
@@ -397,6 +401,12 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
                 Assert.Equal("所选动态图块名：A3-TITLE", Get<Label>("blockNameLabel").Text);
                 var grid = Get<DataGridView>("attributeGrid");
                 Assert.Equal(new[] { "图号 图号", "图名 图纸名称" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + " " + r.Cells[1].Value));
+                // A reference's tag that its definition lacks comes with no prompt, and the form comes back.
+                AcApp.DocumentManager.Open(Write(TwoFrames + "INSERT 30 A3-TITLE 2000,0\nATTRIB 31 图号 \"A-003\"\nATTRIB 32 旧号 \"B-1\"\n", "old.dwg"));
+                Answers("30 2100,100");
+                Click("OnLoadAttributesClick");
+                Assert.Equal(new[] { "图号 图号", "旧号 " }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + " " + r.Cells[1].Value));
+                Assert.True(form.Visible);
 
                 // Texts: one outside the reference frame and a repeated one are refused.
                 Answers("420,297", "0,0", "23 600,380", "13 340,40", "330,30", "420,60", "13 340,40", "");
@@ -546,6 +556,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal(A3P + " 0", Rule("PreviewWindow", o, wide));
             Paper(Pdf, A3L, usePaper: true);
             Assert.Equal(A3L + " 270", Rule("PreviewWindow", o, wide));
+            Assert.Equal(A3L + " 270", Rule("PreviewWindow", wide, o));
             Check("UsePaperSizeCheck", false);
             Assert.Equal(A3L + " 0", Rule("PreviewWindow", o, tall));
             Paper(Pdf, A3L, auto: false, rotate0: false);
