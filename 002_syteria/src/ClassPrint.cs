@@ -56,6 +56,7 @@ namespace syteria
 					{
 						Curve e = curveList[i];
 						UpdateExtents(e, ref num, ref num2, ref num3, ref num4);
+						e.Dispose();
 					}
 				}
 				else if (entity is Curve e2)
@@ -98,6 +99,7 @@ namespace syteria
 					{
 						Curve e = curveList[i];
 						UpdateExtents(e, ref num, ref num2, ref num3, ref num4);
+						e.Dispose();
 					}
 				}
 				else if (entity is Curve e2)
@@ -137,11 +139,16 @@ namespace syteria
 					}
 					else if (item is Leader)
 					{
+						item.Dispose();
 						continue;
 					}
 					if (item is Curve)
 					{
 						curveList.Add((Curve)item);
+					}
+					else
+					{
+						item.Dispose();
 					}
 				}
 			}
@@ -153,6 +160,11 @@ namespace syteria
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void UpdateExtents(Curve crv, ref double cx, ref double cy, ref double fx, ref double fy)
 		{
+			// Construction lines and rays are unbounded: they have no extents to measure.
+			if (crv is Xline || crv is Ray)
+			{
+				return;
+			}
 			if (cx > crv.GeometricExtents.MinPoint.X)
 			{
 				cx = crv.GeometricExtents.MinPoint.X;
@@ -255,7 +267,7 @@ namespace syteria
 			}
 			// The answers are fed to -plot in prompt order; adding or removing one shifts every
 			// later answer onto the wrong prompt.
-			ResultBuffer resultBuffer = new ResultBuffer();
+			using ResultBuffer resultBuffer = new ResultBuffer();
 			resultBuffer.Add(new TypedValue(5005, "-plot"));
 			resultBuffer.Add(new TypedValue(5005, "Y"));
 			resultBuffer.Add(new TypedValue(5005, ""));
@@ -294,7 +306,8 @@ namespace syteria
 				PlotSettings plotSettings = new PlotSettings(layout.ModelType);
 				plotSettings.CopyFrom(layout);
 				PlotSettingsValidator current2 = PlotSettingsValidator.Current;
-				current2.SetPlotType(plotSettings, Autodesk.AutoCAD.DatabaseServices.PlotType.Extents);
+				current2.SetPlotWindowArea(plotSettings, exArea);
+				current2.SetPlotType(plotSettings, Autodesk.AutoCAD.DatabaseServices.PlotType.Window);
 				current2.SetPlotRotation(plotSettings, PlotRotation.Degrees000);
 				current2.SetUseStandardScale(plotSettings, true);
 				current2.SetStdScaleType(plotSettings, StdScaleType.ScaleToFit);
@@ -336,7 +349,7 @@ namespace syteria
 					int i;
 					for (i = 0; i < canonicalMediaNameList2.Count; i++)
 					{
-						if (canonicalMediaNameList2[i].ToLower().Contains("iso expand a3"))
+						if (canonicalMediaNameList2[i].ToLower().Contains("iso_expand_a3"))
 						{
 							flag2 = true;
 							break;
@@ -381,8 +394,9 @@ namespace syteria
 			{
 				return 1;
 			}
-			// Foreground plotting so the plot finishes before this method returns; reset to 2
-			// afterwards.
+			// Foreground plotting so the plot finishes before this method returns; the user's
+			// setting is put back afterwards.
+			object backgroundPlot = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("BACKGROUNDPLOT");
 			Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("BACKGROUNDPLOT", 0);
 			try
 			{
@@ -397,7 +411,7 @@ namespace syteria
 						// The engine calls must stay nested in this order: plot, document, page,
 						// graphics, then closed in reverse.
 						plotEngine.BeginPlot(plotProgressDialog, null);
-						plotEngine.BeginDocument(plotInfo, mdiActiveDocument.Name, null, 1, false, "");
+						plotEngine.BeginDocument(plotInfo, mdiActiveDocument.Name, null, 1, true, plotfile);
 						PlotPageInfo plotPageInfo = new PlotPageInfo();
 						plotEngine.BeginPage(plotPageInfo, plotInfo, true, null);
 						plotEngine.BeginGenerateGraphics(null);
@@ -414,7 +428,10 @@ namespace syteria
 			{
 				Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog(ex.ToString());
 			}
-			Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("BACKGROUNDPLOT", 2);
+			finally
+			{
+				Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("BACKGROUNDPLOT", backgroundPlot);
+			}
 			return 0;
 		}
 	}

@@ -1,5 +1,5 @@
 // Stand-in for AutoCAD's entity classes in Autodesk.AutoCAD.DatabaseServices: Line, Polyline,
-// DBText, MText, AttributeDefinition/AttributeReference, BlockReference, Leader, Dimension, with
+// DBText, MText, AttributeDefinition/AttributeReference, BlockReference, Leader, Xline, Ray, Dimension, with
 // extents computed from their geometry and transforms (explode, copy into another drawing).
 // Plain geometry only: polyline segments are straight (bulges and widths are not kept); a text's
 // width is estimated as 0.6 x height per Latin character and 1.0 x height per CJK character
@@ -40,6 +40,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     case "MText": return "MTEXT";
                     case "BlockReference": return "INSERT";
                     case "Leader": return "LEADER";
+                    case "Xline": return "XLINE";
+                    case "Ray": return "RAY";
                     case "Dimension": return "DIMENSION";
                 }
             return "";
@@ -367,6 +369,28 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override Extents3d GeometricExtents => ExtentsOf(vertices);
         public override void TransformBy(Matrix3d m) { for (int i = 0; i < vertices.Count; i++) vertices[i] = vertices[i].TransformBy(m); }
         protected override void CopyOwnData() => vertices = new List<Point3d>(vertices);
+    }
+
+    /// <summary>A construction line through BasePoint along UnitDir, unbounded both ways: it has no extents and no end.</summary>
+    public class Xline : Curve
+    {
+        public Point3d BasePoint { get; set; }
+        public Vector3d UnitDir { get; set; } = new Vector3d(1, 0, 0);
+        public override Point3d StartPoint { get => BasePoint; set => BasePoint = value; }
+        public override Point3d EndPoint { get => throw new AcException(ErrorStatus.NotApplicable); set => throw new AcException(ErrorStatus.NotApplicable); }
+        public override Extents3d GeometricExtents => throw new AcException(ErrorStatus.InvalidExtents);
+        public override void TransformBy(Matrix3d m) { BasePoint = BasePoint.TransformBy(m); UnitDir = UnitDir.TransformBy(m).GetNormal(); }
+    }
+
+    /// <summary>A ray from BasePoint along UnitDir, unbounded one way: it has no extents and no end.</summary>
+    public class Ray : Curve
+    {
+        public Point3d BasePoint { get; set; }
+        public Vector3d UnitDir { get; set; } = new Vector3d(1, 0, 0);
+        public override Point3d StartPoint { get => BasePoint; set => BasePoint = value; }
+        public override Point3d EndPoint { get => throw new AcException(ErrorStatus.NotApplicable); set => throw new AcException(ErrorStatus.NotApplicable); }
+        public override Extents3d GeometricExtents => throw new AcException(ErrorStatus.InvalidExtents);
+        public override void TransformBy(Matrix3d m) { BasePoint = BasePoint.TransformBy(m); UnitDir = UnitDir.TransformBy(m).GetNormal(); }
     }
 
     public abstract class Dimension : Entity

@@ -491,22 +491,41 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             TextWriter was = Console.Out;
             Console.SetOut(console);
             int a4, a3;
+            string[] files = { Path.Combine(dir, "a4.pdf"), Path.Combine(dir, "a3.pdf") };
             try
             {
-                a4 = ClassPrint.Plot(new Extents2d(0, 0, 420, 297), Printer, 3, "");
-                a3 = ClassPrint.Plot(new Extents2d(0, 0, 420, 297), Printer, 2, "");
+                a4 = ClassPrint.Plot(new Extents2d(0, 0, 420, 297), Printer, 3, files[0]);
+                a3 = ClassPrint.Plot(new Extents2d(0, 0, 420, 297), Printer, 2, files[1]);
             }
             finally { Console.SetOut(was); }
-            var r = Spooled();
-            Assert.Equal(2, r.Count);
-            Assert.All(r, x => Assert.StartsWith("[plot] engine", x));
+            // Each plot is written to the file given, none to the spool.
+            Assert.Empty(Spooled());
+            var r = files.Select(File.ReadAllText).ToList();
             // A PDF device that is not a DWG one replaces the printer given.
             Assert.Equal("AutoCAD PDF (General Documentation).pc3 ISO_expand_A4_(210.00_x_297.00_MM) 0", Field(r[0], "device") + " " + Plotted(r[0]));
             Assert.Equal(new[] { 0, 0 }, new[] { a4, a3 });
-            // The A3 search never matches a canonical name: it alerts and plots on the device's first media.
-            Assert.Contains("[ALERT] Printer does not support A3 Paper.", console.ToString());
-            Assert.Equal("Extents", Field(r[1], "plot type"));
-            Assert.Equal(2, AcApp.GetSystemVariable("BACKGROUNDPLOT"));
+            // A3 is found among the canonical names: no alert.
+            Assert.DoesNotContain("[ALERT]", console.ToString());
+            Assert.Equal("ISO_expand_A3_(297.00_x_420.00_MM)", Field(r[1], "media"));
+            // Only the area given is plotted: the first frame, not the second.
+            Assert.Equal(("Window", "0,0 420,297"), (Field(r[1], "plot type"), Field(r[1], "window")));
+            Assert.Contains("INSERT 10", r[1]);
+            Assert.DoesNotContain("INSERT 20", r[1]);
+            Assert.Equal((short)2, AcApp.GetSystemVariable("BACKGROUNDPLOT"));
+
+            // A construction line and a ray have no extents: the outline is measured without them.
+            Database db = HostApplicationServices.WorkingDatabase;
+            using (Transaction t = db.TransactionManager.StartTransaction())
+            {
+                var space = (BlockTableRecord)t.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
+                foreach (Curve c in new Curve[] { new Xline { UnitDir = new Vector3d(0, 1, 0) }, new Ray { UnitDir = new Vector3d(0, 1, 0) } })
+                {
+                    space.AppendEntity(c);
+                    t.AddNewlyCreatedDBObject(c, true);
+                }
+                t.Commit();
+            }
+            Assert.True(ClassPrint.IsHorizontal());
         }
 
         /// <summary>Runs a plot method of the form on the active drawing, returning "media rotation" of its record.</summary>
