@@ -59,7 +59,7 @@ namespace syteria
                 int secondStart = code.IndexOf("second") + 8;
 
                 //截取特定字符串
-                string year = code.Substring(yearStart, (code.IndexOf("年月") - yearStart));
+                string year = code.Substring(yearStart, (code.IndexOf("年") - yearStart));
                 // Each field ends at the first occurrence of its Chinese unit character anywhere
                 // in the page.
                 string month = code.Substring(monthStart, (code.IndexOf("月") - monthStart));
@@ -68,9 +68,9 @@ namespace syteria
                 string minute = code.Substring(minuteStart, (code.IndexOf("分") - minuteStart));
                 string second = code.Substring(secondStart, (code.IndexOf("秒") - secondStart));
 
-                // The fields are joined as year-month-day-hour:minute:second before parsing.
+                // The fields are joined as year-month-day hour:minute:second before parsing.
                 // Unparseable text throws and is caught below.
-                return DateTime.Parse(year + "-" + month + "-" + day + "-" + hour + ":" +
+                return DateTime.Parse(year + "-" + month + "-" + day + " " + hour + ":" +
                                       minute + ":" + second);
             }
             //发生（WebException）异常错误
@@ -155,7 +155,7 @@ namespace syteria
                     //::<tcp(Client)>
                     byte[] data = new byte[1024]; //TCP(Client)
                     var recv = 0;                 //接收
-                    TcpClient tcp_Client = new TcpClient();
+                    TcpClient tcp_Client = null;
 
                     //按序列依次尝试各授时中心
                     for (int k = 0; k < 13; k++)
@@ -166,6 +166,7 @@ namespace syteria
                         try
                         {
                             //获取远程主机连接信息(当远程主机连接返回时)，(Connect) Method
+                            tcp_Client = new TcpClient();
                             tcp_Client.Connect(ipav, index);
                             //获取网络流
                             NetworkStream buffer = tcp_Client.GetStream();
@@ -178,6 +179,7 @@ namespace syteria
                         }
                         catch (Exception)
                         {
+                            tcp_Client?.Close();
                             continue;
                         }
                     }
@@ -196,7 +198,7 @@ namespace syteria
                     {
                         // Fields 1 and 2 of the space-separated reply are taken as the date and
                         // the time. The result is then shifted by 8 hours to give Beijing time.
-                        resultTime = DateTime.Parse(getDateTime[1] + "-" + getDateTime[2]);
+                        resultTime = DateTime.Parse(getDateTime[1] + " " + getDateTime[2]);
 
                         //将所提供的时间按北京时间格式化
                         resultTime = resultTime.AddHours(8);
