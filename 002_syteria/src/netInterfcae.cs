@@ -23,7 +23,6 @@ namespace syteria
 				// All data travels in the query string and the POST body stays empty. For example,
 				// 90 seconds is sent as "sec=90".
 				string url = "http://" + GlobalClass.GlobalVeri.drawUrlroot + "/main/instructuse.action?type=CK&teacherId=" + GlobalClass.GlobalVeri.Macc + "&xuesheng=guest&sec=" + numseconds.ToString() + GlobalClass.GlobalVeri.signAndtime();
-				url += GlobalClass.GlobalVeri.signAndtime();
 				HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
 				// The wait is capped at 1000 ms, after which GetResponse throws and the catch
 				// below absorbs it.
@@ -63,7 +62,6 @@ namespace syteria
 				// The signed-in variant identifies the user by ucId, while the guest variant sends
 				// Macc with xuesheng=guest.
 				string url = "http://" + GlobalClass.GlobalVeri.drawUrlroot + "/main/cooperationLog.action?type=CK&id=" + GlobalClass.GlobalVeri.ucId + "&sec=" + numseconds.ToString() + GlobalClass.GlobalVeri.signAndtime();
-				url += GlobalClass.GlobalVeri.signAndtime();
 				HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
 				req.Timeout = 1000;
 				req.Method = "POST";
