@@ -286,9 +286,24 @@ using System.Runtime.CompilerServices;
 				using (Transaction transaction = workingDatabase.TransactionManager.StartTransaction())
 				{
 					BlockTable blockTable = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead, false);
-					// The frame comes from usePt1/usePt2, which only GetTextNameList sets. Until a
-					// scan has run in this session both are still the origin, so the frame has
-					// zero size.
+					// The frame comes from usePt1/usePt2, which GetTextNameList sets. Until a scan
+					// has run in this session (the mapping was restored from the settings) both are
+					// still the origin, so the frame is asked for here first.
+					if (this.usePt1 == this.usePt2)
+					{
+						PromptPointResult point = editor.GetPoint(new PromptPointOptions("选择图框的左下角:"));
+						if (point.Status != PromptStatus.OK)
+						{
+							return recText;
+						}
+						PromptPointResult corner = editor.GetCorner(new PromptCornerOptions("选择右上角:", point.Value));
+						if (corner.Status != PromptStatus.OK)
+						{
+							return recText;
+						}
+						this.usePt1 = new Point3d(Math.Min(point.Value.X, corner.Value.X), Math.Min(point.Value.Y, corner.Value.Y), 0.0);
+						this.usePt2 = new Point3d(Math.Max(point.Value.X, corner.Value.X), Math.Max(point.Value.Y, corner.Value.Y), 0.0);
+					}
 					double num = this.usePt2.X - this.usePt1.X;
 					double num2 = this.usePt2.Y - this.usePt1.Y;
 					bool flag = true;
@@ -582,13 +597,10 @@ using System.Runtime.CompilerServices;
 					this.blockName = blockTableRecord.Name;
 					this.lblCurBlockName.Text = "名称：" + this.blockName;
 					Autodesk.AutoCAD.DatabaseServices.AttributeCollection attributeCollection = blockReference.AttributeCollection;
-					// The grid and map are cleared only when the new block has attributes. A block
-					// without attributes changes blockName but leaves the previous rows.
-					if (attributeCollection.Count > 0)
-					{
-						this.dataGridView2.Rows.Clear();
-						this.AttrNameDic.Clear();
-					}
+					// The grid and map are cleared for every new block, so the rows are always the
+					// picked block's attributes.
+					this.dataGridView2.Rows.Clear();
+					this.AttrNameDic.Clear();
 					foreach (ObjectId attrId in attributeCollection)
 					{
 						AttributeReference attributeReference = (AttributeReference)transaction.GetObject(attrId, OpenMode.ForRead);

@@ -229,6 +229,13 @@ TEXT 40 1000,40 5 ""框外""
                 Assert.Equal(2, root.SelectNodes("OutFramNamesList/outbklNameslist").Count);
                 Assert.Equal(before, root.SelectSingleNode("MapNames").OuterXml);
 
+                // Replacing a restored name before any scan asks for the frame first.
+                Open(TwoFrames);
+                Answers("0,0", "420,297", "22 331,41", "320,35", "420,50");
+                Call(f, "dataGridView1_CellContentClick", grid, new DataGridViewCellEventArgs(1, 0));
+                first = Field<List<recText>>(f, "textNameList")[0];
+                Assert.Equal(("一层平面", "CIRCLE", 320 / 420.0, 35 / 297.0), (first.textContent, first.imeName, first.minScaleX, first.minScaleY));
+
                 File.Delete(Settings);
                 Call(f, "LoadXML");
                 Assert.False(File.Exists(Settings));
