@@ -19,6 +19,8 @@ namespace syteria
     {
         string ucId = "";
         string noLoginText;
+        // set by getLogin when the server could not be reached or its answer could not be read
+        bool noServerAnswer;
 
         private IContainer components;
         private Label luser;
@@ -157,7 +159,7 @@ namespace syteria
             }
             else
             {
-                MessageBox.Show("用户名或密码不正确！");
+                MessageBox.Show(noServerAnswer ? "无法连接服务器或服务器应答有误，请稍后重试！" : "用户名或密码不正确！");
                 return;
             }
         }
@@ -167,16 +169,24 @@ namespace syteria
         /// </summary>
         private bool getLogin(string user, string password, ref string content)
         {
+            noServerAnswer = false;
             try
             {
-                string urlHeader = "http://" + GlobalVeri.drawUrlroot + "/etisalat?user_no=";
-                urlHeader = urlHeader + Uri.EscapeDataString(tuser.Text);
-                urlHeader = urlHeader + "&user_password=" + Uri.EscapeDataString(tpasswd.Text) + "&machineCode=" + MachineID_c + "&soft_name=imeI6" + "&soft_version=" + GlobalVeri.getLocalVersion + GlobalVeri.signAndtime();
+                // The user name and password travel in the POST body, not in the URL.
+                string urlHeader = "http://" + GlobalVeri.drawUrlroot + "/etisalat";
+                string postData = "user_no=" + Uri.EscapeDataString(tuser.Text);
+                postData = postData + "&user_password=" + Uri.EscapeDataString(tpasswd.Text) + "&machineCode=" + MachineID_c + "&soft_name=imeI6" + "&soft_version=" + GlobalVeri.getLocalVersion + GlobalVeri.signAndtime();
 
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(urlHeader);
                 httpWebRequest.Timeout = 1000;
-                httpWebRequest.Method = "get";
-                httpWebRequest.ContentType = "application/json";
+                httpWebRequest.Method = "POST";
+                httpWebRequest.ContentType = "application/x-www-form-urlencoded";
+                byte[] postBytes = Encoding.UTF8.GetBytes(postData);
+                httpWebRequest.ContentLength = postBytes.Length;
+                using (Stream requestStream = httpWebRequest.GetRequestStream())
+                {
+                    requestStream.Write(postBytes, 0, postBytes.Length);
+                }
 
 
                 HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
@@ -202,7 +212,7 @@ namespace syteria
             }
             catch
             {
-
+                noServerAnswer = true;
             }
             return false;
         }

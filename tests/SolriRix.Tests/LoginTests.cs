@@ -104,7 +104,8 @@ namespace SolriRix.Tests
             });
 
             Assert.False(freeUse);   // no %APPDATA%\msInterop.state: free use is off
-            Assert.Equal(new[] { "用户名或密码不正确！" }, messages);
+            // The server address is hidden: no answer, which the user is told (not a wrong password).
+            Assert.Equal(new[] { "无法连接服务器或服务器应答有误，请稍后重试！" }, messages);
             Assert.False(GlobalVeri.getPermission);
             Assert.False(gatedFormOpened);
             Assert.Equal("", GlobalVeri.ucId);
