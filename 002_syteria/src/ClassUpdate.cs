@@ -79,7 +79,10 @@ namespace syteria
                             saveFile.Filter = "dll files (*.dll)|*.dll|All files (*.*)|*.*";
                             if (saveFile.ShowDialog() == DialogResult.OK)
                             {
-                                TestDown(url, saveFile.FileName);
+                                if (!TestDown(url, saveFile.FileName))
+                                {
+                                    MessageBox.Show("下载更新失败！");
+                                }
                             }
                         }
                     }
@@ -102,9 +105,9 @@ namespace syteria
 
             try
             {
-                FileStream fs = new FileStream(tempPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                using FileStream fs = new FileStream(tempPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                 HttpWebRequest httpReq = (HttpWebRequest)WebRequest.Create(_url);
-                HttpWebResponse httpRes = (HttpWebResponse)httpReq.GetResponse();
+                using HttpWebResponse httpRes = (HttpWebResponse)httpReq.GetResponse();
                 Stream stream = httpRes.GetResponseStream();
                 byte[] buffer = new byte[1024];
                 int length = stream.Read(buffer, 0, buffer.Length);
@@ -115,7 +118,11 @@ namespace syteria
                 }
                 fs.Close();
                 stream.Close();
-                //下载完毕后重命名文件
+                //下载完毕后重命名文件（另存对话框已确认覆盖同名文件）
+                if (File.Exists(_savePath))
+                {
+                    File.Delete(_savePath);
+                }
                 File.Move(tempPath, _savePath);
                 return true;
             }
@@ -170,7 +177,7 @@ namespace syteria
                 string filename = GlobalVeri.appPath + @"checkupdate.txt";
                 if (File.Exists(filename))
                 {
-                    StreamReader sr = new StreamReader(filename, System.Text.Encoding.Default);
+                    using StreamReader sr = new StreamReader(filename, System.Text.Encoding.Default);
                     result = sr.ReadLine();
                     CryptoHelper sdf = new CryptoHelper();
                     result = sdf.Decrypt(result);
