@@ -112,6 +112,11 @@ namespace syteria
         }
         static void RecordR(Curve curve, ref double minX, ref double minY, ref double maxX, ref double maxY)
         {
+            // Construction lines and rays are unbounded: they have no extents to measure.
+            if (curve is Xline || curve is Ray)
+            {
+                return;
+            }
             if (minX > curve.GeometricExtents.MinPoint.X)
             {
                 minX = curve.GeometricExtents.MinPoint.X;

@@ -7,6 +7,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Interop;
 using Xunit;
 using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
@@ -229,6 +231,16 @@ namespace syteria.Tests
                 "LEADER 3 0,0 0,900", "ENDBLOCK", wide, "LINE 5 0,0 0,200", "LEADER 6 0,0 0,1000", "DIMENSION 7 0,0 0,1000 5,500",
                 "TEXT 8 0,0 2000 \"tall\""));
 
+            Assert.Equal(expected, ClassPrint.IsHorizontal());
+            // A construction line has no extents: the outline is measured without it.
+            Database db = HostApplicationServices.WorkingDatabase;
+            using (Transaction t = db.TransactionManager.StartTransaction())
+            {
+                var xline = new Xline { UnitDir = new Vector3d(0, 1, 0) };
+                ((BlockTableRecord)t.GetObject(db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(xline);
+                t.AddNewlyCreatedDBObject(xline, true);
+                t.Commit();
+            }
             Assert.Equal(expected, ClassPrint.IsHorizontal());
         }
 
