@@ -371,8 +371,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         protected override void CopyOwnData() => vertices = new List<Point3d>(vertices);
     }
 
-    /// <summary>A construction line through BasePoint along UnitDir, unbounded both ways: it has no extents and no end.</summary>
-    public class Xline : Curve
+    /// <summary>The stand-in's base of Xline and Ray: a curve from BasePoint along UnitDir, unbounded, so it has no extents and no end.</summary>
+    public abstract class UnboundedCurve : Curve
     {
         public Point3d BasePoint { get; set; }
         public Vector3d UnitDir { get; set; } = new Vector3d(1, 0, 0);
@@ -382,16 +382,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void TransformBy(Matrix3d m) { BasePoint = BasePoint.TransformBy(m); UnitDir = UnitDir.TransformBy(m).GetNormal(); }
     }
 
-    /// <summary>A ray from BasePoint along UnitDir, unbounded one way: it has no extents and no end.</summary>
-    public class Ray : Curve
-    {
-        public Point3d BasePoint { get; set; }
-        public Vector3d UnitDir { get; set; } = new Vector3d(1, 0, 0);
-        public override Point3d StartPoint { get => BasePoint; set => BasePoint = value; }
-        public override Point3d EndPoint { get => throw new AcException(ErrorStatus.NotApplicable); set => throw new AcException(ErrorStatus.NotApplicable); }
-        public override Extents3d GeometricExtents => throw new AcException(ErrorStatus.InvalidExtents);
-        public override void TransformBy(Matrix3d m) { BasePoint = BasePoint.TransformBy(m); UnitDir = UnitDir.TransformBy(m).GetNormal(); }
-    }
+    /// <summary>A construction line, unbounded both ways.</summary>
+    public class Xline : UnboundedCurve { }
+
+    /// <summary>A ray, unbounded one way.</summary>
+    public class Ray : UnboundedCurve { }
 
     public abstract class Dimension : Entity
     {
