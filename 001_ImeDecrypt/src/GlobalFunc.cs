@@ -54,7 +54,6 @@ namespace ImeDecrypt
                 webRequest.Method = MethodNameHelper.MethodName(186);
                 webRequest.ContentType = MethodNameHelper.MethodName(198);
                 HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
-                Stream stream = webResponse.GetResponseStream();
                 String result = String.Empty;
                 Encoding encoding = Encoding.GetEncoding(MethodNameHelper.MethodName(268));
                 using (Stream rsps = webResponse.GetResponseStream())

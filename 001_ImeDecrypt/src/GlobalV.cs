@@ -91,20 +91,18 @@ namespace ImeDecrypt
         {
             DateTime dtnow = DateTime.Now;
             string st = GetTimeStamp(dtnow);
-            string sign = "";
-            sign = MethodNameHelper.MethodName(6180) + st;
+            string sign = MethodNameHelper.MethodName(6180) + st;
             sign = GetMD5(sign);
             sign = MethodNameHelper.MethodName(6226) + sign + MethodNameHelper.MethodName(6242) + st;
             return sign;
         }
         private static string GetMD5(string myString)
         {
-            string pwd = myString;
             string s = "";
             //实例化一个md5对像
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             // 加密后是一个字节类型的数组，这里要注意编码UTF8/Unicode等的选择　
-            byte[] bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(pwd)); // 参数(pwd)也是要加密的
+            byte[] bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(myString)); // 参数(myString)也是要加密的
             for (int i = 0; i < bytes.Length; i++)
             {
                 s += bytes[i].ToString(MethodNameHelper.MethodName(6268));

@@ -22,24 +22,22 @@ namespace ImeDecrypt
 
         public static void Send(string windowReceiveTitle, string strData)
         {
-            int rtn = FindWindow(null, windowReceiveTitle);
-            if (rtn != 0)
+            int hWnd = FindWindow(null, windowReceiveTitle);
+            if (hWnd != 0)
             {
-                byte[] sarr = System.Text.Encoding.Default.GetBytes(strData);
-                int len = sarr.Length + 1;
+                byte[] bytes = System.Text.Encoding.Default.GetBytes(strData);
+                int len = bytes.Length + 1;
                 COPYDATASTRUCT cdata;
                 cdata.dwData = (IntPtr)100;
                 cdata.lpData = strData;
                 cdata.cbData = len;
-                rtn = SendMessage(rtn, WM_COPYDATA, 0, ref cdata);
+                SendMessage(hWnd, WM_COPYDATA, 0, ref cdata);
             }
         }
 
         public static string Receive(ref Message m)
         {
-            COPYDATASTRUCT cdata = new COPYDATASTRUCT();
-            Type mytype = cdata.GetType();
-            cdata = (COPYDATASTRUCT)m.GetLParam(mytype);
+            COPYDATASTRUCT cdata = (COPYDATASTRUCT)m.GetLParam(typeof(COPYDATASTRUCT));
             return cdata.lpData;
         }
 

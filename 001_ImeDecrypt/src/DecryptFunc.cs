@@ -56,7 +56,6 @@ namespace ImeDecrypt
                 request.Method = "GET";
                 request.ContentType = "application/json";
                 System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
-                System.IO.Stream stream = response.GetResponseStream();
 
                 string str = string.Empty;//定义一个空字符串
 
@@ -73,10 +72,10 @@ namespace ImeDecrypt
                     }
                     if (jo["code"].ToString()=="0")
                     {
-                        List<Newtonsoft.Json.Linq.JToken> ChildBomLists = jo["result"].ToList();
-                        if (ChildBomLists.Count > 0)
+                        List<Newtonsoft.Json.Linq.JToken> results = jo["result"].ToList();
+                        if (results.Count > 0)
                         {
-                            foreach (var item in ChildBomLists)
+                            foreach (var item in results)
                             {
                                 string drawId = item["drawingId"].ToString();
                                 string key = item["docencrykey"].ToString();
@@ -116,11 +115,11 @@ namespace ImeDecrypt
                 try
                 {
                     var drawInfo = lstdaes[i];
-                    string tmpSipperFilePath = drawInfo.originalfile;
-                    System.IO.FileInfo fileInfo = new System.IO.FileInfo(tmpSipperFilePath);
+                    string filePath = drawInfo.originalfile;
+                    System.IO.FileInfo fileInfo = new System.IO.FileInfo(filePath);
                     if (fileInfo.Exists)
                     {
-                        System.IO.StreamReader stream = new System.IO.StreamReader(tmpSipperFilePath);
+                        System.IO.StreamReader stream = new System.IO.StreamReader(filePath);
                         try
                         {
                             string data = stream.ReadLine();
@@ -209,19 +208,19 @@ namespace ImeDecrypt
         /// 文件解密
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static byte[] Decrypt(byte[] toEncryptArray, byte[] keyArray)
+        private static byte[] Decrypt(byte[] toDecryptArray, byte[] keyArray)
         {
             try
             {
-                using (var tdes = new System.Security.Cryptography.AesCryptoServiceProvider())
+                using (var aes = new System.Security.Cryptography.AesCryptoServiceProvider())
                 {
-                    tdes.Key = keyArray;
-                    tdes.Mode = System.Security.Cryptography.CipherMode.ECB;
-                    tdes.Padding = System.Security.Cryptography.PaddingMode.None;
-                    using (var cTransform = tdes.CreateDecryptor())
+                    aes.Key = keyArray;
+                    aes.Mode = System.Security.Cryptography.CipherMode.ECB;
+                    aes.Padding = System.Security.Cryptography.PaddingMode.None;
+                    using (var cTransform = aes.CreateDecryptor())
                     {
-                        var fByte = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
-                        tdes.Clear();
+                        var fByte = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
+                        aes.Clear();
                         return fByte;
                     }
                 }
