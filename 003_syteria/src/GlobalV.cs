@@ -5,6 +5,6 @@ namespace syteria
     /// </summary>
     public class GlobalV : ImeDecrypt.GlobalV
     {
-        public static string dUrtwj8Xbu2O03MnSYfq = "http://";
+        public static string httpHead = "http://";
     }
 }

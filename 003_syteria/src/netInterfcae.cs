@@ -22,28 +22,27 @@ namespace syteria
         public void sendLogTimeGuest(int numseconds) {
 		 		  
 			try {
-				string text = GlobalV.dUrtwj8Xbu2O03MnSYfq;
-				text += GlobalV.drawUrlroot;
-				text += "/wxmdloggin/logtimeguest?";
+				string url = GlobalV.httpHead;
+				url += GlobalV.drawUrlroot;
+				url += "/wxmdloggin/logtimeguest?";
 			   
-				text = text + GlobalV.Macc + "&time=" + numseconds.ToString () + GlobalV.signAndtime ();
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create (text);
+				url = url + GlobalV.Macc + "&time=" + numseconds.ToString () + GlobalV.signAndtime ();
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create (url);
 				// GetResponse throws after 1000 ms without a reply, and the empty catch turns that
 				// into a silent skip.
 				httpWebRequest.Timeout = 1000;
 				httpWebRequest.Method = "get";
 				httpWebRequest.ContentType = "form/data; capastate=set";
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse ();
-				httpWebResponse.GetResponseStream ();
-				string text2 = string.Empty;
+				string reply = string.Empty;
 				Encoding encoding = Encoding.GetEncoding ("UTF-8");
 				using (Stream responseStream = httpWebResponse.GetResponseStream ())
 				{
 					StreamReader streamReader = new StreamReader (responseStream, encoding);
-					text2 = streamReader.ReadToEnd ();
+					reply = streamReader.ReadToEnd ();
 					// A reply that is not JSON, or that lacks "result", throws here and is ignored
 					// like a network error.
-					JObject jObject = JObject.Parse (text2);
+					JObject jObject = JObject.Parse (reply);
 					if (jObject ["result"].ToString () == "yes") {
 					}
 				}
@@ -57,25 +56,24 @@ namespace syteria
         public void sendLogTime(int numseconds) {
 		 		  
 			try {
-				string text = GlobalV.dUrtwj8Xbu2O03MnSYfq;
-				text += GlobalV.drawUrlroot;
-				text += "/wxmdloggin/logtime?";
+				string url = GlobalV.httpHead;
+				url += GlobalV.drawUrlroot;
+				url += "/wxmdloggin/logtime?";
 			   
-				text = text + GlobalV.ucId + "&time=" + numseconds.ToString () + GlobalV.signAndtime ();
+				url = url + GlobalV.ucId + "&time=" + numseconds.ToString () + GlobalV.signAndtime ();
 				
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create (text);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create (url);
 				httpWebRequest.Timeout = 1000;
 				httpWebRequest.Method = "get";
 				httpWebRequest.ContentType = "form/data; capastate=set";
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse ();
-				httpWebResponse.GetResponseStream ();
-				string text2 = string.Empty;
+				string reply = string.Empty;
 				Encoding encoding = Encoding.GetEncoding ("UTF-8");
 				using (Stream responseStream = httpWebResponse.GetResponseStream ())
 				{
 					StreamReader streamReader = new StreamReader (responseStream, encoding);
-					text2 = streamReader.ReadToEnd ();
-					JObject jObject = JObject.Parse (text2);
+					reply = streamReader.ReadToEnd ();
+					JObject jObject = JObject.Parse (reply);
 					if (jObject ["result"].ToString () == "yes") {
 					}
 				}
