@@ -40,7 +40,6 @@ namespace syteria
             Database database = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
             using (Transaction trans = database.TransactionManager.StartTransaction())
             {
-                BlockTable blockTable = trans.GetObject(database.BlockTableId, OpenMode.ForRead) as BlockTable;
                 BlockTableRecord blockTableRecord = trans.GetObject(database.CurrentSpaceId, OpenMode.ForRead) as BlockTableRecord;
                 // With no curves measured, both spans work out to negative infinity, so the
                 // comparison fails and the result is false.
@@ -62,14 +61,14 @@ namespace syteria
                             for (int i = 0; i < curves.Count; i++)
                             {
                                 Curve curve1 = curves[i];
-                                RecordR(curve1, ref minX, ref minY, ref maxX, ref maxY);
+                                UpdateExtents(curve1, ref minX, ref minY, ref maxX, ref maxY);
                                 curve1.Dispose();
                             }
                         }
                         else if (entity is Curve)
                         {
                             Curve curve = entity as Curve;
-                            RecordR(curve, ref minX, ref minY, ref maxX, ref maxY);
+                            UpdateExtents(curve, ref minX, ref minY, ref maxX, ref maxY);
                         }
                     }
                 }
@@ -110,7 +109,7 @@ namespace syteria
                 }
             }
         }
-        static void RecordR(Curve curve, ref double minX, ref double minY, ref double maxX, ref double maxY)
+        static void UpdateExtents(Curve curve, ref double minX, ref double minY, ref double maxX, ref double maxY)
         {
             // Construction lines and rays are unbounded: they have no extents to measure.
             if (curve is Xline || curve is Ray)
