@@ -88,7 +88,7 @@ namespace syteria
                 string[] cur = (string[]) activeLayout.GetPlotDeviceNames();
                 this.cmbPlotConfigName.Items.Clear();
                 foreach (string str in cur)
-                    this.cmbPlotConfigName.Items.Add((object) str);
+                    this.cmbPlotConfigName.Items.Add(str);
                 // Setting SelectedIndex raises cmbPlotConfigName_SelectedIndexChanged, which fills
                 // the media list through acadApp, so acadApp must be assigned first. With no plot
                 // devices this throws, and the catch skips all saved settings.
@@ -113,7 +113,7 @@ namespace syteria
                         {
                             for (int index = 0; index < this.cmbPlotConfigName.Items.Count; ++index)
                             {
-                                if (this.cmbPlotConfigName.Items[index].Equals((object) attribute1))
+                                if (this.cmbPlotConfigName.Items[index].Equals(attribute1))
                                 {
                                     this.cmbPlotConfigName.SelectedIndex = index;
                                     break;
@@ -136,8 +136,7 @@ namespace syteria
                         else
                             this.radHorizontal.Checked = true;
                         this.txtPageRange.Text = selectSingleNode.Attributes["page_range"].Value;
-                        string attribute2 = selectSingleNode.Attributes["folder"].Value;
-                        this.txtFolder.Text = attribute2;
+                        this.txtFolder.Text = selectSingleNode.Attributes["folder"].Value;
                     }
                 }
             }
@@ -159,7 +158,6 @@ namespace syteria
                     this.xmlDoc.Load(this._fileName);
                 else
                     return;
-                this.xmlDoc.SelectSingleNode("print_alpha");
                 XmlNodeList xmlNodeList = this.xmlDoc.SelectNodes("print_alpha/print_list/file");
                 int num = 1;
                 foreach (XmlNode xmlNode in xmlNodeList)
@@ -178,11 +176,8 @@ namespace syteria
                     // stored with count 1, and each repeat bumps the count before using it.
                     if (this._nameList.ContainsKey(str))
                     {
-                        SortedList<string, int> nameList = this._nameList;
-                        string key;
-                        int index = (key = str) == null ? 0 : nameList[key] + 1;
-                        nameList[key] = index;
-                        str = str + "_" + (object) this._nameList[str];
+                        this._nameList[str] = this._nameList[str] + 1;
+                        str = str + "_" + this._nameList[str];
                     }
                     else
                         this._nameList.Add(str, 1);
@@ -212,7 +207,7 @@ namespace syteria
                     dwg.MSpace = true;
                     dwg.ActiveSpace = AcActiveSpace.acModelSpace;
                 }
-                dwg.SetVariable("TILEMODE", (object) 0);
+                dwg.SetVariable("TILEMODE", 0);
                 dwg.Application.ZoomExtents();
                 // This must be set before GetCanonicalMediaNames, which lists the media for the
                 // layout's current device.
@@ -440,7 +435,7 @@ namespace syteria
             {
                 if (this.txtFolder.Text == "")
                 {
-                    int num = (int) MessageBox.Show("输出成矢量图，需要指定输出目录。");
+                    MessageBox.Show("输出成矢量图，需要指定输出目录。");
                     return;
                 }
             }
@@ -449,7 +444,7 @@ namespace syteria
                 this.txtFolder.Text = "";
                 if (!int.TryParse(this.txtPageRange.Text, out result))
                 {
-                    int num = (int) MessageBox.Show("输出范围值错误。");
+                    MessageBox.Show("输出范围值错误。");
                     return;
                 }
             }
@@ -469,16 +464,16 @@ namespace syteria
                         AcadDocument dwg;
                         try
                         {
-                            dwg = (AcadDocument) this.acadApp.Documents.Open(path, (object) true, Type.Missing);
+                            dwg = (AcadDocument) this.acadApp.Documents.Open(path, true, Type.Missing);
                         }
                         catch
                         {
-                            int num = (int) MessageBox.Show("图纸打开失败：" + path);
+                            MessageBox.Show("图纸打开失败：" + path);
                             continue;
                         }
                         if (this.PrintFile(dwg, this.txtFolder.Text, result, listViewItem.SubItems[4].Text))
                             listViewItem.SubItems[2].Text = "成功";
-                        dwg.Close((object) false, Type.Missing);
+                        dwg.Close(false, Type.Missing);
                         System.IO.File.Delete(path);
                     }
                 }
@@ -524,7 +519,7 @@ namespace syteria
             }
             catch (Exception ex)
             {
-                int num = (int) MessageBox.Show("打印出错：" + ex.Message);
+                MessageBox.Show("打印出错：" + ex.Message);
             }
         }
 
@@ -540,7 +535,7 @@ namespace syteria
             {
                 // Only media whose names contain A1, A3 or A4 are offered.
                 if (str.Contains("A3") || str.Contains("A4") || (str.Contains("A1") || str.Contains("ISO_A4")) || str.Contains("ISO_A3"))
-                    this.cmbCanonicalMediaName.Items.Add((object) str);
+                    this.cmbCanonicalMediaName.Items.Add(str);
             }
             if (this.cmbCanonicalMediaName.Items.Count > 0)
                 this.cmbCanonicalMediaName.SelectedIndex = 0;
@@ -550,7 +545,7 @@ namespace syteria
             {
                 for (int index = 0; index < this.cmbCanonicalMediaName.Items.Count; ++index)
                 {
-                    if (this.cmbCanonicalMediaName.Items[index].Equals((object) this._canonicalConfig))
+                    if (this.cmbCanonicalMediaName.Items[index].Equals(this._canonicalConfig))
                     {
                         this.cmbCanonicalMediaName.SelectedIndex = index;
                         break;
