@@ -213,9 +213,9 @@ namespace syteria
                 // layout's current device.
                 dwg.ActiveLayout.ConfigName = this.cmbPlotConfigName.Text;
                 string[] canonicalMediaNames = (string[]) dwg.ActiveLayout.GetCanonicalMediaNames();
-                bool Unrotate1 = false;
+                bool mediaFound = false;
                 string upper = this.cmbPlotConfigName.Text.Trim().ToUpper();
-                bool Unrotate2 = ClassPrint.IsHorizontal();
+                bool drawingHorizontal = ClassPrint.IsHorizontal();
                 if (this.radHorizontal.Checked)
                 {
                     if (upper.Contains(X_Config.XConfig) || upper.Contains(X_Config.DWF_Config) || (upper.Contains(X_Config.JPEG_Config) || upper.Contains(X_Config.PNG_Config)))
@@ -223,17 +223,17 @@ namespace syteria
                         if (this.checkAutoRotate.Checked)
                         {
                             dwg.ActiveLayout.CanonicalMediaName = this.cmbCanonicalMediaName.Text;
-                            bool man = ClassPrint.SizeHorizontal(this.cmbCanonicalMediaName.Text);
+                            bool mediaHorizontal = ClassPrint.SizeHorizontal(this.cmbCanonicalMediaName.Text);
                             // Rotation is 0° when IsHorizontal() and SizeHorizontal() agree, and
                             // 270° when they differ.
-                            if (Unrotate2)
+                            if (drawingHorizontal)
                             {
-                                if (man)
+                                if (mediaHorizontal)
                                     dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
                                 else
                                     dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                             }
-                            else if (man)
+                            else if (mediaHorizontal)
                                 dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                             else
                                 dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
@@ -245,9 +245,9 @@ namespace syteria
                             // matches and IsHorizontal() is true, the first ISO_A3 name is used
                             // and rotated 270°. Otherwise rotation is 0°, and with no match the
                             // media is left as it was.
-                            bool flag1 = false;
+                            bool fallbackA3 = false;
                             string str1 = "ISO_A4";
-                            if (!Unrotate2)
+                            if (!drawingHorizontal)
                                 str1 = "ISO_A3";
                             foreach (string str2 in canonicalMediaNames)
                             {
@@ -261,23 +261,23 @@ namespace syteria
                                     else if (str1 == "ISO_A3" && str2.Contains("竖") && str2.Contains("横") && str2.IndexOf("横") < str2.IndexOf("竖"))
                                         continue;
                                     dwg.ActiveLayout.CanonicalMediaName = str2;
-                                    Unrotate1 = true;
+                                    mediaFound = true;
                                     break;
                                 }
                             }
-                            if (!Unrotate1)
+                            if (!mediaFound)
                             {
                                 foreach (string str2 in canonicalMediaNames)
                                 {
-                                    if (str2.Contains("ISO_A3") & Unrotate2)
+                                    if (str2.Contains("ISO_A3") & drawingHorizontal)
                                     {
-                                        flag1 = true;
+                                        fallbackA3 = true;
                                         dwg.ActiveLayout.CanonicalMediaName = str2;
                                         break;
                                     }
                                 }
                             }
-                            if (flag1)
+                            if (fallbackA3)
                                 dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                             else
                                 dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
@@ -286,7 +286,7 @@ namespace syteria
                     else if (this.checkAutoRotate.Checked)
                     {
                         dwg.ActiveLayout.CanonicalMediaName = this.cmbCanonicalMediaName.Text;
-                        if (Unrotate2)
+                        if (drawingHorizontal)
                             dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                         else
                             dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
@@ -295,30 +295,30 @@ namespace syteria
                     {
                         // This is the same search without the 横/竖 filter. Here rotation depends
                         // only on IsHorizontal(), whether or not the fallback media was used.
-                        string ConfigName = "ISO_A4";
-                        if (!Unrotate2)
-                            ConfigName = "ISO_A3";
+                        string wantedSize = "ISO_A4";
+                        if (!drawingHorizontal)
+                            wantedSize = "ISO_A3";
                         foreach (string upper1 in canonicalMediaNames)
                         {
-                            if (upper1.Contains(ConfigName))
+                            if (upper1.Contains(wantedSize))
                             {
                                 dwg.ActiveLayout.CanonicalMediaName = upper1;
-                                Unrotate1 = true;
+                                mediaFound = true;
                                 break;
                             }
                         }
-                        if (!Unrotate1)
+                        if (!mediaFound)
                         {
                             foreach (string upper1 in canonicalMediaNames)
                             {
-                                if (upper1.Contains("ISO_A3") & Unrotate2)
+                                if (upper1.Contains("ISO_A3") & drawingHorizontal)
                                 {
                                     dwg.ActiveLayout.CanonicalMediaName = upper1;
                                     break;
                                 }
                             }
                         }
-                        if (Unrotate2)
+                        if (drawingHorizontal)
                             dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                         else
                             dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
@@ -426,7 +426,7 @@ namespace syteria
 
         private void button1_Click(object sender, EventArgs e)
         {
-            int result = 1;
+            int copies = 1;
             // The file-output devices (the ones cmbPlotConfigName_SelectedIndexChanged shows the
             // folder for) keep the output folder and skip the copy count, so their plots use one
             // copy. For every other device the folder is cleared, which makes PrintFile call
@@ -442,7 +442,7 @@ namespace syteria
             else
             {
                 this.txtFolder.Text = "";
-                if (!int.TryParse(this.txtPageRange.Text, out result))
+                if (!int.TryParse(this.txtPageRange.Text, out copies))
                 {
                     MessageBox.Show("输出范围值错误。");
                     return;
@@ -471,7 +471,7 @@ namespace syteria
                             MessageBox.Show("图纸打开失败：" + path);
                             continue;
                         }
-                        if (this.PrintFile(dwg, this.txtFolder.Text, result, listViewItem.SubItems[4].Text))
+                        if (this.PrintFile(dwg, this.txtFolder.Text, copies, listViewItem.SubItems[4].Text))
                             listViewItem.SubItems[2].Text = "成功";
                         dwg.Close(false, Type.Missing);
                         System.IO.File.Delete(path);
