@@ -218,7 +218,7 @@ namespace syteria
                 bool drawingHorizontal = ClassPrint.IsHorizontal();
                 if (this.radHorizontal.Checked)
                 {
-                    if (upper.Contains(X_Config.XConfig) || upper.Contains(X_Config.DWF_Config) || (upper.Contains(X_Config.JPEG_Config) || upper.Contains(X_Config.PNG_Config)))
+                    if (upper.Contains(X_Config.PDF_Config) || upper.Contains(X_Config.DWF_Config) || (upper.Contains(X_Config.JPEG_Config) || upper.Contains(X_Config.PNG_Config)))
                     {
                         if (this.checkAutoRotate.Checked)
                         {
@@ -372,7 +372,7 @@ namespace syteria
                 // layout's current one.
                 try
                 {
-                    dwg.ActiveLayout.StyleSheet = X_Config.XStyle;
+                    dwg.ActiveLayout.StyleSheet = X_Config.StyleSheet;
                 }
                 catch
                 {
@@ -385,10 +385,10 @@ namespace syteria
                 dwg.ActiveLayout.RefreshPlotDeviceInfo();
                 if (path != "")
                 {
-                    // XConfig is tested first, so a device name that also contains PNG_Config or
+                    // PDF_Config is tested first, so a device name that also contains PNG_Config or
                     // DWF_Config still gets a .pdf. output_type is the de-duplicated sub-item 4
                     // and names the file inside path.
-                    if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.XConfig))
+                    if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PDF_Config))
                     {
                         fileName = path + "\\" + output_type + ".pdf";
                         flag = dwg.Plot.PlotToFile(fileName, this.cmbPlotConfigName.Text);
@@ -431,7 +431,7 @@ namespace syteria
             // folder for) keep the output folder and skip the copy count, so their plots use one
             // copy. For every other device the folder is cleared, which makes PrintFile call
             // PlotToDevice.
-            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.XConfig) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
+            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PDF_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
             {
                 if (this.txtFolder.Text == "")
                 {
@@ -553,7 +553,7 @@ namespace syteria
                 }
             }
             // File-output devices show the folder picker and disable the copy count.
-            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.XConfig) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
+            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PDF_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
             {
                 this.label4.Visible = true;
                 this.txtFolder.Visible = true;

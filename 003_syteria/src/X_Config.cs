@@ -6,10 +6,10 @@ namespace syteria
     /// </summary>
     public class X_Config
     {
-        public static string XConfig = "PDF";
+        public static string PDF_Config = "PDF";
         public static string DWF_Config = "DWF";
         public static string JPEG_Config = "JPG";
         public static string PNG_Config = "PNG";
-        public static string XStyle = "monochrome.ctb";
+        public static string StyleSheet = "monochrome.ctb";
     }
 }
