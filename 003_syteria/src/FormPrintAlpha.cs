@@ -84,7 +84,7 @@ namespace syteria
             try
             {
                 this.acadApp = Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication as AcadApplication;
-                AcadLayout activeLayout = (this.acadApp.ActiveDocument as AcadDocument).ActiveLayout;
+                AcadLayout activeLayout = this.acadApp.ActiveDocument.ActiveLayout;
                 string[] cur = (string[]) activeLayout.GetPlotDeviceNames();
                 this.cmbPlotConfigName.Items.Clear();
                 foreach (string str in cur)
@@ -464,7 +464,7 @@ namespace syteria
                         AcadDocument dwg;
                         try
                         {
-                            dwg = (AcadDocument) this.acadApp.Documents.Open(path, true, Type.Missing);
+                            dwg = this.acadApp.Documents.Open(path, true, Type.Missing);
                         }
                         catch
                         {
