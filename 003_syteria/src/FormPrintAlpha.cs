@@ -84,11 +84,11 @@ namespace syteria
             try
             {
                 this.acadApp = Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication as AcadApplication;
-                AcadLayout activeLayout = (this.acadApp.ActiveDocument as AcadDocument).ActiveLayout;
+                AcadLayout activeLayout = this.acadApp.ActiveDocument.ActiveLayout;
                 string[] cur = (string[]) activeLayout.GetPlotDeviceNames();
                 this.cmbPlotConfigName.Items.Clear();
                 foreach (string str in cur)
-                    this.cmbPlotConfigName.Items.Add((object) str);
+                    this.cmbPlotConfigName.Items.Add(str);
                 // Setting SelectedIndex raises cmbPlotConfigName_SelectedIndexChanged, which fills
                 // the media list through acadApp, so acadApp must be assigned first. With no plot
                 // devices this throws, and the catch skips all saved settings.
@@ -113,7 +113,7 @@ namespace syteria
                         {
                             for (int index = 0; index < this.cmbPlotConfigName.Items.Count; ++index)
                             {
-                                if (this.cmbPlotConfigName.Items[index].Equals((object) attribute1))
+                                if (this.cmbPlotConfigName.Items[index].Equals(attribute1))
                                 {
                                     this.cmbPlotConfigName.SelectedIndex = index;
                                     break;
@@ -136,8 +136,7 @@ namespace syteria
                         else
                             this.radHorizontal.Checked = true;
                         this.txtPageRange.Text = selectSingleNode.Attributes["page_range"].Value;
-                        string attribute2 = selectSingleNode.Attributes["folder"].Value;
-                        this.txtFolder.Text = attribute2;
+                        this.txtFolder.Text = selectSingleNode.Attributes["folder"].Value;
                     }
                 }
             }
@@ -159,7 +158,6 @@ namespace syteria
                     this.xmlDoc.Load(this._fileName);
                 else
                     return;
-                this.xmlDoc.SelectSingleNode("print_alpha");
                 XmlNodeList xmlNodeList = this.xmlDoc.SelectNodes("print_alpha/print_list/file");
                 int num = 1;
                 foreach (XmlNode xmlNode in xmlNodeList)
@@ -178,11 +176,8 @@ namespace syteria
                     // stored with count 1, and each repeat bumps the count before using it.
                     if (this._nameList.ContainsKey(str))
                     {
-                        SortedList<string, int> nameList = this._nameList;
-                        string key;
-                        int index = (key = str) == null ? 0 : nameList[key] + 1;
-                        nameList[key] = index;
-                        str = str + "_" + (object) this._nameList[str];
+                        this._nameList[str] = this._nameList[str] + 1;
+                        str = str + "_" + this._nameList[str];
                     }
                     else
                         this._nameList.Add(str, 1);
@@ -212,33 +207,33 @@ namespace syteria
                     dwg.MSpace = true;
                     dwg.ActiveSpace = AcActiveSpace.acModelSpace;
                 }
-                dwg.SetVariable("TILEMODE", (object) 0);
+                dwg.SetVariable("TILEMODE", 0);
                 dwg.Application.ZoomExtents();
                 // This must be set before GetCanonicalMediaNames, which lists the media for the
                 // layout's current device.
                 dwg.ActiveLayout.ConfigName = this.cmbPlotConfigName.Text;
                 string[] canonicalMediaNames = (string[]) dwg.ActiveLayout.GetCanonicalMediaNames();
-                bool Unrotate1 = false;
+                bool mediaFound = false;
                 string upper = this.cmbPlotConfigName.Text.Trim().ToUpper();
-                bool Unrotate2 = ClassPrint.IsHorizontal();
+                bool drawingHorizontal = ClassPrint.IsHorizontal();
                 if (this.radHorizontal.Checked)
                 {
-                    if (upper.Contains(X_Config.XConfig) || upper.Contains(X_Config.DWF_Config) || (upper.Contains(X_Config.JPEG_Config) || upper.Contains(X_Config.PNG_Config)))
+                    if (upper.Contains(X_Config.PDF_Config) || upper.Contains(X_Config.DWF_Config) || (upper.Contains(X_Config.JPEG_Config) || upper.Contains(X_Config.PNG_Config)))
                     {
                         if (this.checkAutoRotate.Checked)
                         {
                             dwg.ActiveLayout.CanonicalMediaName = this.cmbCanonicalMediaName.Text;
-                            bool man = ClassPrint.SizeHorizontal(this.cmbCanonicalMediaName.Text);
+                            bool mediaHorizontal = ClassPrint.SizeHorizontal(this.cmbCanonicalMediaName.Text);
                             // Rotation is 0° when IsHorizontal() and SizeHorizontal() agree, and
                             // 270° when they differ.
-                            if (Unrotate2)
+                            if (drawingHorizontal)
                             {
-                                if (man)
+                                if (mediaHorizontal)
                                     dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
                                 else
                                     dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                             }
-                            else if (man)
+                            else if (mediaHorizontal)
                                 dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                             else
                                 dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
@@ -250,9 +245,9 @@ namespace syteria
                             // matches and IsHorizontal() is true, the first ISO_A3 name is used
                             // and rotated 270°. Otherwise rotation is 0°, and with no match the
                             // media is left as it was.
-                            bool flag1 = false;
+                            bool fallbackA3 = false;
                             string str1 = "ISO_A4";
-                            if (!Unrotate2)
+                            if (!drawingHorizontal)
                                 str1 = "ISO_A3";
                             foreach (string str2 in canonicalMediaNames)
                             {
@@ -266,23 +261,23 @@ namespace syteria
                                     else if (str1 == "ISO_A3" && str2.Contains("竖") && str2.Contains("横") && str2.IndexOf("横") < str2.IndexOf("竖"))
                                         continue;
                                     dwg.ActiveLayout.CanonicalMediaName = str2;
-                                    Unrotate1 = true;
+                                    mediaFound = true;
                                     break;
                                 }
                             }
-                            if (!Unrotate1)
+                            if (!mediaFound)
                             {
                                 foreach (string str2 in canonicalMediaNames)
                                 {
-                                    if (str2.Contains("ISO_A3") & Unrotate2)
+                                    if (str2.Contains("ISO_A3") & drawingHorizontal)
                                     {
-                                        flag1 = true;
+                                        fallbackA3 = true;
                                         dwg.ActiveLayout.CanonicalMediaName = str2;
                                         break;
                                     }
                                 }
                             }
-                            if (flag1)
+                            if (fallbackA3)
                                 dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                             else
                                 dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
@@ -291,7 +286,7 @@ namespace syteria
                     else if (this.checkAutoRotate.Checked)
                     {
                         dwg.ActiveLayout.CanonicalMediaName = this.cmbCanonicalMediaName.Text;
-                        if (Unrotate2)
+                        if (drawingHorizontal)
                             dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                         else
                             dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
@@ -300,30 +295,30 @@ namespace syteria
                     {
                         // This is the same search without the 横/竖 filter. Here rotation depends
                         // only on IsHorizontal(), whether or not the fallback media was used.
-                        string ConfigName = "ISO_A4";
-                        if (!Unrotate2)
-                            ConfigName = "ISO_A3";
+                        string wantedSize = "ISO_A4";
+                        if (!drawingHorizontal)
+                            wantedSize = "ISO_A3";
                         foreach (string upper1 in canonicalMediaNames)
                         {
-                            if (upper1.Contains(ConfigName))
+                            if (upper1.Contains(wantedSize))
                             {
                                 dwg.ActiveLayout.CanonicalMediaName = upper1;
-                                Unrotate1 = true;
+                                mediaFound = true;
                                 break;
                             }
                         }
-                        if (!Unrotate1)
+                        if (!mediaFound)
                         {
                             foreach (string upper1 in canonicalMediaNames)
                             {
-                                if (upper1.Contains("ISO_A3") & Unrotate2)
+                                if (upper1.Contains("ISO_A3") & drawingHorizontal)
                                 {
                                     dwg.ActiveLayout.CanonicalMediaName = upper1;
                                     break;
                                 }
                             }
                         }
-                        if (Unrotate2)
+                        if (drawingHorizontal)
                             dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac270degrees;
                         else
                             dwg.ActiveLayout.PlotRotation = AcPlotRotation.ac0degrees;
@@ -377,7 +372,7 @@ namespace syteria
                 // layout's current one.
                 try
                 {
-                    dwg.ActiveLayout.StyleSheet = X_Config.XStyle;
+                    dwg.ActiveLayout.StyleSheet = X_Config.StyleSheet;
                 }
                 catch
                 {
@@ -390,10 +385,10 @@ namespace syteria
                 dwg.ActiveLayout.RefreshPlotDeviceInfo();
                 if (path != "")
                 {
-                    // XConfig is tested first, so a device name that also contains PNG_Config or
+                    // PDF_Config is tested first, so a device name that also contains PNG_Config or
                     // DWF_Config still gets a .pdf. output_type is the de-duplicated sub-item 4
                     // and names the file inside path.
-                    if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.XConfig))
+                    if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PDF_Config))
                     {
                         fileName = path + "\\" + output_type + ".pdf";
                         flag = dwg.Plot.PlotToFile(fileName, this.cmbPlotConfigName.Text);
@@ -431,25 +426,25 @@ namespace syteria
 
         private void button1_Click(object sender, EventArgs e)
         {
-            int result = 1;
+            int copies = 1;
             // The file-output devices (the ones cmbPlotConfigName_SelectedIndexChanged shows the
             // folder for) keep the output folder and skip the copy count, so their plots use one
             // copy. For every other device the folder is cleared, which makes PrintFile call
             // PlotToDevice.
-            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.XConfig) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
+            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PDF_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
             {
                 if (this.txtFolder.Text == "")
                 {
-                    int num = (int) MessageBox.Show("输出成矢量图，需要指定输出目录。");
+                    MessageBox.Show("输出成矢量图，需要指定输出目录。");
                     return;
                 }
             }
             else
             {
                 this.txtFolder.Text = "";
-                if (!int.TryParse(this.txtPageRange.Text, out result))
+                if (!int.TryParse(this.txtPageRange.Text, out copies))
                 {
-                    int num = (int) MessageBox.Show("输出范围值错误。");
+                    MessageBox.Show("输出范围值错误。");
                     return;
                 }
             }
@@ -469,16 +464,16 @@ namespace syteria
                         AcadDocument dwg;
                         try
                         {
-                            dwg = (AcadDocument) this.acadApp.Documents.Open(path, (object) true, Type.Missing);
+                            dwg = this.acadApp.Documents.Open(path, true, Type.Missing);
                         }
                         catch
                         {
-                            int num = (int) MessageBox.Show("图纸打开失败：" + path);
+                            MessageBox.Show("图纸打开失败：" + path);
                             continue;
                         }
-                        if (this.PrintFile(dwg, this.txtFolder.Text, result, listViewItem.SubItems[4].Text))
+                        if (this.PrintFile(dwg, this.txtFolder.Text, copies, listViewItem.SubItems[4].Text))
                             listViewItem.SubItems[2].Text = "成功";
-                        dwg.Close((object) false, Type.Missing);
+                        dwg.Close(false, Type.Missing);
                         System.IO.File.Delete(path);
                     }
                 }
@@ -524,7 +519,7 @@ namespace syteria
             }
             catch (Exception ex)
             {
-                int num = (int) MessageBox.Show("打印出错：" + ex.Message);
+                MessageBox.Show("打印出错：" + ex.Message);
             }
         }
 
@@ -540,7 +535,7 @@ namespace syteria
             {
                 // Only media whose names contain A1, A3 or A4 are offered.
                 if (str.Contains("A3") || str.Contains("A4") || (str.Contains("A1") || str.Contains("ISO_A4")) || str.Contains("ISO_A3"))
-                    this.cmbCanonicalMediaName.Items.Add((object) str);
+                    this.cmbCanonicalMediaName.Items.Add(str);
             }
             if (this.cmbCanonicalMediaName.Items.Count > 0)
                 this.cmbCanonicalMediaName.SelectedIndex = 0;
@@ -550,7 +545,7 @@ namespace syteria
             {
                 for (int index = 0; index < this.cmbCanonicalMediaName.Items.Count; ++index)
                 {
-                    if (this.cmbCanonicalMediaName.Items[index].Equals((object) this._canonicalConfig))
+                    if (this.cmbCanonicalMediaName.Items[index].Equals(this._canonicalConfig))
                     {
                         this.cmbCanonicalMediaName.SelectedIndex = index;
                         break;
@@ -558,7 +553,7 @@ namespace syteria
                 }
             }
             // File-output devices show the folder picker and disable the copy count.
-            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.XConfig) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
+            if (this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PDF_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.PNG_Config) || this.cmbPlotConfigName.Text.Trim().ToUpper().Contains(X_Config.DWF_Config))
             {
                 this.label4.Visible = true;
                 this.txtFolder.Visible = true;
