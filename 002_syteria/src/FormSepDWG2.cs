@@ -11,7 +11,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using System.Runtime.CompilerServices;
- namespace syteria { public class FormSepDWG2 : Form { [MethodImpl(MethodImplOptions.NoInlining)]public FormSepDWG2(DateTime dtn1)
+ namespace syteria { public class FormSepDWG2 : Form { [MethodImpl(MethodImplOptions.NoInlining)]public FormSepDWG2(DateTime openedAt)
 		{
 			textNameList = new List<recText>();
 			usePt1 = default(Point3d);
@@ -29,7 +29,7 @@ using System.Runtime.CompilerServices;
 			// Fields are set before the controls are built, and XMLToForm runs after, because it
 			// fills controls.
 			InitializeComponent();
-			startTime = dtn1;
+			startTime = openedAt;
 			XMLToForm();
 		}
 
@@ -67,8 +67,7 @@ using System.Runtime.CompilerServices;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]private void FormSepDWG2_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			DateTime now = DateTime.Now;
-			TimeSpan timeSpan = now.Subtract(this.startTime);
+			TimeSpan timeSpan = DateTime.Now.Subtract(this.startTime);
 			netInterfcae netInterfcae = new netInterfcae();
 			if (GlobalVeri.ucId != "")
 			{

@@ -21,7 +21,7 @@ using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
 namespace SolriRix.Tests
 {
     /// <summary>
-    /// FormSepDWG2 (job 11, 12) built as the SEPDWG command builds it after a sign-in, on drawings in
+    /// FormSepDWG2 built as the SEPDWG command builds it after a sign-in, on drawings in
     /// the stand-in's format, through its own handlers; SeperateClass.ExportDrawings behind it.
     /// </summary>
     public class SepDWG2Tests : IDisposable
