@@ -138,39 +138,38 @@ using System.Runtime.CompilerServices;
 			Editor editor = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
 			using (Transaction transaction = workingDatabase.TransactionManager.StartTransaction())
 			{
-				BlockTable blockTable = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead, false);
 				PromptPointOptions promptPointOptions = new PromptPointOptions("选择图框的左下角:");
-				PromptPointResult point = editor.GetPoint(promptPointOptions);
-				if (point.Status == PromptStatus.OK)
+				PromptPointResult firstPick = editor.GetPoint(promptPointOptions);
+				if (firstPick.Status == PromptStatus.OK)
 				{
-					Point3d point2 = point.Value;
-					PromptCornerOptions promptCornerOptions = new PromptCornerOptions("选择右上角:", point2);
-					PromptPointResult corner = editor.GetCorner(promptCornerOptions);
-					if (corner.Status == PromptStatus.OK)
+					Point3d firstCorner = firstPick.Value;
+					PromptCornerOptions promptCornerOptions = new PromptCornerOptions("选择右上角:", firstCorner);
+					PromptPointResult secondPick = editor.GetCorner(promptCornerOptions);
+					if (secondPick.Status == PromptStatus.OK)
 					{
-						Point3d value = corner.Value;
-						// The corners are normalised so point3 is lower-left and point4
+						Point3d secondCorner = secondPick.Value;
+						// The corners are normalised so frameMin is lower-left and frameMax
 						// upper-right whatever order they were picked in. Z is flattened to 0.
-						Point3d point3 = new Point3d(Math.Min(point2.X, value.X), Math.Min(point2.Y, value.Y), 0.0);
-						Point3d point4 = new Point3d(Math.Max(point2.X, value.X), Math.Max(point2.Y, value.Y), 0.0);
-						this.usePt1 = point3;
-						this.usePt2 = point4;
-						double num = point4.X - point3.X;
-						double num2 = point4.Y - point3.Y;
-						bool flag = true;
+						Point3d frameMin = new Point3d(Math.Min(firstCorner.X, secondCorner.X), Math.Min(firstCorner.Y, secondCorner.Y), 0.0);
+						Point3d frameMax = new Point3d(Math.Max(firstCorner.X, secondCorner.X), Math.Max(firstCorner.Y, secondCorner.Y), 0.0);
+						this.usePt1 = frameMin;
+						this.usePt2 = frameMax;
+						double frameWidth = frameMax.X - frameMin.X;
+						double frameHeight = frameMax.Y - frameMin.Y;
+						bool picking = true;
 						PromptEntityOptions promptEntityOptions = new PromptEntityOptions("选择名称文字:");
 						promptEntityOptions.SetRejectMessage("\n请选择文字");
 						promptEntityOptions.AddAllowedClass(typeof(MText), false);
 						promptEntityOptions.AddAllowedClass(typeof(DBText), false);
-						while (flag)
+						while (picking)
 						{
-							PromptEntityResult entity = editor.GetEntity(promptEntityOptions);
-							if (entity.Status == PromptStatus.OK)
+							PromptEntityResult textPick = editor.GetEntity(promptEntityOptions);
+							if (textPick.Status == PromptStatus.OK)
 							{
-								Entity entity2 = (Entity)transaction.GetObject(entity.ObjectId, OpenMode.ForRead, false);
+								Entity entity = (Entity)transaction.GetObject(textPick.ObjectId, OpenMode.ForRead, false);
 								// The test uses the point where the user clicked, not the text's
 								// position. Bounds are inclusive.
-								if (entity.PickedPoint.X > point4.X || entity.PickedPoint.X < point3.X || entity.PickedPoint.Y > point4.Y || entity.PickedPoint.Y < point3.Y)
+								if (textPick.PickedPoint.X > frameMax.X || textPick.PickedPoint.X < frameMin.X || textPick.PickedPoint.Y > frameMax.Y || textPick.PickedPoint.Y < frameMin.Y)
 								{
 									editor.WriteMessage("\n请选择图框内的名称");
 									// The options are rebuilt so the normal prompt replaces the
@@ -184,17 +183,17 @@ using System.Runtime.CompilerServices;
 								{
 									recText recText = new recText();
 									string text = "";
-									if (entity2 is MText)
+									if (entity is MText)
 									{
-										MText mText = (MText)entity2;
+										MText mText = (MText)entity;
 										text = mText.Text;
 									}
-									else if (entity2 is DBText)
+									else if (entity is DBText)
 									{
-										DBText dBText = (DBText)entity2;
+										DBText dBText = (DBText)entity;
 										text = dBText.TextString;
 									}
-									bool flag2 = false;
+									bool listed = false;
 									int i = 0;
 									// Text content must be unique in the list. The grid and list
 									// are matched by this text in several handlers, so a duplicate
@@ -203,12 +202,12 @@ using System.Runtime.CompilerServices;
 									{
 										if (list[i].textContent == text)
 										{
-											flag2 = true;
+											listed = true;
 											break;
 										}
 										i++;
 									}
-									if (flag2)
+									if (listed)
 									{
 										promptEntityOptions = new PromptEntityOptions("已有此占位文字，重新选择:");
 										promptEntityOptions.SetRejectMessage("\n请选择文字");
@@ -219,20 +218,20 @@ using System.Runtime.CompilerServices;
 									{
 										recText.textContent = text;
 										PromptPointOptions promptPointOptions2 = new PromptPointOptions("选择此管线占位开始位置:");
-										PromptPointResult point5 = editor.GetPoint(promptPointOptions2);
-										if (point5.Status == PromptStatus.OK)
+										PromptPointResult startPick = editor.GetPoint(promptPointOptions2);
+										if (startPick.Status == PromptStatus.OK)
 										{
-											Point3d value2 = point5.Value;
-											PromptCornerOptions promptCornerOptions2 = new PromptCornerOptions("选择管线占位结束位置:", value2);
-											PromptPointResult corner2 = editor.GetCorner(promptCornerOptions2);
-											if (corner2.Status == PromptStatus.OK)
+											Point3d areaStart = startPick.Value;
+											PromptCornerOptions promptCornerOptions2 = new PromptCornerOptions("选择管线占位结束位置:", areaStart);
+											PromptPointResult endPick = editor.GetCorner(promptCornerOptions2);
+											if (endPick.Status == PromptStatus.OK)
 											{
-												Point3d value3 = corner2.Value;
+												Point3d areaEnd = endPick.Value;
 												// The placeholder area is normalised the same way,
 												// so the min fractions never exceed the max
 												// fractions.
-												Point3d point6 = new Point3d(Math.Min(value2.X, value3.X), Math.Min(value2.Y, value3.Y), 0.0);
-												Point3d point7 = new Point3d(Math.Max(value2.X, value3.X), Math.Max(value2.Y, value3.Y), 0.0);
+												Point3d areaMin = new Point3d(Math.Min(areaStart.X, areaEnd.X), Math.Min(areaStart.Y, areaEnd.Y), 0.0);
+												Point3d areaMax = new Point3d(Math.Max(areaStart.X, areaEnd.X), Math.Max(areaStart.Y, areaEnd.Y), 0.0);
 												// Fractions are relative to the frame's lower-left
 												// corner and its size. For example, a frame
 												// (0,0)-(400,300) and an area (100,30)-(300,60) give
@@ -240,10 +239,10 @@ using System.Runtime.CompilerServices;
 												// maxScaleY 0.2. A frame with zero width or height
 												// gives infinite or NaN fractions, because double
 												// division does not throw.
-												recText.minScaleX = (point6.X - point3.X) / num;
-												recText.minScaleY = (point6.Y - point3.Y) / num2;
-												recText.maxScaleX = (point7.X - point3.X) / num;
-												recText.maxScaleY = (point7.Y - point3.Y) / num2;
+												recText.minScaleX = (areaMin.X - frameMin.X) / frameWidth;
+												recText.minScaleY = (areaMin.Y - frameMin.Y) / frameHeight;
+												recText.maxScaleX = (areaMax.X - frameMin.X) / frameWidth;
+												recText.maxScaleY = (areaMax.Y - frameMin.Y) / frameHeight;
 												list.Add(recText);
 											}
 											else
@@ -251,12 +250,12 @@ using System.Runtime.CompilerServices;
 												// Cancelling the area ends the whole loop. The
 												// current text is dropped, and earlier names are
 												// kept.
-												flag = false;
+												picking = false;
 											}
 										}
 										else
 										{
-											flag = false;
+											picking = false;
 										}
 									}
 								}
@@ -265,7 +264,7 @@ using System.Runtime.CompilerServices;
 							{
 								// Any non-OK status, including Esc, ends picking. The list
 								// returned may be empty.
-								flag = false;
+								picking = false;
 							}
 						}
 					}
