@@ -283,39 +283,38 @@ using System.Runtime.CompilerServices;
 				Editor editor = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
 				using (Transaction transaction = workingDatabase.TransactionManager.StartTransaction())
 				{
-					BlockTable blockTable = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead, false);
 					// The frame comes from usePt1/usePt2, which GetTextNameList sets. Until a scan
 					// has run in this session (the mapping was restored from the settings) both are
 					// still the origin, so the frame is asked for here first.
 					if (this.usePt1 == this.usePt2)
 					{
-						PromptPointResult point = editor.GetPoint(new PromptPointOptions("选择图框的左下角:"));
-						if (point.Status != PromptStatus.OK)
+						PromptPointResult firstPick = editor.GetPoint(new PromptPointOptions("选择图框的左下角:"));
+						if (firstPick.Status != PromptStatus.OK)
 						{
 							return recText;
 						}
-						PromptPointResult corner = editor.GetCorner(new PromptCornerOptions("选择右上角:", point.Value));
-						if (corner.Status != PromptStatus.OK)
+						PromptPointResult secondPick = editor.GetCorner(new PromptCornerOptions("选择右上角:", firstPick.Value));
+						if (secondPick.Status != PromptStatus.OK)
 						{
 							return recText;
 						}
-						this.usePt1 = new Point3d(Math.Min(point.Value.X, corner.Value.X), Math.Min(point.Value.Y, corner.Value.Y), 0.0);
-						this.usePt2 = new Point3d(Math.Max(point.Value.X, corner.Value.X), Math.Max(point.Value.Y, corner.Value.Y), 0.0);
+						this.usePt1 = new Point3d(Math.Min(firstPick.Value.X, secondPick.Value.X), Math.Min(firstPick.Value.Y, secondPick.Value.Y), 0.0);
+						this.usePt2 = new Point3d(Math.Max(firstPick.Value.X, secondPick.Value.X), Math.Max(firstPick.Value.Y, secondPick.Value.Y), 0.0);
 					}
-					double num = this.usePt2.X - this.usePt1.X;
-					double num2 = this.usePt2.Y - this.usePt1.Y;
-					bool flag = true;
+					double frameWidth = this.usePt2.X - this.usePt1.X;
+					double frameHeight = this.usePt2.Y - this.usePt1.Y;
+					bool picking = true;
 					PromptEntityOptions promptEntityOptions = new PromptEntityOptions("选择名称文字:");
 					promptEntityOptions.SetRejectMessage("\n请选择文字");
 					promptEntityOptions.AddAllowedClass(typeof(MText), false);
 					promptEntityOptions.AddAllowedClass(typeof(DBText), false);
-					while (flag)
+					while (picking)
 					{
-						PromptEntityResult entity = editor.GetEntity(promptEntityOptions);
-						if (entity.Status == PromptStatus.OK)
+						PromptEntityResult textPick = editor.GetEntity(promptEntityOptions);
+						if (textPick.Status == PromptStatus.OK)
 						{
-							Entity entity2 = (Entity)transaction.GetObject(entity.ObjectId, OpenMode.ForRead, false);
-							if (entity.PickedPoint.X > this.usePt2.X || entity.PickedPoint.X < this.usePt1.X || entity.PickedPoint.Y > this.usePt2.Y || entity.PickedPoint.Y < this.usePt1.Y)
+							Entity entity = (Entity)transaction.GetObject(textPick.ObjectId, OpenMode.ForRead, false);
+							if (textPick.PickedPoint.X > this.usePt2.X || textPick.PickedPoint.X < this.usePt1.X || textPick.PickedPoint.Y > this.usePt2.Y || textPick.PickedPoint.Y < this.usePt1.Y)
 							{
 								editor.WriteMessage("\n请选择图框内的名称");
 								promptEntityOptions = new PromptEntityOptions("选择名称文字:");
@@ -325,19 +324,19 @@ using System.Runtime.CompilerServices;
 							}
 							else
 							{
-								recText recText2 = new recText();
+								recText picked = new recText();
 								string text = "";
-								if (entity2 is MText)
+								if (entity is MText)
 								{
-									MText mText = (MText)entity2;
+									MText mText = (MText)entity;
 									text = mText.Text;
 								}
-								else if (entity2 is DBText)
+								else if (entity is DBText)
 								{
-									DBText dBText = (DBText)entity2;
+									DBText dBText = (DBText)entity;
 									text = dBText.TextString;
 								}
-								bool flag2 = false;
+								bool listed = false;
 								int i = 0;
 								// Duplicates are checked against the grid, so the row being
 								// replaced also counts. Picking the same text again is rejected.
@@ -345,12 +344,12 @@ using System.Runtime.CompilerServices;
 								{
 									if (Equals(this.dataGridView1.Rows[i].Cells[0].Value, text))
 									{
-										flag2 = true;
+										listed = true;
 										break;
 									}
 									i++;
 								}
-								if (flag2)
+								if (listed)
 								{
 									promptEntityOptions = new PromptEntityOptions("已有此占位文字，重新选择:");
 									promptEntityOptions.SetRejectMessage("\n请选择文字");
@@ -359,41 +358,41 @@ using System.Runtime.CompilerServices;
 								}
 								else
 								{
-									recText2.textContent = text;
+									picked.textContent = text;
 									PromptPointOptions promptPointOptions = new PromptPointOptions("选择此管线占位开始位置:");
-									PromptPointResult point = editor.GetPoint(promptPointOptions);
-									if (point.Status == PromptStatus.OK)
+									PromptPointResult startPick = editor.GetPoint(promptPointOptions);
+									if (startPick.Status == PromptStatus.OK)
 									{
-										Point3d value = point.Value;
-										PromptCornerOptions promptCornerOptions = new PromptCornerOptions("选择管线占位结束位置:", value);
-										PromptPointResult corner = editor.GetCorner(promptCornerOptions);
-										if (corner.Status == PromptStatus.OK)
+										Point3d areaStart = startPick.Value;
+										PromptCornerOptions promptCornerOptions = new PromptCornerOptions("选择管线占位结束位置:", areaStart);
+										PromptPointResult endPick = editor.GetCorner(promptCornerOptions);
+										if (endPick.Status == PromptStatus.OK)
 										{
-											Point3d value2 = corner.Value;
-											Point3d point2 = new Point3d(Math.Min(value.X, value2.X), Math.Min(value.Y, value2.Y), 0.0);
-											Point3d point3 = new Point3d(Math.Max(value.X, value2.X), Math.Max(value.Y, value2.Y), 0.0);
-											recText2.minScaleX = (point2.X - this.usePt1.X) / num;
-											recText2.minScaleY = (point2.Y - this.usePt1.Y) / num2;
-											recText2.maxScaleX = (point3.X - this.usePt1.X) / num;
-											recText2.maxScaleY = (point3.Y - this.usePt1.Y) / num2;
-											recText = recText2;
-											flag = false;
+											Point3d areaEnd = endPick.Value;
+											Point3d areaMin = new Point3d(Math.Min(areaStart.X, areaEnd.X), Math.Min(areaStart.Y, areaEnd.Y), 0.0);
+											Point3d areaMax = new Point3d(Math.Max(areaStart.X, areaEnd.X), Math.Max(areaStart.Y, areaEnd.Y), 0.0);
+											picked.minScaleX = (areaMin.X - this.usePt1.X) / frameWidth;
+											picked.minScaleY = (areaMin.Y - this.usePt1.Y) / frameHeight;
+											picked.maxScaleX = (areaMax.X - this.usePt1.X) / frameWidth;
+											picked.maxScaleY = (areaMax.Y - this.usePt1.Y) / frameHeight;
+											recText = picked;
+											picking = false;
 										}
 										else
 										{
-											flag = false;
+											picking = false;
 										}
 									}
 									else
 									{
-										flag = false;
+										picking = false;
 									}
 								}
 							}
 						}
 						else
 						{
-							flag = false;
+							picking = false;
 						}
 					}
 				}
