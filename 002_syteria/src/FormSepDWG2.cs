@@ -648,13 +648,13 @@ using System.Runtime.CompilerServices;
 		[MethodImpl(MethodImplOptions.NoInlining)]private void XMLToForm()
 		{
 			// Settings live in the roaming AppData folder under KXTemp\info.xml.
-			string text = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-			text += "\\KXTemp\\info.xml";
-			if (File.Exists(text))
+			string settingsPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			settingsPath += "\\KXTemp\\info.xml";
+			if (File.Exists(settingsPath))
 			{
 				try
 				{
-					this.XMLManage.Load(text);
+					this.XMLManage.Load(settingsPath);
 					XmlNode xmlNode = this.XMLManage.SelectSingleNode("KXTemp");
 					if (xmlNode != null)
 					{
@@ -663,27 +663,27 @@ using System.Runtime.CompilerServices;
 						// '0' leaves the designer default, so checkBox2 stays checked. A string
 						// shorter than four characters throws into the empty catch, and the
 						// remaining settings are not loaded.
-						string text2 = xmlNode.Attributes["para1"].Value.ToString();
-						if (text2[0] == '1')
+						string checkFlags = xmlNode.Attributes["para1"].Value;
+						if (checkFlags[0] == '1')
 						{
 							this.checkBox2.Checked = true;
 						}
-						if (text2[1] == '1')
+						if (checkFlags[1] == '1')
 						{
 							this.checkBox3.Checked = true;
 						}
-						if (text2[2] == '1')
+						if (checkFlags[2] == '1')
 						{
 							this.checkBox5.Checked = true;
 						}
-						if (text2[3] == '1')
+						if (checkFlags[3] == '1')
 						{
 							this.checkBox6.Checked = true;
 						}
-						string innerText = xmlNode.Attributes["txtOutputDir"].Value.ToString();
-						string innerText2 = xmlNode.Attributes["txtMbDwg"].Value.ToString();
-						this.txtOutputDir.Text = innerText;
-						this.txtMbDwg.Text = innerText2;
+						string outputDir = xmlNode.Attributes["txtOutputDir"].Value;
+						string mbDwg = xmlNode.Attributes["txtMbDwg"].Value;
+						this.txtOutputDir.Text = outputDir;
+						this.txtMbDwg.Text = mbDwg;
 						// "1" selects rdoOutDirect, and any other value selects rdoNewDwg. LoadXML
 						// writes "1" or "2".
 						if (xmlNode.Attributes["rdOutputToNew"].Value.Equals("1"))
@@ -696,7 +696,7 @@ using System.Runtime.CompilerServices;
 						}
 						// The block list is restored only with checkBox3's flag. LoadXML writes
 						// the list only when checkBox3 is checked, so the two stay consistent.
-						if (text2[1] == '1')
+						if (checkFlags[1] == '1')
 						{
 							XmlNodeList outNameNodes = xmlNode.SelectNodes("OutFramNamesList/outbklNameslist");
 							foreach (XmlNode outNameNode in outNameNodes)
@@ -707,8 +707,8 @@ using System.Runtime.CompilerServices;
 						// OutSetting "0" restores the 按图块属性 mode and its mapping from fieldpattern, and "1"
 						// restores the text mapping from MapNames. Any other value, including the
 						// "" that LoadXML writes when there is nothing to map, restores neither.
-						string value = xmlNode.Attributes["OutSetting"].Value.ToString();
-						if (value == "0")
+						string outSetting = xmlNode.Attributes["OutSetting"].Value;
+						if (outSetting == "0")
 						{
 							if (xmlNode.SelectSingleNode("fieldpattern") != null)
 							{
@@ -727,7 +727,7 @@ using System.Runtime.CompilerServices;
 								}
 							}
 						}
-						else if (value == "1")
+						else if (outSetting == "1")
 						{
 							if (xmlNode.SelectSingleNode("MapNames") != null)
 							{
@@ -769,22 +769,22 @@ using System.Runtime.CompilerServices;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]private void LoadXML()
 		{
-			string text = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-			text += "\\KXTemp\\info.xml";
-			if (File.Exists(text))
+			string settingsPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			settingsPath += "\\KXTemp\\info.xml";
+			if (File.Exists(settingsPath))
 			{
 				try
 				{
-					this.XMLManage.Load(text);
+					this.XMLManage.Load(settingsPath);
 					XmlNode xmlNode = this.XMLManage.SelectSingleNode("KXTemp");
 					if (xmlNode != null)
 					{
 						// Characters are built in the same checkbox order that XMLToForm reads.
-						string value = (this.checkBox2.Checked ? "1" : "0")
+						string checkFlags = (this.checkBox2.Checked ? "1" : "0")
 							+ (this.checkBox3.Checked ? "1" : "0")
 							+ (this.checkBox5.Checked ? "1" : "0")
 							+ (this.checkBox6.Checked ? "1" : "0");
-						xmlNode.Attributes["para1"].Value = value;
+						xmlNode.Attributes["para1"].Value = checkFlags;
 						xmlNode.Attributes["txtOutputDir"].Value = this.txtOutputDir.Text;
 						xmlNode.Attributes["txtMbDwg"].Value = this.txtMbDwg.Text;
 						if (this.rdoOutDirect.Checked)
@@ -809,7 +809,7 @@ using System.Runtime.CompilerServices;
 						}
 						// With fieldpattern or MapNames missing from the file, OutSetting is still
 						// stamped "0" or "1".
-						string value2 = "0";
+						string outSetting = "0";
 						// rdoSetOutputDir is the "按图块属性" mode and is stored as "0". It becomes ""
 						// when no block was picked or the grid is empty.
 						if (this.rdoSetOutputDir.Checked)
@@ -839,7 +839,7 @@ using System.Runtime.CompilerServices;
 							}
 							else
 							{
-								value2 = "";
+								outSetting = "";
 							}
 						}
 						else if (this.textNameList.Count > 0)
@@ -869,18 +869,18 @@ using System.Runtime.CompilerServices;
 									xmlNode4.AppendChild(xmlElement3);
 								}
 							}
-							value2 = "1";
+							outSetting = "1";
 						}
 						else
 						{
-							value2 = "";
+							outSetting = "";
 						}
-						xmlNode.Attributes["OutSetting"].Value = value2;
+						xmlNode.Attributes["OutSetting"].Value = outSetting;
 					}
 					// Save runs only if every node and attribute used above exists. Otherwise the
 					// exception goes to the empty catch and the file is left unchanged. This
 					// method only updates an existing info.xml and never creates it.
-					this.XMLManage.Save(text);
+					this.XMLManage.Save(settingsPath);
 				}
 				catch
 				{
