@@ -936,18 +936,18 @@ using System.Runtime.CompilerServices;
 						BlockReference blockReference = (BlockReference)transaction.GetObject(objectId, OpenMode.ForRead, false);
 						BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(blockReference.BlockTableRecord, OpenMode.ForRead, false);
 						string name = blockTableRecord.Name;
-						bool flag = false;
+						bool listed = false;
 						// Each block definition name is listed once, however many references were
 						// selected.
 						for (int j = 0; j < this.lbSelectedBlockList.Items.Count; j++)
 						{
 							if (this.lbSelectedBlockList.Items[j].Text == name)
 							{
-								flag = true;
+								listed = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!listed)
 						{
 							this.lbSelectedBlockList.Items.Add(name);
 						}
