@@ -816,16 +816,16 @@ using System.Runtime.CompilerServices;
 						{
 							if (this.blockName != "" && this.dataGridView2.Rows.Count > 0)
 							{
-								XmlNode xmlNode3 = xmlNode.SelectSingleNode("fieldpattern");
-								if (xmlNode3 != null)
+								XmlNode fieldPatternNode = xmlNode.SelectSingleNode("fieldpattern");
+								if (fieldPatternNode != null)
 								{
-									xmlNode3.Attributes["blockname"].Value = this.blockName;
+									fieldPatternNode.Attributes["blockname"].Value = this.blockName;
 									int i = 0;
 									// i never moves off 0. Each pass removes the current first
 									// child until none remain.
-									while (i < xmlNode3.ChildNodes.Count)
+									while (i < fieldPatternNode.ChildNodes.Count)
 									{
-										xmlNode3.RemoveChild(xmlNode3.ChildNodes[i]);
+										fieldPatternNode.RemoveChild(fieldPatternNode.ChildNodes[i]);
 									}
 									for (int j = 0; j < this.dataGridView2.Rows.Count; j++)
 									{
@@ -833,7 +833,7 @@ using System.Runtime.CompilerServices;
 										XmlElement xmlElement2 = this.XMLManage.CreateElement("ImeAttr");
 										xmlElement2.SetAttribute("srcName", Convert.ToString(dataGridViewRow.Cells[0].Value));
 										xmlElement2.SetAttribute("imeName", Convert.ToString(dataGridViewRow.Cells[1].Value));
-										xmlNode3.AppendChild(xmlElement2);
+										fieldPatternNode.AppendChild(xmlElement2);
 									}
 								}
 							}
@@ -844,15 +844,15 @@ using System.Runtime.CompilerServices;
 						}
 						else if (this.textNameList.Count > 0)
 						{
-							XmlNode xmlNode4 = xmlNode.SelectSingleNode("MapNames");
-							if (xmlNode4 != null)
+							XmlNode mapNamesNode = xmlNode.SelectSingleNode("MapNames");
+							if (mapNamesNode != null)
 							{
 								int i = 0;
 								// Same pattern: the first child is removed repeatedly until the
 								// node is empty.
-								while (i < xmlNode4.ChildNodes.Count)
+								while (i < mapNamesNode.ChildNodes.Count)
 								{
-									xmlNode4.RemoveChild(xmlNode4.ChildNodes[i]);
+									mapNamesNode.RemoveChild(mapNamesNode.ChildNodes[i]);
 								}
 								for (int j = 0; j < this.textNameList.Count; j++)
 								{
@@ -866,7 +866,7 @@ using System.Runtime.CompilerServices;
 									xmlElement3.SetAttribute("miyscale", recText.minScaleY.ToString());
 									xmlElement3.SetAttribute("maxxscale", recText.maxScaleX.ToString());
 									xmlElement3.SetAttribute("maxyscale", recText.maxScaleY.ToString());
-									xmlNode4.AppendChild(xmlElement3);
+									mapNamesNode.AppendChild(xmlElement3);
 								}
 							}
 							outSetting = "1";
