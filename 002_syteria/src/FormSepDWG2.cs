@@ -11,7 +11,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using System.Runtime.CompilerServices;
- namespace syteria { public class FormSepDWG2 : Form { [MethodImpl(MethodImplOptions.NoInlining)]public FormSepDWG2(DateTime dtn1)
+ namespace syteria { public class FormSepDWG2 : Form { [MethodImpl(MethodImplOptions.NoInlining)]public FormSepDWG2(DateTime openedAt)
 		{
 			textNameList = new List<recText>();
 			usePt1 = default(Point3d);
@@ -29,7 +29,7 @@ using System.Runtime.CompilerServices;
 			// Fields are set before the controls are built, and XMLToForm runs after, because it
 			// fills controls.
 			InitializeComponent();
-			startTime = dtn1;
+			startTime = openedAt;
 			XMLToForm();
 		}
 
@@ -67,8 +67,7 @@ using System.Runtime.CompilerServices;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]private void FormSepDWG2_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			DateTime now = DateTime.Now;
-			TimeSpan timeSpan = now.Subtract(this.startTime);
+			TimeSpan timeSpan = DateTime.Now.Subtract(this.startTime);
 			netInterfcae netInterfcae = new netInterfcae();
 			if (GlobalVeri.ucId != "")
 			{
@@ -139,39 +138,38 @@ using System.Runtime.CompilerServices;
 			Editor editor = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
 			using (Transaction transaction = workingDatabase.TransactionManager.StartTransaction())
 			{
-				BlockTable blockTable = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead, false);
 				PromptPointOptions promptPointOptions = new PromptPointOptions("选择图框的左下角:");
-				PromptPointResult point = editor.GetPoint(promptPointOptions);
-				if (point.Status == PromptStatus.OK)
+				PromptPointResult firstPick = editor.GetPoint(promptPointOptions);
+				if (firstPick.Status == PromptStatus.OK)
 				{
-					Point3d point2 = point.Value;
-					PromptCornerOptions promptCornerOptions = new PromptCornerOptions("选择右上角:", point2);
-					PromptPointResult corner = editor.GetCorner(promptCornerOptions);
-					if (corner.Status == PromptStatus.OK)
+					Point3d firstCorner = firstPick.Value;
+					PromptCornerOptions promptCornerOptions = new PromptCornerOptions("选择右上角:", firstCorner);
+					PromptPointResult secondPick = editor.GetCorner(promptCornerOptions);
+					if (secondPick.Status == PromptStatus.OK)
 					{
-						Point3d value = corner.Value;
-						// The corners are normalised so point3 is lower-left and point4
+						Point3d secondCorner = secondPick.Value;
+						// The corners are normalised so frameMin is lower-left and frameMax
 						// upper-right whatever order they were picked in. Z is flattened to 0.
-						Point3d point3 = new Point3d(Math.Min(point2.X, value.X), Math.Min(point2.Y, value.Y), 0.0);
-						Point3d point4 = new Point3d(Math.Max(point2.X, value.X), Math.Max(point2.Y, value.Y), 0.0);
-						this.usePt1 = point3;
-						this.usePt2 = point4;
-						double num = point4.X - point3.X;
-						double num2 = point4.Y - point3.Y;
-						bool flag = true;
+						Point3d frameMin = new Point3d(Math.Min(firstCorner.X, secondCorner.X), Math.Min(firstCorner.Y, secondCorner.Y), 0.0);
+						Point3d frameMax = new Point3d(Math.Max(firstCorner.X, secondCorner.X), Math.Max(firstCorner.Y, secondCorner.Y), 0.0);
+						this.usePt1 = frameMin;
+						this.usePt2 = frameMax;
+						double frameWidth = frameMax.X - frameMin.X;
+						double frameHeight = frameMax.Y - frameMin.Y;
+						bool picking = true;
 						PromptEntityOptions promptEntityOptions = new PromptEntityOptions("选择名称文字:");
 						promptEntityOptions.SetRejectMessage("\n请选择文字");
 						promptEntityOptions.AddAllowedClass(typeof(MText), false);
 						promptEntityOptions.AddAllowedClass(typeof(DBText), false);
-						while (flag)
+						while (picking)
 						{
-							PromptEntityResult entity = editor.GetEntity(promptEntityOptions);
-							if (entity.Status == PromptStatus.OK)
+							PromptEntityResult textPick = editor.GetEntity(promptEntityOptions);
+							if (textPick.Status == PromptStatus.OK)
 							{
-								Entity entity2 = (Entity)transaction.GetObject(entity.ObjectId, OpenMode.ForRead, false);
+								Entity entity = (Entity)transaction.GetObject(textPick.ObjectId, OpenMode.ForRead, false);
 								// The test uses the point where the user clicked, not the text's
 								// position. Bounds are inclusive.
-								if (entity.PickedPoint.X > point4.X || entity.PickedPoint.X < point3.X || entity.PickedPoint.Y > point4.Y || entity.PickedPoint.Y < point3.Y)
+								if (textPick.PickedPoint.X > frameMax.X || textPick.PickedPoint.X < frameMin.X || textPick.PickedPoint.Y > frameMax.Y || textPick.PickedPoint.Y < frameMin.Y)
 								{
 									editor.WriteMessage("\n请选择图框内的名称");
 									// The options are rebuilt so the normal prompt replaces the
@@ -185,17 +183,17 @@ using System.Runtime.CompilerServices;
 								{
 									recText recText = new recText();
 									string text = "";
-									if (entity2 is MText)
+									if (entity is MText)
 									{
-										MText mText = (MText)entity2;
+										MText mText = (MText)entity;
 										text = mText.Text;
 									}
-									else if (entity2 is DBText)
+									else if (entity is DBText)
 									{
-										DBText dBText = (DBText)entity2;
+										DBText dBText = (DBText)entity;
 										text = dBText.TextString;
 									}
-									bool flag2 = false;
+									bool listed = false;
 									int i = 0;
 									// Text content must be unique in the list. The grid and list
 									// are matched by this text in several handlers, so a duplicate
@@ -204,12 +202,12 @@ using System.Runtime.CompilerServices;
 									{
 										if (list[i].textContent == text)
 										{
-											flag2 = true;
+											listed = true;
 											break;
 										}
 										i++;
 									}
-									if (flag2)
+									if (listed)
 									{
 										promptEntityOptions = new PromptEntityOptions("已有此占位文字，重新选择:");
 										promptEntityOptions.SetRejectMessage("\n请选择文字");
@@ -220,20 +218,20 @@ using System.Runtime.CompilerServices;
 									{
 										recText.textContent = text;
 										PromptPointOptions promptPointOptions2 = new PromptPointOptions("选择此管线占位开始位置:");
-										PromptPointResult point5 = editor.GetPoint(promptPointOptions2);
-										if (point5.Status == PromptStatus.OK)
+										PromptPointResult startPick = editor.GetPoint(promptPointOptions2);
+										if (startPick.Status == PromptStatus.OK)
 										{
-											Point3d value2 = point5.Value;
-											PromptCornerOptions promptCornerOptions2 = new PromptCornerOptions("选择管线占位结束位置:", value2);
-											PromptPointResult corner2 = editor.GetCorner(promptCornerOptions2);
-											if (corner2.Status == PromptStatus.OK)
+											Point3d areaStart = startPick.Value;
+											PromptCornerOptions promptCornerOptions2 = new PromptCornerOptions("选择管线占位结束位置:", areaStart);
+											PromptPointResult endPick = editor.GetCorner(promptCornerOptions2);
+											if (endPick.Status == PromptStatus.OK)
 											{
-												Point3d value3 = corner2.Value;
+												Point3d areaEnd = endPick.Value;
 												// The placeholder area is normalised the same way,
 												// so the min fractions never exceed the max
 												// fractions.
-												Point3d point6 = new Point3d(Math.Min(value2.X, value3.X), Math.Min(value2.Y, value3.Y), 0.0);
-												Point3d point7 = new Point3d(Math.Max(value2.X, value3.X), Math.Max(value2.Y, value3.Y), 0.0);
+												Point3d areaMin = new Point3d(Math.Min(areaStart.X, areaEnd.X), Math.Min(areaStart.Y, areaEnd.Y), 0.0);
+												Point3d areaMax = new Point3d(Math.Max(areaStart.X, areaEnd.X), Math.Max(areaStart.Y, areaEnd.Y), 0.0);
 												// Fractions are relative to the frame's lower-left
 												// corner and its size. For example, a frame
 												// (0,0)-(400,300) and an area (100,30)-(300,60) give
@@ -241,10 +239,10 @@ using System.Runtime.CompilerServices;
 												// maxScaleY 0.2. A frame with zero width or height
 												// gives infinite or NaN fractions, because double
 												// division does not throw.
-												recText.minScaleX = (point6.X - point3.X) / num;
-												recText.minScaleY = (point6.Y - point3.Y) / num2;
-												recText.maxScaleX = (point7.X - point3.X) / num;
-												recText.maxScaleY = (point7.Y - point3.Y) / num2;
+												recText.minScaleX = (areaMin.X - frameMin.X) / frameWidth;
+												recText.minScaleY = (areaMin.Y - frameMin.Y) / frameHeight;
+												recText.maxScaleX = (areaMax.X - frameMin.X) / frameWidth;
+												recText.maxScaleY = (areaMax.Y - frameMin.Y) / frameHeight;
 												list.Add(recText);
 											}
 											else
@@ -252,12 +250,12 @@ using System.Runtime.CompilerServices;
 												// Cancelling the area ends the whole loop. The
 												// current text is dropped, and earlier names are
 												// kept.
-												flag = false;
+												picking = false;
 											}
 										}
 										else
 										{
-											flag = false;
+											picking = false;
 										}
 									}
 								}
@@ -266,7 +264,7 @@ using System.Runtime.CompilerServices;
 							{
 								// Any non-OK status, including Esc, ends picking. The list
 								// returned may be empty.
-								flag = false;
+								picking = false;
 							}
 						}
 					}
@@ -285,39 +283,38 @@ using System.Runtime.CompilerServices;
 				Editor editor = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
 				using (Transaction transaction = workingDatabase.TransactionManager.StartTransaction())
 				{
-					BlockTable blockTable = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead, false);
 					// The frame comes from usePt1/usePt2, which GetTextNameList sets. Until a scan
 					// has run in this session (the mapping was restored from the settings) both are
 					// still the origin, so the frame is asked for here first.
 					if (this.usePt1 == this.usePt2)
 					{
-						PromptPointResult point = editor.GetPoint(new PromptPointOptions("选择图框的左下角:"));
-						if (point.Status != PromptStatus.OK)
+						PromptPointResult firstPick = editor.GetPoint(new PromptPointOptions("选择图框的左下角:"));
+						if (firstPick.Status != PromptStatus.OK)
 						{
 							return recText;
 						}
-						PromptPointResult corner = editor.GetCorner(new PromptCornerOptions("选择右上角:", point.Value));
-						if (corner.Status != PromptStatus.OK)
+						PromptPointResult secondPick = editor.GetCorner(new PromptCornerOptions("选择右上角:", firstPick.Value));
+						if (secondPick.Status != PromptStatus.OK)
 						{
 							return recText;
 						}
-						this.usePt1 = new Point3d(Math.Min(point.Value.X, corner.Value.X), Math.Min(point.Value.Y, corner.Value.Y), 0.0);
-						this.usePt2 = new Point3d(Math.Max(point.Value.X, corner.Value.X), Math.Max(point.Value.Y, corner.Value.Y), 0.0);
+						this.usePt1 = new Point3d(Math.Min(firstPick.Value.X, secondPick.Value.X), Math.Min(firstPick.Value.Y, secondPick.Value.Y), 0.0);
+						this.usePt2 = new Point3d(Math.Max(firstPick.Value.X, secondPick.Value.X), Math.Max(firstPick.Value.Y, secondPick.Value.Y), 0.0);
 					}
-					double num = this.usePt2.X - this.usePt1.X;
-					double num2 = this.usePt2.Y - this.usePt1.Y;
-					bool flag = true;
+					double frameWidth = this.usePt2.X - this.usePt1.X;
+					double frameHeight = this.usePt2.Y - this.usePt1.Y;
+					bool picking = true;
 					PromptEntityOptions promptEntityOptions = new PromptEntityOptions("选择名称文字:");
 					promptEntityOptions.SetRejectMessage("\n请选择文字");
 					promptEntityOptions.AddAllowedClass(typeof(MText), false);
 					promptEntityOptions.AddAllowedClass(typeof(DBText), false);
-					while (flag)
+					while (picking)
 					{
-						PromptEntityResult entity = editor.GetEntity(promptEntityOptions);
-						if (entity.Status == PromptStatus.OK)
+						PromptEntityResult textPick = editor.GetEntity(promptEntityOptions);
+						if (textPick.Status == PromptStatus.OK)
 						{
-							Entity entity2 = (Entity)transaction.GetObject(entity.ObjectId, OpenMode.ForRead, false);
-							if (entity.PickedPoint.X > this.usePt2.X || entity.PickedPoint.X < this.usePt1.X || entity.PickedPoint.Y > this.usePt2.Y || entity.PickedPoint.Y < this.usePt1.Y)
+							Entity entity = (Entity)transaction.GetObject(textPick.ObjectId, OpenMode.ForRead, false);
+							if (textPick.PickedPoint.X > this.usePt2.X || textPick.PickedPoint.X < this.usePt1.X || textPick.PickedPoint.Y > this.usePt2.Y || textPick.PickedPoint.Y < this.usePt1.Y)
 							{
 								editor.WriteMessage("\n请选择图框内的名称");
 								promptEntityOptions = new PromptEntityOptions("选择名称文字:");
@@ -327,19 +324,19 @@ using System.Runtime.CompilerServices;
 							}
 							else
 							{
-								recText recText2 = new recText();
+								recText picked = new recText();
 								string text = "";
-								if (entity2 is MText)
+								if (entity is MText)
 								{
-									MText mText = (MText)entity2;
+									MText mText = (MText)entity;
 									text = mText.Text;
 								}
-								else if (entity2 is DBText)
+								else if (entity is DBText)
 								{
-									DBText dBText = (DBText)entity2;
+									DBText dBText = (DBText)entity;
 									text = dBText.TextString;
 								}
-								bool flag2 = false;
+								bool listed = false;
 								int i = 0;
 								// Duplicates are checked against the grid, so the row being
 								// replaced also counts. Picking the same text again is rejected.
@@ -347,12 +344,12 @@ using System.Runtime.CompilerServices;
 								{
 									if (Equals(this.dataGridView1.Rows[i].Cells[0].Value, text))
 									{
-										flag2 = true;
+										listed = true;
 										break;
 									}
 									i++;
 								}
-								if (flag2)
+								if (listed)
 								{
 									promptEntityOptions = new PromptEntityOptions("已有此占位文字，重新选择:");
 									promptEntityOptions.SetRejectMessage("\n请选择文字");
@@ -361,41 +358,41 @@ using System.Runtime.CompilerServices;
 								}
 								else
 								{
-									recText2.textContent = text;
+									picked.textContent = text;
 									PromptPointOptions promptPointOptions = new PromptPointOptions("选择此管线占位开始位置:");
-									PromptPointResult point = editor.GetPoint(promptPointOptions);
-									if (point.Status == PromptStatus.OK)
+									PromptPointResult startPick = editor.GetPoint(promptPointOptions);
+									if (startPick.Status == PromptStatus.OK)
 									{
-										Point3d value = point.Value;
-										PromptCornerOptions promptCornerOptions = new PromptCornerOptions("选择管线占位结束位置:", value);
-										PromptPointResult corner = editor.GetCorner(promptCornerOptions);
-										if (corner.Status == PromptStatus.OK)
+										Point3d areaStart = startPick.Value;
+										PromptCornerOptions promptCornerOptions = new PromptCornerOptions("选择管线占位结束位置:", areaStart);
+										PromptPointResult endPick = editor.GetCorner(promptCornerOptions);
+										if (endPick.Status == PromptStatus.OK)
 										{
-											Point3d value2 = corner.Value;
-											Point3d point2 = new Point3d(Math.Min(value.X, value2.X), Math.Min(value.Y, value2.Y), 0.0);
-											Point3d point3 = new Point3d(Math.Max(value.X, value2.X), Math.Max(value.Y, value2.Y), 0.0);
-											recText2.minScaleX = (point2.X - this.usePt1.X) / num;
-											recText2.minScaleY = (point2.Y - this.usePt1.Y) / num2;
-											recText2.maxScaleX = (point3.X - this.usePt1.X) / num;
-											recText2.maxScaleY = (point3.Y - this.usePt1.Y) / num2;
-											recText = recText2;
-											flag = false;
+											Point3d areaEnd = endPick.Value;
+											Point3d areaMin = new Point3d(Math.Min(areaStart.X, areaEnd.X), Math.Min(areaStart.Y, areaEnd.Y), 0.0);
+											Point3d areaMax = new Point3d(Math.Max(areaStart.X, areaEnd.X), Math.Max(areaStart.Y, areaEnd.Y), 0.0);
+											picked.minScaleX = (areaMin.X - this.usePt1.X) / frameWidth;
+											picked.minScaleY = (areaMin.Y - this.usePt1.Y) / frameHeight;
+											picked.maxScaleX = (areaMax.X - this.usePt1.X) / frameWidth;
+											picked.maxScaleY = (areaMax.Y - this.usePt1.Y) / frameHeight;
+											recText = picked;
+											picking = false;
 										}
 										else
 										{
-											flag = false;
+											picking = false;
 										}
 									}
 									else
 									{
-										flag = false;
+										picking = false;
 									}
 								}
 							}
 						}
 						else
 						{
-							flag = false;
+							picking = false;
 						}
 					}
 				}
@@ -651,13 +648,13 @@ using System.Runtime.CompilerServices;
 		[MethodImpl(MethodImplOptions.NoInlining)]private void XMLToForm()
 		{
 			// Settings live in the roaming AppData folder under KXTemp\info.xml.
-			string text = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-			text += "\\KXTemp\\info.xml";
-			if (File.Exists(text))
+			string settingsPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			settingsPath += "\\KXTemp\\info.xml";
+			if (File.Exists(settingsPath))
 			{
 				try
 				{
-					this.XMLManage.Load(text);
+					this.XMLManage.Load(settingsPath);
 					XmlNode xmlNode = this.XMLManage.SelectSingleNode("KXTemp");
 					if (xmlNode != null)
 					{
@@ -666,27 +663,27 @@ using System.Runtime.CompilerServices;
 						// '0' leaves the designer default, so checkBox2 stays checked. A string
 						// shorter than four characters throws into the empty catch, and the
 						// remaining settings are not loaded.
-						string text2 = xmlNode.Attributes["para1"].Value.ToString();
-						if (text2[0] == '1')
+						string checkFlags = xmlNode.Attributes["para1"].Value;
+						if (checkFlags[0] == '1')
 						{
 							this.checkBox2.Checked = true;
 						}
-						if (text2[1] == '1')
+						if (checkFlags[1] == '1')
 						{
 							this.checkBox3.Checked = true;
 						}
-						if (text2[2] == '1')
+						if (checkFlags[2] == '1')
 						{
 							this.checkBox5.Checked = true;
 						}
-						if (text2[3] == '1')
+						if (checkFlags[3] == '1')
 						{
 							this.checkBox6.Checked = true;
 						}
-						string innerText = xmlNode.Attributes["txtOutputDir"].Value.ToString();
-						string innerText2 = xmlNode.Attributes["txtMbDwg"].Value.ToString();
-						this.txtOutputDir.Text = innerText;
-						this.txtMbDwg.Text = innerText2;
+						string outputDir = xmlNode.Attributes["txtOutputDir"].Value;
+						string mbDwg = xmlNode.Attributes["txtMbDwg"].Value;
+						this.txtOutputDir.Text = outputDir;
+						this.txtMbDwg.Text = mbDwg;
 						// "1" selects rdoOutDirect, and any other value selects rdoNewDwg. LoadXML
 						// writes "1" or "2".
 						if (xmlNode.Attributes["rdOutputToNew"].Value.Equals("1"))
@@ -699,7 +696,7 @@ using System.Runtime.CompilerServices;
 						}
 						// The block list is restored only with checkBox3's flag. LoadXML writes
 						// the list only when checkBox3 is checked, so the two stay consistent.
-						if (text2[1] == '1')
+						if (checkFlags[1] == '1')
 						{
 							XmlNodeList outNameNodes = xmlNode.SelectNodes("OutFramNamesList/outbklNameslist");
 							foreach (XmlNode outNameNode in outNameNodes)
@@ -710,8 +707,8 @@ using System.Runtime.CompilerServices;
 						// OutSetting "0" restores the 按图块属性 mode and its mapping from fieldpattern, and "1"
 						// restores the text mapping from MapNames. Any other value, including the
 						// "" that LoadXML writes when there is nothing to map, restores neither.
-						string value = xmlNode.Attributes["OutSetting"].Value.ToString();
-						if (value == "0")
+						string outSetting = xmlNode.Attributes["OutSetting"].Value;
+						if (outSetting == "0")
 						{
 							if (xmlNode.SelectSingleNode("fieldpattern") != null)
 							{
@@ -730,7 +727,7 @@ using System.Runtime.CompilerServices;
 								}
 							}
 						}
-						else if (value == "1")
+						else if (outSetting == "1")
 						{
 							if (xmlNode.SelectSingleNode("MapNames") != null)
 							{
@@ -772,22 +769,22 @@ using System.Runtime.CompilerServices;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]private void LoadXML()
 		{
-			string text = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-			text += "\\KXTemp\\info.xml";
-			if (File.Exists(text))
+			string settingsPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			settingsPath += "\\KXTemp\\info.xml";
+			if (File.Exists(settingsPath))
 			{
 				try
 				{
-					this.XMLManage.Load(text);
+					this.XMLManage.Load(settingsPath);
 					XmlNode xmlNode = this.XMLManage.SelectSingleNode("KXTemp");
 					if (xmlNode != null)
 					{
 						// Characters are built in the same checkbox order that XMLToForm reads.
-						string value = (this.checkBox2.Checked ? "1" : "0")
+						string checkFlags = (this.checkBox2.Checked ? "1" : "0")
 							+ (this.checkBox3.Checked ? "1" : "0")
 							+ (this.checkBox5.Checked ? "1" : "0")
 							+ (this.checkBox6.Checked ? "1" : "0");
-						xmlNode.Attributes["para1"].Value = value;
+						xmlNode.Attributes["para1"].Value = checkFlags;
 						xmlNode.Attributes["txtOutputDir"].Value = this.txtOutputDir.Text;
 						xmlNode.Attributes["txtMbDwg"].Value = this.txtMbDwg.Text;
 						if (this.rdoOutDirect.Checked)
@@ -812,23 +809,23 @@ using System.Runtime.CompilerServices;
 						}
 						// With fieldpattern or MapNames missing from the file, OutSetting is still
 						// stamped "0" or "1".
-						string value2 = "0";
+						string outSetting = "0";
 						// rdoSetOutputDir is the "按图块属性" mode and is stored as "0". It becomes ""
 						// when no block was picked or the grid is empty.
 						if (this.rdoSetOutputDir.Checked)
 						{
 							if (this.blockName != "" && this.dataGridView2.Rows.Count > 0)
 							{
-								XmlNode xmlNode3 = xmlNode.SelectSingleNode("fieldpattern");
-								if (xmlNode3 != null)
+								XmlNode fieldPatternNode = xmlNode.SelectSingleNode("fieldpattern");
+								if (fieldPatternNode != null)
 								{
-									xmlNode3.Attributes["blockname"].Value = this.blockName;
+									fieldPatternNode.Attributes["blockname"].Value = this.blockName;
 									int i = 0;
 									// i never moves off 0. Each pass removes the current first
 									// child until none remain.
-									while (i < xmlNode3.ChildNodes.Count)
+									while (i < fieldPatternNode.ChildNodes.Count)
 									{
-										xmlNode3.RemoveChild(xmlNode3.ChildNodes[i]);
+										fieldPatternNode.RemoveChild(fieldPatternNode.ChildNodes[i]);
 									}
 									for (int j = 0; j < this.dataGridView2.Rows.Count; j++)
 									{
@@ -836,26 +833,26 @@ using System.Runtime.CompilerServices;
 										XmlElement xmlElement2 = this.XMLManage.CreateElement("ImeAttr");
 										xmlElement2.SetAttribute("srcName", Convert.ToString(dataGridViewRow.Cells[0].Value));
 										xmlElement2.SetAttribute("imeName", Convert.ToString(dataGridViewRow.Cells[1].Value));
-										xmlNode3.AppendChild(xmlElement2);
+										fieldPatternNode.AppendChild(xmlElement2);
 									}
 								}
 							}
 							else
 							{
-								value2 = "";
+								outSetting = "";
 							}
 						}
 						else if (this.textNameList.Count > 0)
 						{
-							XmlNode xmlNode4 = xmlNode.SelectSingleNode("MapNames");
-							if (xmlNode4 != null)
+							XmlNode mapNamesNode = xmlNode.SelectSingleNode("MapNames");
+							if (mapNamesNode != null)
 							{
 								int i = 0;
 								// Same pattern: the first child is removed repeatedly until the
 								// node is empty.
-								while (i < xmlNode4.ChildNodes.Count)
+								while (i < mapNamesNode.ChildNodes.Count)
 								{
-									xmlNode4.RemoveChild(xmlNode4.ChildNodes[i]);
+									mapNamesNode.RemoveChild(mapNamesNode.ChildNodes[i]);
 								}
 								for (int j = 0; j < this.textNameList.Count; j++)
 								{
@@ -869,21 +866,21 @@ using System.Runtime.CompilerServices;
 									xmlElement3.SetAttribute("miyscale", recText.minScaleY.ToString());
 									xmlElement3.SetAttribute("maxxscale", recText.maxScaleX.ToString());
 									xmlElement3.SetAttribute("maxyscale", recText.maxScaleY.ToString());
-									xmlNode4.AppendChild(xmlElement3);
+									mapNamesNode.AppendChild(xmlElement3);
 								}
 							}
-							value2 = "1";
+							outSetting = "1";
 						}
 						else
 						{
-							value2 = "";
+							outSetting = "";
 						}
-						xmlNode.Attributes["OutSetting"].Value = value2;
+						xmlNode.Attributes["OutSetting"].Value = outSetting;
 					}
 					// Save runs only if every node and attribute used above exists. Otherwise the
 					// exception goes to the empty catch and the file is left unchanged. This
 					// method only updates an existing info.xml and never creates it.
-					this.XMLManage.Save(text);
+					this.XMLManage.Save(settingsPath);
 				}
 				catch
 				{
@@ -939,18 +936,18 @@ using System.Runtime.CompilerServices;
 						BlockReference blockReference = (BlockReference)transaction.GetObject(objectId, OpenMode.ForRead, false);
 						BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(blockReference.BlockTableRecord, OpenMode.ForRead, false);
 						string name = blockTableRecord.Name;
-						bool flag = false;
+						bool listed = false;
 						// Each block definition name is listed once, however many references were
 						// selected.
 						for (int j = 0; j < this.lbSelectedBlockList.Items.Count; j++)
 						{
 							if (this.lbSelectedBlockList.Items[j].Text == name)
 							{
-								flag = true;
+								listed = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!listed)
 						{
 							this.lbSelectedBlockList.Items.Add(name);
 						}
