@@ -30,14 +30,13 @@ namespace syteria
 		{
 			Database workingDatabase = HostApplicationServices.WorkingDatabase;
 			using Transaction transaction = workingDatabase.TransactionManager.StartTransaction();
-			BlockTable objTbl = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead);
 			BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(workingDatabase.CurrentSpaceId, OpenMode.ForRead);
 			// Start with an inverted box so the first curve sets every bound; if no curve is
 			// found, width and height both overflow to negative infinity and the result is false.
-			double num = double.MaxValue;
-			double num2 = double.MaxValue;
-			double num3 = double.MinValue;
-			double num4 = double.MinValue;
+			double minX = double.MaxValue;
+			double minY = double.MaxValue;
+			double maxX = double.MinValue;
+			double maxY = double.MinValue;
 			foreach (ObjectId item in blockTableRecord)
 			{
 				Entity entity = (Entity)transaction.GetObject(item, OpenMode.ForRead);
@@ -55,18 +54,18 @@ namespace syteria
 					for (int i = 0; i < curveList.Count; i++)
 					{
 						Curve e = curveList[i];
-						UpdateExtents(e, ref num, ref num2, ref num3, ref num4);
+						UpdateExtents(e, ref minX, ref minY, ref maxX, ref maxY);
 						e.Dispose();
 					}
 				}
 				else if (entity is Curve e2)
 				{
-					UpdateExtents(e2, ref num, ref num2, ref num3, ref num4);
+					UpdateExtents(e2, ref minX, ref minY, ref maxX, ref maxY);
 				}
 			}
 			// Landscape only when the outline is strictly wider than tall; a square outline gives
 			// false.
-			if (num3 - num > num4 - num2)
+			if (maxX - minX > maxY - minY)
 			{
 				return true;
 			}
@@ -78,12 +77,11 @@ namespace syteria
 		{
 			Database workingDatabase = HostApplicationServices.WorkingDatabase;
 			using Transaction transaction = workingDatabase.TransactionManager.StartTransaction();
-			BlockTable objTbl = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead);
 			BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(workingDatabase.CurrentSpaceId, OpenMode.ForRead);
-			double num = double.MaxValue;
-			double num2 = double.MaxValue;
-			double num3 = double.MinValue;
-			double num4 = double.MinValue;
+			double minX = double.MaxValue;
+			double minY = double.MaxValue;
+			double maxX = double.MinValue;
+			double maxY = double.MinValue;
 			foreach (ObjectId item in blockTableRecord)
 			{
 				Entity entity = (Entity)transaction.GetObject(item, OpenMode.ForRead);
@@ -98,21 +96,21 @@ namespace syteria
 					for (int i = 0; i < curveList.Count; i++)
 					{
 						Curve e = curveList[i];
-						UpdateExtents(e, ref num, ref num2, ref num3, ref num4);
+						UpdateExtents(e, ref minX, ref minY, ref maxX, ref maxY);
 						e.Dispose();
 					}
 				}
 				else if (entity is Curve e2)
 				{
-					UpdateExtents(e2, ref num, ref num2, ref num3, ref num4);
+					UpdateExtents(e2, ref minX, ref minY, ref maxX, ref maxY);
 				}
 			}
 			// With no curves, Pointbase stays at double.MaxValue on both axes and both sizes are
 			// negative infinity.
-			Pointbase = new Point3d(num, num2, 0.0);
-			dlenth = num3 - num;
-			dheight = num4 - num2;
-			if (num3 - num > num4 - num2)
+			Pointbase = new Point3d(minX, minY, 0.0);
+			dlenth = maxX - minX;
+			dheight = maxY - minY;
+			if (maxX - minX > maxY - minY)
 			{
 				return true;
 			}
@@ -293,7 +291,6 @@ namespace syteria
 		private static PlotInfo CreatePlotInfo(Document doc, Extents2d exArea, string strPrinter, int iSize)
 		{
 			Database database = doc.Database;
-			_ = doc.Editor;
 			using (Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.LockDocument())
 			{
 				using Transaction transaction = database.TransactionManager.StartTransaction();
