@@ -30,7 +30,6 @@ namespace syteria
 				req.Method = "POST";
 				req.ContentType = "application/x-www-form-urlencoded";
 				HttpWebResponse response = (HttpWebResponse)req.GetResponse();
-				Stream streem = response.GetResponseStream();
 				string strResult = string.Empty;
 				Encoding encoding = Encoding.GetEncoding("utf-8");
 				using (Stream stream = response.GetResponseStream())
@@ -67,7 +66,6 @@ namespace syteria
 				req.Method = "POST";
 				req.ContentType = "application/x-www-form-urlencoded";
 				HttpWebResponse response = (HttpWebResponse)req.GetResponse();
-				Stream streem = response.GetResponseStream();
 				string strResult = string.Empty;
 				Encoding encoding = Encoding.GetEncoding("utf-8");
 				using (Stream stream = response.GetResponseStream())
