@@ -54,8 +54,8 @@ namespace syteria
                     read = line;
                 }
                 sr.Dispose();
-                CryptoHelper uu8 = new GlobalClass.CryptoHelper();
-                read = uu8.Decrypt(read);
+                CryptoHelper crypto = new GlobalClass.CryptoHelper();
+                read = crypto.Decrypt(read);
 
                 this.tuser.Text = read;
             }
@@ -64,20 +64,20 @@ namespace syteria
             {
                 System.IO.StreamReader r = new System.IO.StreamReader(fileName, System.Text.Encoding.Default);
                 string data = null;
-                string u9read = "";
+                string password = "";
 
 
                 data = r.ReadLine();
-                u9read = data;
+                password = data;
 
                 r.Dispose();
                 string key = GlobalVeri.Macc;
                 GlobalClass.CryptoHelper qStrEncrypt = new GlobalClass.CryptoHelper();
 
                 qStrEncrypt.setKey = key;
-                u9read = GlobalClass.CryptoHelper.DecryptDES(u9read, key);
+                password = GlobalClass.CryptoHelper.DecryptDES(password, key);
 
-                this.tpasswd.Text = u9read;
+                this.tpasswd.Text = password;
 
                 this.Rremember_password.Checked = true;
             }
@@ -114,10 +114,10 @@ namespace syteria
                 string file = "";
                 file = GlobalVeri.folderPath + "\\ucId.state";
                 string tmp = this.tuser.Text;
-                CryptoHelper u9Str = new CryptoHelper();
+                CryptoHelper crypto = new CryptoHelper();
 
                 System.IO.FileStream fs1 = new System.IO.FileStream(file, System.IO.FileMode.Create);
-                tmp = u9Str.Encrypt(tmp);
+                tmp = crypto.Encrypt(tmp);
                 byte[] data = System.Text.Encoding.Default.GetBytes(tmp);
                 fs1.Write(data, 0, data.Length);
                 fs1.Flush();
@@ -199,13 +199,13 @@ namespace syteria
                     tempstr = sr.ReadToEnd();
                     JObject json = JObject.Parse(tempstr);
 
-                    if (((object)json["code"]).ToString() == "401")
+                    if (json["code"].ToString() == "401")
                     {
-                        MessageBox.Show(((object)json["msg"]).ToString());
+                        MessageBox.Show(json["msg"].ToString());
                     }
-                    else if (((object)json["code"]).ToString() == "200")
+                    else if (json["code"].ToString() == "200")
                     {
-                        content = ((object)json["content"]).ToString();
+                        content = json["content"].ToString();
                         return true;
                     }
                 }
@@ -496,13 +496,13 @@ namespace syteria
                 string processorId = "";
                 try
                 {
-                    ManagementClass mc9 = new ManagementClass("Win32_Processor");
-                    ManagementObjectCollection moc9 = mc9.GetInstances();
-                    foreach (ManagementObject moc8 in moc9)
+                    ManagementClass processorClass = new ManagementClass("Win32_Processor");
+                    ManagementObjectCollection processors = processorClass.GetInstances();
+                    foreach (ManagementObject processor in processors)
                     {
-                        if (moc8["NumberOfCores"].ToString() == "1")
+                        if (processor["NumberOfCores"].ToString() == "1")
                         {
-                            processorId = moc8["ProcessorId"].ToString();
+                            processorId = processor["ProcessorId"].ToString();
                             break;
                         }
                     }
@@ -523,19 +523,19 @@ namespace syteria
         {
             try
             {
-                ConnectionOptions conn7 = new ConnectionOptions();
-                ManagementScope scope3 = new ManagementScope("\\\\" + ".\\root\\cimv2", conn7);
-                ObjectQuery os9 = new ObjectQuery("select * from Win32_BaseBoard");
-                ManagementObjectSearcher managementObjectSearcher34 = new ManagementObjectSearcher(scope3, os9);
-                ManagementObjectCollection objcoll2 = null;
-                string macc1 = null;
-                objcoll2 = managementObjectSearcher34.Get();
+                ConnectionOptions options = new ConnectionOptions();
+                ManagementScope scope = new ManagementScope("\\\\" + ".\\root\\cimv2", options);
+                ObjectQuery query = new ObjectQuery("select * from Win32_BaseBoard");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
+                ManagementObjectCollection boards = null;
+                string serial = null;
+                boards = searcher.Get();
                 //获得对象
-                foreach (ManagementObject mo50 in objcoll2)
+                foreach (ManagementObject board in boards)
                 {
-                    macc1 = mo50["SerialNumber"].ToString();
+                    serial = board["SerialNumber"].ToString();
                 }
-                return macc1;
+                return serial;
             }
             catch
             {
