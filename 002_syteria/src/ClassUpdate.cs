@@ -68,8 +68,8 @@ namespace syteria
                         {
                             return;
                         }
-                        syteria.General.FormUpdateAlert fdh = new syteria.General.FormUpdateAlert(result);
-                        if (fdh.ShowDialog() == DialogResult.OK)
+                        syteria.General.FormUpdateAlert alert = new syteria.General.FormUpdateAlert(result);
+                        if (alert.ShowDialog() == DialogResult.OK)
                         {
                             var vname = result["filename"].ToString();
                             var url = result["newmanual"].ToString();
@@ -79,7 +79,7 @@ namespace syteria
                             saveFile.Filter = "dll files (*.dll)|*.dll|All files (*.*)|*.*";
                             if (saveFile.ShowDialog() == DialogResult.OK)
                             {
-                                if (!TestDown(url, saveFile.FileName))
+                                if (!Download(url, saveFile.FileName))
                                 {
                                     MessageBox.Show("下载更新失败！");
                                 }
@@ -90,7 +90,7 @@ namespace syteria
             }
             catch { }
         }
-        bool TestDown(string _url, string _savePath)
+        bool Download(string _url, string _savePath)
         {
             string path = Path.GetDirectoryName(_savePath) + @"\temp\";
             if (!Directory.Exists(path))
@@ -158,9 +158,9 @@ namespace syteria
                 DateTime now = DateTime.Now;
                 string updatedate = now.AddDays(3).ToString();
 
-                CryptoHelper sdf = new CryptoHelper();
+                CryptoHelper crypto = new CryptoHelper();
                 FileStream fs = new FileStream(filename, FileMode.Create);
-                updatedate = sdf.Encrypt(updatedate);
+                updatedate = crypto.Encrypt(updatedate);
                 byte[] data = System.Text.Encoding.Default.GetBytes(updatedate);//将要写入的字符串转换为byte类型的数据
                 fs.Write(data, 0, data.Length);//开始写入
                 fs.Flush();//清空缓冲区
@@ -179,8 +179,8 @@ namespace syteria
                 {
                     using StreamReader sr = new StreamReader(filename, System.Text.Encoding.Default);
                     result = sr.ReadLine();
-                    CryptoHelper sdf = new CryptoHelper();
-                    result = sdf.Decrypt(result);
+                    CryptoHelper crypto = new CryptoHelper();
+                    result = crypto.Decrypt(result);
                     sr.Dispose();
                 }
                 else
