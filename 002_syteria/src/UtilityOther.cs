@@ -146,8 +146,8 @@ namespace syteria
                     timeHost[13, 0] = "授时中心 nist1.aol-va.symmetricom.com 美国弗尔吉尼亚州";
                     timeHost[13, 1] = "nist1.aol-va.symmetricom.com";
 
-                    //授时中心端口(index)
-                    var index = 13;
+                    //授时中心端口(port)
+                    var port = 13;
 
                     //[3, 2, 4, 8, 9, 6, 11, 5, 10, 0, 1, 7, 12]
                     int[] serial_1 = {3, 2, 4, 8, 9, 6, 11, 5, 10, 0, 1, 7, 12};
@@ -161,17 +161,17 @@ namespace syteria
                     for (int k = 0; k < 13; k++)
                     {
                         //获取索引(序列)
-                        string ipav = timeHost[serial_1[k], 1];
+                        string host = timeHost[serial_1[k], 1];
                         // A failed connection or read moves on to the next host in serial_1 order.
                         try
                         {
                             //获取远程主机连接信息(当远程主机连接返回时)，(Connect) Method
                             tcp_Client = new TcpClient();
-                            tcp_Client.Connect(ipav, index);
+                            tcp_Client.Connect(host, port);
                             //获取网络流
-                            NetworkStream buffer = tcp_Client.GetStream();
+                            NetworkStream stream = tcp_Client.GetStream();
                             //接收 TCP 流
-                            recv = buffer.Read(data, 0, data.Length);
+                            recv = stream.Read(data, 0, data.Length);
                             tcp_Client.Close();
                             // Only the first host that answers is used, and only a single Read of
                             // at most 1024 bytes.
@@ -191,14 +191,14 @@ namespace syteria
                     char[] separator = {' '};
                     // If no host answered, recv is still 0. The string is then empty and splits
                     // into one element, which leads to the else branch.
-                    string fixResou = Encoding.ASCII.GetString(data, 0, recv);
-                    string[] getDateTime = fixResou.Split(separator);
+                    string reply = Encoding.ASCII.GetString(data, 0, recv);
+                    string[] fields = reply.Split(separator);
 
-                    if (getDateTime.Length >= 2)
+                    if (fields.Length >= 2)
                     {
                         // Fields 1 and 2 of the space-separated reply are taken as the date and
                         // the time. The result is then shifted by 8 hours to give Beijing time.
-                        resultTime = DateTime.Parse(getDateTime[1] + " " + getDateTime[2]);
+                        resultTime = DateTime.Parse(fields[1] + " " + fields[2]);
 
                         //将所提供的时间按北京时间格式化
                         resultTime = resultTime.AddHours(8);
