@@ -240,7 +240,7 @@ namespace syteria
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void printdwg()
 		{
-			string text = "";
+			string pdfDevice = "";
 			PlotConfigInfoCollection devices = PlotConfigManager.Devices;
 			foreach (PlotConfigInfo item in devices)
 			{
@@ -248,19 +248,19 @@ namespace syteria
 				// The last listed PDF device wins; if none matches, an empty name is used.
 				if (deviceName.ToUpper().Contains("PDF") && deviceName.ToUpper().Contains("DRIVER.PC3") && !deviceName.ToUpper().Contains("DWG"))
 				{
-					text = deviceName;
+					pdfDevice = deviceName;
 				}
 			}
-			string text2 = "";
+			string a4Media = "";
 			Autodesk.AutoCAD.Interop.AcadDocument acadDocument = (Autodesk.AutoCAD.Interop.AcadDocument)DocumentExtension.GetAcadDocument(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument);
 			Autodesk.AutoCAD.Interop.Common.AcadLayout activeLayout = acadDocument.ActiveLayout;
-			activeLayout.ConfigName = text;
-			string[] array = (string[])activeLayout.GetCanonicalMediaNames();
-			foreach (string text3 in array)
+			activeLayout.ConfigName = pdfDevice;
+			string[] mediaNames = (string[])activeLayout.GetCanonicalMediaNames();
+			foreach (string mediaName in mediaNames)
 			{
-				if (text3.Contains("ISO_expand_A4_(210.00_x_297.00_MM)"))
+				if (mediaName.Contains("ISO_expand_A4_(210.00_x_297.00_MM)"))
 				{
-					text2 = text3;
+					a4Media = mediaName;
 				}
 			}
 			// The answers are fed to -plot in prompt order; adding or removing one shifts every
@@ -269,8 +269,8 @@ namespace syteria
 			resultBuffer.Add(new TypedValue(5005, "-plot"));
 			resultBuffer.Add(new TypedValue(5005, "Y"));
 			resultBuffer.Add(new TypedValue(5005, ""));
-			resultBuffer.Add(new TypedValue(5005, text));
-			resultBuffer.Add(new TypedValue(5005, text2));
+			resultBuffer.Add(new TypedValue(5005, pdfDevice));
+			resultBuffer.Add(new TypedValue(5005, a4Media));
 			resultBuffer.Add(new TypedValue(5005, "Millimeters"));
 			resultBuffer.Add(new TypedValue(5005, "Landscape"));
 			resultBuffer.Add(new TypedValue(5005, "No"));
@@ -302,20 +302,20 @@ namespace syteria
 				// itself is not changed.
 				PlotSettings plotSettings = new PlotSettings(layout.ModelType);
 				plotSettings.CopyFrom(layout);
-				PlotSettingsValidator current2 = PlotSettingsValidator.Current;
-				current2.SetPlotWindowArea(plotSettings, exArea);
-				current2.SetPlotType(plotSettings, Autodesk.AutoCAD.DatabaseServices.PlotType.Window);
-				current2.SetPlotRotation(plotSettings, PlotRotation.Degrees000);
-				current2.SetUseStandardScale(plotSettings, true);
-				current2.SetStdScaleType(plotSettings, StdScaleType.ScaleToFit);
-				current2.SetPlotCentered(plotSettings, true);
+				PlotSettingsValidator validator = PlotSettingsValidator.Current;
+				validator.SetPlotWindowArea(plotSettings, exArea);
+				validator.SetPlotType(plotSettings, Autodesk.AutoCAD.DatabaseServices.PlotType.Window);
+				validator.SetPlotRotation(plotSettings, PlotRotation.Degrees000);
+				validator.SetUseStandardScale(plotSettings, true);
+				validator.SetStdScaleType(plotSettings, StdScaleType.ScaleToFit);
+				validator.SetPlotCentered(plotSettings, true);
 				// iSize 3 selects A4; any other value selects A3.
 				if (iSize == 3)
 				{
 					// The device is set first with no media so the media list comes from this
 					// device.
-					current2.SetPlotConfigurationName(plotSettings, strPrinter, null);
-					StringCollection canonicalMediaNameList = current2.GetCanonicalMediaNameList(plotSettings);
+					validator.SetPlotConfigurationName(plotSettings, strPrinter, null);
+					StringCollection canonicalMediaNameList = validator.GetCanonicalMediaNameList(plotSettings);
 					bool flag = false;
 					int i;
 					// The index stays outside the loop so the first match can be used after the
@@ -330,7 +330,7 @@ namespace syteria
 					}
 					if (flag)
 					{
-						current2.SetPlotConfigurationName(plotSettings, strPrinter, canonicalMediaNameList[i]);
+						validator.SetPlotConfigurationName(plotSettings, strPrinter, canonicalMediaNameList[i]);
 					}
 					else
 					{
@@ -340,8 +340,8 @@ namespace syteria
 				}
 				else
 				{
-					current2.SetPlotConfigurationName(plotSettings, strPrinter, null);
-					StringCollection canonicalMediaNameList2 = current2.GetCanonicalMediaNameList(plotSettings);
+					validator.SetPlotConfigurationName(plotSettings, strPrinter, null);
+					StringCollection canonicalMediaNameList2 = validator.GetCanonicalMediaNameList(plotSettings);
 					bool flag2 = false;
 					int i;
 					for (i = 0; i < canonicalMediaNameList2.Count; i++)
@@ -354,7 +354,7 @@ namespace syteria
 					}
 					if (flag2)
 					{
-						current2.SetPlotConfigurationName(plotSettings, strPrinter, canonicalMediaNameList2[i]);
+						validator.SetPlotConfigurationName(plotSettings, strPrinter, canonicalMediaNameList2[i]);
 					}
 					else
 					{
