@@ -30,14 +30,13 @@ namespace syteria
 		{
 			Database workingDatabase = HostApplicationServices.WorkingDatabase;
 			using Transaction transaction = workingDatabase.TransactionManager.StartTransaction();
-			BlockTable objTbl = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead);
 			BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(workingDatabase.CurrentSpaceId, OpenMode.ForRead);
 			// Start with an inverted box so the first curve sets every bound; if no curve is
 			// found, width and height both overflow to negative infinity and the result is false.
-			double num = double.MaxValue;
-			double num2 = double.MaxValue;
-			double num3 = double.MinValue;
-			double num4 = double.MinValue;
+			double minX = double.MaxValue;
+			double minY = double.MaxValue;
+			double maxX = double.MinValue;
+			double maxY = double.MinValue;
 			foreach (ObjectId item in blockTableRecord)
 			{
 				Entity entity = (Entity)transaction.GetObject(item, OpenMode.ForRead);
@@ -55,18 +54,18 @@ namespace syteria
 					for (int i = 0; i < curveList.Count; i++)
 					{
 						Curve e = curveList[i];
-						UpdateExtents(e, ref num, ref num2, ref num3, ref num4);
+						UpdateExtents(e, ref minX, ref minY, ref maxX, ref maxY);
 						e.Dispose();
 					}
 				}
 				else if (entity is Curve e2)
 				{
-					UpdateExtents(e2, ref num, ref num2, ref num3, ref num4);
+					UpdateExtents(e2, ref minX, ref minY, ref maxX, ref maxY);
 				}
 			}
 			// Landscape only when the outline is strictly wider than tall; a square outline gives
 			// false.
-			if (num3 - num > num4 - num2)
+			if (maxX - minX > maxY - minY)
 			{
 				return true;
 			}
@@ -78,12 +77,11 @@ namespace syteria
 		{
 			Database workingDatabase = HostApplicationServices.WorkingDatabase;
 			using Transaction transaction = workingDatabase.TransactionManager.StartTransaction();
-			BlockTable objTbl = (BlockTable)transaction.GetObject(workingDatabase.BlockTableId, OpenMode.ForRead);
 			BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(workingDatabase.CurrentSpaceId, OpenMode.ForRead);
-			double num = double.MaxValue;
-			double num2 = double.MaxValue;
-			double num3 = double.MinValue;
-			double num4 = double.MinValue;
+			double minX = double.MaxValue;
+			double minY = double.MaxValue;
+			double maxX = double.MinValue;
+			double maxY = double.MinValue;
 			foreach (ObjectId item in blockTableRecord)
 			{
 				Entity entity = (Entity)transaction.GetObject(item, OpenMode.ForRead);
@@ -98,21 +96,21 @@ namespace syteria
 					for (int i = 0; i < curveList.Count; i++)
 					{
 						Curve e = curveList[i];
-						UpdateExtents(e, ref num, ref num2, ref num3, ref num4);
+						UpdateExtents(e, ref minX, ref minY, ref maxX, ref maxY);
 						e.Dispose();
 					}
 				}
 				else if (entity is Curve e2)
 				{
-					UpdateExtents(e2, ref num, ref num2, ref num3, ref num4);
+					UpdateExtents(e2, ref minX, ref minY, ref maxX, ref maxY);
 				}
 			}
 			// With no curves, Pointbase stays at double.MaxValue on both axes and both sizes are
 			// negative infinity.
-			Pointbase = new Point3d(num, num2, 0.0);
-			dlenth = num3 - num;
-			dheight = num4 - num2;
-			if (num3 - num > num4 - num2)
+			Pointbase = new Point3d(minX, minY, 0.0);
+			dlenth = maxX - minX;
+			dheight = maxY - minY;
+			if (maxX - minX > maxY - minY)
 			{
 				return true;
 			}
@@ -242,7 +240,7 @@ namespace syteria
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void printdwg()
 		{
-			string text = "";
+			string pdfDevice = "";
 			PlotConfigInfoCollection devices = PlotConfigManager.Devices;
 			foreach (PlotConfigInfo item in devices)
 			{
@@ -250,19 +248,19 @@ namespace syteria
 				// The last listed PDF device wins; if none matches, an empty name is used.
 				if (deviceName.ToUpper().Contains("PDF") && deviceName.ToUpper().Contains("DRIVER.PC3") && !deviceName.ToUpper().Contains("DWG"))
 				{
-					text = deviceName;
+					pdfDevice = deviceName;
 				}
 			}
-			string text2 = "";
+			string a4Media = "";
 			Autodesk.AutoCAD.Interop.AcadDocument acadDocument = (Autodesk.AutoCAD.Interop.AcadDocument)DocumentExtension.GetAcadDocument(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument);
 			Autodesk.AutoCAD.Interop.Common.AcadLayout activeLayout = acadDocument.ActiveLayout;
-			activeLayout.ConfigName = text;
-			string[] array = (string[])activeLayout.GetCanonicalMediaNames();
-			foreach (string text3 in array)
+			activeLayout.ConfigName = pdfDevice;
+			string[] mediaNames = (string[])activeLayout.GetCanonicalMediaNames();
+			foreach (string mediaName in mediaNames)
 			{
-				if (text3.Contains("ISO_expand_A4_(210.00_x_297.00_MM)"))
+				if (mediaName.Contains("ISO_expand_A4_(210.00_x_297.00_MM)"))
 				{
-					text2 = text3;
+					a4Media = mediaName;
 				}
 			}
 			// The answers are fed to -plot in prompt order; adding or removing one shifts every
@@ -271,8 +269,8 @@ namespace syteria
 			resultBuffer.Add(new TypedValue(5005, "-plot"));
 			resultBuffer.Add(new TypedValue(5005, "Y"));
 			resultBuffer.Add(new TypedValue(5005, ""));
-			resultBuffer.Add(new TypedValue(5005, text));
-			resultBuffer.Add(new TypedValue(5005, text2));
+			resultBuffer.Add(new TypedValue(5005, pdfDevice));
+			resultBuffer.Add(new TypedValue(5005, a4Media));
 			resultBuffer.Add(new TypedValue(5005, "Millimeters"));
 			resultBuffer.Add(new TypedValue(5005, "Landscape"));
 			resultBuffer.Add(new TypedValue(5005, "No"));
@@ -293,7 +291,6 @@ namespace syteria
 		private static PlotInfo CreatePlotInfo(Document doc, Extents2d exArea, string strPrinter, int iSize)
 		{
 			Database database = doc.Database;
-			_ = doc.Editor;
 			using (Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.LockDocument())
 			{
 				using Transaction transaction = database.TransactionManager.StartTransaction();
@@ -305,20 +302,20 @@ namespace syteria
 				// itself is not changed.
 				PlotSettings plotSettings = new PlotSettings(layout.ModelType);
 				plotSettings.CopyFrom(layout);
-				PlotSettingsValidator current2 = PlotSettingsValidator.Current;
-				current2.SetPlotWindowArea(plotSettings, exArea);
-				current2.SetPlotType(plotSettings, Autodesk.AutoCAD.DatabaseServices.PlotType.Window);
-				current2.SetPlotRotation(plotSettings, PlotRotation.Degrees000);
-				current2.SetUseStandardScale(plotSettings, true);
-				current2.SetStdScaleType(plotSettings, StdScaleType.ScaleToFit);
-				current2.SetPlotCentered(plotSettings, true);
+				PlotSettingsValidator validator = PlotSettingsValidator.Current;
+				validator.SetPlotWindowArea(plotSettings, exArea);
+				validator.SetPlotType(plotSettings, Autodesk.AutoCAD.DatabaseServices.PlotType.Window);
+				validator.SetPlotRotation(plotSettings, PlotRotation.Degrees000);
+				validator.SetUseStandardScale(plotSettings, true);
+				validator.SetStdScaleType(plotSettings, StdScaleType.ScaleToFit);
+				validator.SetPlotCentered(plotSettings, true);
 				// iSize 3 selects A4; any other value selects A3.
 				if (iSize == 3)
 				{
 					// The device is set first with no media so the media list comes from this
 					// device.
-					current2.SetPlotConfigurationName(plotSettings, strPrinter, null);
-					StringCollection canonicalMediaNameList = current2.GetCanonicalMediaNameList(plotSettings);
+					validator.SetPlotConfigurationName(plotSettings, strPrinter, null);
+					StringCollection canonicalMediaNameList = validator.GetCanonicalMediaNameList(plotSettings);
 					bool flag = false;
 					int i;
 					// The index stays outside the loop so the first match can be used after the
@@ -333,7 +330,7 @@ namespace syteria
 					}
 					if (flag)
 					{
-						current2.SetPlotConfigurationName(plotSettings, strPrinter, canonicalMediaNameList[i]);
+						validator.SetPlotConfigurationName(plotSettings, strPrinter, canonicalMediaNameList[i]);
 					}
 					else
 					{
@@ -343,8 +340,8 @@ namespace syteria
 				}
 				else
 				{
-					current2.SetPlotConfigurationName(plotSettings, strPrinter, null);
-					StringCollection canonicalMediaNameList2 = current2.GetCanonicalMediaNameList(plotSettings);
+					validator.SetPlotConfigurationName(plotSettings, strPrinter, null);
+					StringCollection canonicalMediaNameList2 = validator.GetCanonicalMediaNameList(plotSettings);
 					bool flag2 = false;
 					int i;
 					for (i = 0; i < canonicalMediaNameList2.Count; i++)
@@ -357,7 +354,7 @@ namespace syteria
 					}
 					if (flag2)
 					{
-						current2.SetPlotConfigurationName(plotSettings, strPrinter, canonicalMediaNameList2[i]);
+						validator.SetPlotConfigurationName(plotSettings, strPrinter, canonicalMediaNameList2[i]);
 					}
 					else
 					{
