@@ -54,8 +54,8 @@ namespace syteria
                     read = line;
                 }
                 sr.Dispose();
-                CryptoHelper crypto = new GlobalClass.CryptoHelper();
-                read = crypto.Decrypt(read);
+                CryptoHelper uu8 = new GlobalClass.CryptoHelper();
+                read = uu8.Decrypt(read);
 
                 this.tuser.Text = read;
             }
@@ -64,20 +64,20 @@ namespace syteria
             {
                 System.IO.StreamReader r = new System.IO.StreamReader(fileName, System.Text.Encoding.Default);
                 string data = null;
-                string password = "";
+                string u9read = "";
 
 
                 data = r.ReadLine();
-                password = data;
+                u9read = data;
 
                 r.Dispose();
                 string key = GlobalVeri.Macc;
                 GlobalClass.CryptoHelper qStrEncrypt = new GlobalClass.CryptoHelper();
 
                 qStrEncrypt.setKey = key;
-                password = GlobalClass.CryptoHelper.DecryptDES(password, key);
+                u9read = GlobalClass.CryptoHelper.DecryptDES(u9read, key);
 
-                this.tpasswd.Text = password;
+                this.tpasswd.Text = u9read;
 
                 this.Rremember_password.Checked = true;
             }
@@ -114,10 +114,10 @@ namespace syteria
                 string file = "";
                 file = GlobalVeri.folderPath + "\\ucId.state";
                 string tmp = this.tuser.Text;
-                CryptoHelper crypto = new CryptoHelper();
+                CryptoHelper u9Str = new CryptoHelper();
 
                 System.IO.FileStream fs1 = new System.IO.FileStream(file, System.IO.FileMode.Create);
-                tmp = crypto.Encrypt(tmp);
+                tmp = u9Str.Encrypt(tmp);
                 byte[] data = System.Text.Encoding.Default.GetBytes(tmp);
                 fs1.Write(data, 0, data.Length);
                 fs1.Flush();
@@ -199,13 +199,13 @@ namespace syteria
                     tempstr = sr.ReadToEnd();
                     JObject json = JObject.Parse(tempstr);
 
-                    if (json["code"].ToString() == "401")
+                    if (((object)json["code"]).ToString() == "401")
                     {
-                        MessageBox.Show(json["msg"].ToString());
+                        MessageBox.Show(((object)json["msg"]).ToString());
                     }
-                    else if (json["code"].ToString() == "200")
+                    else if (((object)json["code"]).ToString() == "200")
                     {
-                        content = json["content"].ToString();
+                        content = ((object)json["content"]).ToString();
                         return true;
                     }
                 }
@@ -496,13 +496,13 @@ namespace syteria
                 string processorId = "";
                 try
                 {
-                    ManagementClass processorClass = new ManagementClass("Win32_Processor");
-                    ManagementObjectCollection processors = processorClass.GetInstances();
-                    foreach (ManagementObject processor in processors)
+                    ManagementClass mc9 = new ManagementClass("Win32_Processor");
+                    ManagementObjectCollection moc9 = mc9.GetInstances();
+                    foreach (ManagementObject moc8 in moc9)
                     {
-                        if (processor["NumberOfCores"].ToString() == "1")
+                        if (moc8["NumberOfCores"].ToString() == "1")
                         {
-                            processorId = processor["ProcessorId"].ToString();
+                            processorId = moc8["ProcessorId"].ToString();
                             break;
                         }
                     }
@@ -523,19 +523,19 @@ namespace syteria
         {
             try
             {
-                ConnectionOptions options = new ConnectionOptions();
-                ManagementScope scope = new ManagementScope("\\\\" + ".\\root\\cimv2", options);
-                ObjectQuery query = new ObjectQuery("select * from Win32_BaseBoard");
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                ManagementObjectCollection boards = null;
-                string serial = null;
-                boards = searcher.Get();
+                ConnectionOptions conn7 = new ConnectionOptions();
+                ManagementScope scope3 = new ManagementScope("\\\\" + ".\\root\\cimv2", conn7);
+                ObjectQuery os9 = new ObjectQuery("select * from Win32_BaseBoard");
+                ManagementObjectSearcher managementObjectSearcher34 = new ManagementObjectSearcher(scope3, os9);
+                ManagementObjectCollection objcoll2 = null;
+                string macc1 = null;
+                objcoll2 = managementObjectSearcher34.Get();
                 //获得对象
-                foreach (ManagementObject board in boards)
+                foreach (ManagementObject mo50 in objcoll2)
                 {
-                    serial = board["SerialNumber"].ToString();
+                    macc1 = mo50["SerialNumber"].ToString();
                 }
-                return serial;
+                return macc1;
             }
             catch
             {
