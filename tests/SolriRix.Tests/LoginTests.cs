@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SolriRix.Tests
 {
-    // Jobs 4, 5, 12: the update check at load, FormLogin as the gate of both commands, the forms behind it.
+    // The update check at load, FormLogin as the gate of both commands, the forms behind it.
     // %APPDATA% (Mono: XDG_CONFIG_HOME) points at a temp folder, so no trial file exists and nothing real is touched.
     public class LoginTests : IDisposable
     {
