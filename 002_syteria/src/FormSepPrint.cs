@@ -108,11 +108,11 @@ namespace syteria
         private DataGridViewTextBoxColumn layerColumn;
         private DataGridViewTextBoxColumn colorColumn;
 
-        public FormSepPrint(DateTime dtn1) {
+        public FormSepPrint(DateTime created) {
             // Controls must exist before LoadPlotDevices fills ComboTarget.
             InitializeComponent();
             LoadPlotDevices();
-            creationDate = dtn1;
+            creationDate = created;
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace syteria
                 // Through COM the host application comes back as object. The as cast gives null on
                 // a mismatch, and the following access then throws into the catch.
                 acadApplication = Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication as Autodesk.AutoCAD.Interop.AcadApplication;
-                Autodesk.AutoCAD.Interop.Common.AcadLayout oLayout = (Autodesk.AutoCAD.Interop.Common.AcadLayout)acadApplication.ActiveDocument.ActiveLayout;
+                Autodesk.AutoCAD.Interop.Common.AcadLayout oLayout = acadApplication.ActiveDocument.ActiveLayout;
                 string[] plotterList = (string[])oLayout.GetPlotDeviceNames();
                 ComboTarget.Items.Clear();
                 foreach (string pName in plotterList){
@@ -176,24 +176,23 @@ namespace syteria
         private void OnPickBlockNameClick(object sender, EventArgs e)
         {
             this.Hide();
-            string btnName = "";
-            btnName =  PickBlockName();
+            string blockName = PickBlockName();
             // An empty name means the prompt was cancelled or nothing was picked, so the list is
             // left untouched.
-            if(btnName != string.Empty && btnName !="")
+            if(blockName != string.Empty && blockName !="")
             {
-                bool flag = false;
+                bool listed = false;
                 // Each block name is listed only once. The comparison is exact and case-sensitive.
                 for (int i = 0; i < blockListView.Items.Count; i++) 
                 {
-                    if (blockListView.Items[i].Text == btnName)
+                    if (blockListView.Items[i].Text == blockName)
                     {
-                        flag = true;
+                        listed = true;
                         break;
                     }
                 }
-                if(!flag)
-                blockListView.Items.Add(btnName);   
+                if(!listed)
+                blockListView.Items.Add(blockName);   
             }
             this.Show();
         }
@@ -202,12 +201,11 @@ namespace syteria
         /// result it returns an empty string.
         /// </summary>
         private string PickBlockName() {
-            string btnName = string.Empty;
+            string blockName = string.Empty;
             Autodesk.AutoCAD.DatabaseServices.Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
             Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
             using (Autodesk.AutoCAD.DatabaseServices.Transaction myT = db.TransactionManager.StartTransaction())
             {
-                BlockTable bt = (BlockTable)myT.GetObject(db.BlockTableId, OpenMode.ForRead);
                 Autodesk.AutoCAD.EditorInput.PromptEntityOptions peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n请选择图框内图块：");
                 peo.SetRejectMessage("\n只能选择图块");
                 // Only block references may be picked. The false argument rejects subclasses, so
@@ -218,10 +216,10 @@ namespace syteria
                 {
                     BlockReference brf = (BlockReference)myT.GetObject(per.ObjectId, OpenMode.ForRead);
                     BlockTableRecord newTable = (BlockTableRecord)(myT.GetObject(brf.BlockTableRecord, OpenMode.ForRead));
-                    btnName = newTable.Name;
+                    blockName = newTable.Name;
                 }
             }
-            return btnName;
+            return blockName;
         }
 
         private void OnClearFramesClick(object sender, EventArgs e)
@@ -291,8 +289,8 @@ namespace syteria
             // The form is hidden so the user can pick in the drawing. It is shown again after all
             // prompts finish.
             this.Hide();
-            Autodesk.AutoCAD.Geometry.Point3d mTop = new Autodesk.AutoCAD.Geometry.Point3d();
-            Autodesk.AutoCAD.Geometry.Point3d mLow =  new Autodesk.AutoCAD.Geometry.Point3d();
+            Autodesk.AutoCAD.Geometry.Point3d lowerLeft = new Autodesk.AutoCAD.Geometry.Point3d();
+            Autodesk.AutoCAD.Geometry.Point3d upperRight =  new Autodesk.AutoCAD.Geometry.Point3d();
             List<recText> pickedTexts = new List<recText>();
             Autodesk.AutoCAD.DatabaseServices.Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
             Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
@@ -300,7 +298,6 @@ namespace syteria
             // it ends it.
             using (Autodesk.AutoCAD.DatabaseServices.Transaction myT = db.TransactionManager.StartTransaction())
             {
-                Autodesk.AutoCAD.DatabaseServices.BlockTable bt = (Autodesk.AutoCAD.DatabaseServices.BlockTable)myT.GetObject(db.BlockTableId, OpenMode.ForRead);
                 Autodesk.AutoCAD.EditorInput.PromptPointOptions ppo = new Autodesk.AutoCAD.EditorInput.PromptPointOptions("\n请选择参考图框左下角点：");
                 Autodesk.AutoCAD.EditorInput.PromptPointResult ppr = ed.GetPoint(ppo);
                 if (ppr.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
@@ -311,23 +308,22 @@ namespace syteria
                     if (pcr.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
                     {
                         Autodesk.AutoCAD.Geometry.Point3d pt2 = pcr.Value;
-                        // Whatever order the corners were picked in, mTop takes the smaller X and
-                        // Y and mLow the larger, so mTop is the lower-left corner and mLow the
-                        // upper-right. The Z of both is forced to 0.
-                        mTop = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(pt.X, pt2.X), Math.Min(pt.Y, pt2.Y), 0);
-                        mLow = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(pt.X, pt2.X), Math.Max(pt.Y, pt2.Y), 0);
+                        // Whatever order the corners were picked in, lowerLeft takes the smaller
+                        // X and Y and upperRight the larger. The Z of both is forced to 0.
+                        lowerLeft = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(pt.X, pt2.X), Math.Min(pt.Y, pt2.Y), 0);
+                        upperRight = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(pt.X, pt2.X), Math.Max(pt.Y, pt2.Y), 0);
                         // When both corners share an X or a Y, this is zero. Double division then
                         // gives infinity or NaN rather than throwing.
-                        double refWidth = mLow.X - mTop.X;
-                        double refHeight = mLow.Y - mTop.Y;
-                        bool flag = true;
+                        double refWidth = upperRight.X - lowerLeft.X;
+                        double refHeight = upperRight.Y - lowerLeft.Y;
+                        bool picking = true;
                         Autodesk.AutoCAD.EditorInput.PromptEntityOptions peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n选择需识别文字：");
                         peo.SetRejectMessage("\n只能选择文字");
                         peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.MText), false);
                         peo.AddAllowedClass(typeof(Autodesk.AutoCAD.DatabaseServices.DBText), false);
                         // Any prompt that does not return OK ends the loop, whether it is a cancel
                         // or an empty pick. Texts already added are kept.
-                        while (flag)
+                        while (picking)
                         {
                             Autodesk.AutoCAD.EditorInput.PromptEntityResult per = ed.GetEntity(peo);
                             if (per.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
@@ -336,7 +332,7 @@ namespace syteria
                                 // The test uses the point where the user clicked, not the text's
                                 // own position. A point lying exactly on the frame edge counts as
                                 // inside.
-                                if (per.PickedPoint.X > mLow.X || per.PickedPoint.X < mTop.X || per.PickedPoint.Y > mLow.Y || per.PickedPoint.Y < mTop.Y)
+                                if (per.PickedPoint.X > upperRight.X || per.PickedPoint.X < lowerLeft.X || per.PickedPoint.Y > upperRight.Y || per.PickedPoint.Y < lowerLeft.Y)
                                 {
                                     ed.WriteMessage("\n选择文字在参考图框外");
                                     // This restores the normal prompt, because an earlier
@@ -362,16 +358,16 @@ namespace syteria
                                 // Duplicates are found by text string, not by entity. Two
                                 // different texts with the same content count as one. Only texts
                                 // picked in this run are compared, not the earlier selectedTexts.
-                                bool findFlag = false;
+                                bool duplicate = false;
                                 for (int i = 0; i < pickedTexts.Count; i++)
                                 {
                                     if (pickedTexts[i].textContent == txt)
                                     {
-                                        findFlag = true;
+                                        duplicate = true;
                                         break;
                                     }
                                 }
-                                if (findFlag)
+                                if (duplicate)
                                 {
                                     peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n重复文字，请重选：");
                                     peo.SetRejectMessage("\n只能选择文字");
@@ -392,14 +388,14 @@ namespace syteria
                                     Autodesk.AutoCAD.EditorInput.PromptPointResult ppr1 = ed.GetPoint(ppo1);
                                     if (ppr1.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
                                     {
-                                        Autodesk.AutoCAD.Geometry.Point3d curTopPt = ppr1.Value;
-                                        Autodesk.AutoCAD.EditorInput.PromptCornerOptions pco1 = new Autodesk.AutoCAD.EditorInput.PromptCornerOptions("\n请选择识别文字框右上角点：", curTopPt);
+                                        Autodesk.AutoCAD.Geometry.Point3d boxFirst = ppr1.Value;
+                                        Autodesk.AutoCAD.EditorInput.PromptCornerOptions pco1 = new Autodesk.AutoCAD.EditorInput.PromptCornerOptions("\n请选择识别文字框右上角点：", boxFirst);
                                         Autodesk.AutoCAD.EditorInput.PromptPointResult pcr1 = ed.GetCorner(pco1);
                                         if (pcr1.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
                                         {
-                                            Autodesk.AutoCAD.Geometry.Point3d curLowPt = pcr1.Value;
-                                            Autodesk.AutoCAD.Geometry.Point3d mTop2 = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(curTopPt.X, curLowPt.X), Math.Min(curTopPt.Y, curLowPt.Y), 0);
-                                            Autodesk.AutoCAD.Geometry.Point3d mLow2 = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(curTopPt.X, curLowPt.X), Math.Max(curTopPt.Y, curLowPt.Y), 0);
+                                            Autodesk.AutoCAD.Geometry.Point3d boxSecond = pcr1.Value;
+                                            Autodesk.AutoCAD.Geometry.Point3d boxLowerLeft = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(boxFirst.X, boxSecond.X), Math.Min(boxFirst.Y, boxSecond.Y), 0);
+                                            Autodesk.AutoCAD.Geometry.Point3d boxUpperRight = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(boxFirst.X, boxSecond.X), Math.Max(boxFirst.Y, boxSecond.Y), 0);
                                             // The picked box is stored as fractions of the
                                             // reference frame, measured from its lower-left
                                             // corner. With the frame from (100,50) to (520,347),
@@ -410,10 +406,10 @@ namespace syteria
                                             // corners are not checked against the frame, so a box
                                             // reaching past the frame yields values below 0 or
                                             // above 1.
-                                            curText.minScaleX = (mTop2.X - mTop.X)/refWidth ;
-                                            curText.minScaleY = (mTop2.Y - mTop.Y) / refHeight;
-                                            curText.maxScaleX = (mLow2.X - mTop.X) / refWidth;
-                                            curText.maxScaleY = (mLow2.Y - mTop.Y) / refHeight;
+                                            curText.minScaleX = (boxLowerLeft.X - lowerLeft.X)/refWidth ;
+                                            curText.minScaleY = (boxLowerLeft.Y - lowerLeft.Y) / refHeight;
+                                            curText.maxScaleX = (boxUpperRight.X - lowerLeft.X) / refWidth;
+                                            curText.maxScaleY = (boxUpperRight.Y - lowerLeft.Y) / refHeight;
                                             pickedTexts.Add(curText);
 
                                         }
@@ -421,18 +417,18 @@ namespace syteria
                                         {
                                             // Cancelling the second corner ends the whole
                                             // selection. Only the text in progress is dropped.
-                                            flag = false;
+                                            picking = false;
                                         }
                                     }
                                     else
                                     {
-                                        flag = false;
+                                        picking = false;
                                     }
                                 }
                             }
                             else
                             {
-                                flag = false;
+                                picking = false;
                             }
                         }
                     }
@@ -444,8 +440,8 @@ namespace syteria
             {
                 // These are the reference frame corners used to compute the fractions, so they
                 // must be kept together with selectedTexts.
-                selectionMin = mTop;
-                selectionMax = mLow;
+                selectionMin = lowerLeft;
+                selectionMax = upperRight;
                 selectedTexts = pickedTexts;
                 textGrid.Rows.Clear();
                 for (int i = 0; i < selectedTexts.Count; i++)
