@@ -29,7 +29,6 @@ namespace syteria
         /// </summary>
         private void ProcessDrawing(drawingInfo e)
         {
-            string dwgsPath = Assembly.GetExecutingAssembly().Location;
             Database db = HostApplicationServices.WorkingDatabase;
             Document doc = App.DocumentManager.MdiActiveDocument;
             AcadApplication acadApp = (AcadApplication)App.AcadApplication;
@@ -98,14 +97,14 @@ namespace syteria
 
                             if (RadioSplitRange.Checked)
                             {
-                                SortedList<string, string> sltDg = new SortedList<string, string>();
+                                SortedList<string, string> fieldByTag = new SortedList<string, string>();
                                 for (int i = 0; i < attributeGrid.Rows.Count; i++)
                                 {
                                     DataGridViewRow dr = attributeGrid.Rows[i];
                                     // SortedList.Add throws on a repeated key, so the grid must hold
                                     // unique, filled tags in column 0, or the whole run ends in the
                                     // outer catch. A tag with no field chosen maps to "".
-                                    sltDg.Add(dr.Cells[0].Value.ToString(), dr.Cells[2].Value == null ? "" : dr.Cells[2].Value.ToString());
+                                    fieldByTag.Add(dr.Cells[0].Value.ToString(), dr.Cells[2].Value == null ? "" : dr.Cells[2].Value.ToString());
                                 }
                                 foreach (ObjectId tbID in blocks)
                                 {
@@ -126,7 +125,6 @@ namespace syteria
                                             foreach (ObjectId attId in attCol)
                                             {
                                                 AttributeReference AttributeRef = (AttributeReference)trans.GetObject(attId, OpenMode.ForRead);
-                                                AttributeRef.Tag.Replace(" ", "").Replace("_", "");
 
 
                                                 // Indexing the SortedList throws
@@ -135,51 +133,51 @@ namespace syteria
                                                 // exception, so it reaches the outer catch, which
                                                 // shows it: nothing is saved, and the transaction is
                                                 // never committed.
-                                                if (sltDg[AttributeRef.Tag] == "否订")
+                                                if (fieldByTag[AttributeRef.Tag] == "否订")
                                                 {
                                                     dgr.drawingNumber = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "模具名称")
+                                                if (fieldByTag[AttributeRef.Tag] == "模具名称")
                                                 {
                                                     dgr.drawingName = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "材料规格")
+                                                if (fieldByTag[AttributeRef.Tag] == "材料规格")
                                                 {
                                                     dgr.dMaterial = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "版次")
+                                                if (fieldByTag[AttributeRef.Tag] == "版次")
                                                 {
                                                     dgr.version = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "比例")
+                                                if (fieldByTag[AttributeRef.Tag] == "比例")
                                                 {
                                                     dgr.dscale = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "设计")
+                                                if (fieldByTag[AttributeRef.Tag] == "设计")
                                                 {
                                                     dgr.drawer = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "日期")
+                                                if (fieldByTag[AttributeRef.Tag] == "日期")
                                                 {
                                                     dgr.drawdate = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "客户1")
+                                                if (fieldByTag[AttributeRef.Tag] == "客户1")
                                                 {
                                                     dgr.customer1 = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "客户2")
+                                                if (fieldByTag[AttributeRef.Tag] == "客户2")
                                                 {
                                                     dgr.customer2 = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "客户3")
+                                                if (fieldByTag[AttributeRef.Tag] == "客户3")
                                                 {
                                                     dgr.customer3 = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "客户4")
+                                                if (fieldByTag[AttributeRef.Tag] == "客户4")
                                                 {
                                                     dgr.customer4 = AttributeRef.TextString;
                                                 }
-                                                if (sltDg[AttributeRef.Tag] == "客户5")
+                                                if (fieldByTag[AttributeRef.Tag] == "客户5")
                                                 {
                                                     dgr.customer5 = AttributeRef.TextString;
                                                 }
@@ -194,7 +192,7 @@ namespace syteria
 
                             else if (RadioSplitGrid.Checked)
                             {
-                                string ss = "";
+                                string nameFromTexts = "";
                                 for (int i = 0; i < selectedTexts.Count; i++)
                                 {
                                     recText rect = selectedTexts[i];
@@ -207,11 +205,11 @@ namespace syteria
                                         // scales 1.0/0.15, the area runs from (336, 29.7) to
                                         // (420, 44.55).
                                         Point3d maxPoint = basePoint.Add(new Vector3d(width * rect.maxScaleX, height * rect.maxScaleY, 0));
-                                        double[] dsdae = maxPoint.ToArray();
-                                        double[] dstre = minPoint.ToArray();
+                                        double[] maxCorner = maxPoint.ToArray();
+                                        double[] minCorner = minPoint.ToArray();
                                         // Window selections only find what is on screen, so the
                                         // area is zoomed into view before the crossing selection.
-                                        acadApp.ZoomWindow(dsdae, dstre);
+                                        acadApp.ZoomWindow(maxCorner, minCorner);
                                         TypedValue[] values = new TypedValue[4] {
                             new TypedValue(-4,"<OR"),
                             new TypedValue(0, "MTEXT"),
@@ -236,14 +234,14 @@ namespace syteria
                                                     MText mtext = (MText)entity;
                                                     isMtextOrText = true;
                                                     txt = mtext.Text;
-                                                    ss += "_" + txt;
+                                                    nameFromTexts += "_" + txt;
                                                 }
                                                 else if (entity is DBText)
                                                 {
                                                     DBText dBText = (DBText)entity;
                                                     isMtextOrText = true;
                                                     txt = dBText.TextString;
-                                                    ss += "_" + txt;
+                                                    nameFromTexts += "_" + txt;
                                                 }
                                                 // This runs once for every selected object, so when
                                                 // an area holds several objects the last one read
@@ -290,18 +288,18 @@ namespace syteria
                                             // part keeps its place in the name. Areas reading "A",
                                             // nothing and "C" build "_A__C", which becomes "A__C"
                                             // below.
-                                            ss += "_";
+                                            nameFromTexts += "_";
                                         }
                                     }
                                 }
                                 // Removes only the first leading separator. Empty areas at the
                                 // start still leave separators in the name.
-                                ss = ss.StartsWith("_") ? ss.Substring(1) : ss;
+                                nameFromTexts = nameFromTexts.StartsWith("_") ? nameFromTexts.Substring(1) : nameFromTexts;
                                 // The text read from the areas replaces the source file name only
                                 // when suffixCheck is ticked. Otherwise the source name stays.
                                 if (suffixCheck.Checked)
                                 {
-                                    srcDwgNames = ss;
+                                    srcDwgNames = nameFromTexts;
                                 }
                             }
 
@@ -326,7 +324,6 @@ namespace syteria
                                 Database tempDatabase = new Database(true, false);
                                 try
                                 {
-                                    IdMapping idmap = new IdMapping();
                                     // The selected entities are copied with basePoint as the new
                                     // drawing's origin. Ignore keeps any record that already
                                     // exists in the new database instead of the source version,
