@@ -29,7 +29,6 @@ namespace syteria
         /// </summary>
         private void CollectDrawingInfo(drawingInfo drawingInfo, Point3d Start, Point3d End, int dID)
         {
-            string location = Assembly.GetExecutingAssembly().Location;
             Database database = HostApplicationServices.WorkingDatabase;
             Document document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             AcadApplication acadApplication = (AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
@@ -42,20 +41,19 @@ namespace syteria
                 {
                     using (DocumentLock documentLock = document.LockDocument())
                     {
-                        _ = (BlockTableRecord)transaction.GetObject(((BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
                         try
                         {
                             string text = "";
                             Point3d point3d = default(Point3d);
-                            double num = End.X - Start.X;
-                            double num2 = End.Y - Start.Y;
-                            bool flag = false;
-                            // A frame wider than it is tall sets flag, which later adds "-" before
+                            double width = End.X - Start.X;
+                            double height = End.Y - Start.Y;
+                            bool landscape = false;
+                            // A frame wider than it is tall sets landscape, which later adds "-" before
                             // the extension. Example: Start (0,0), End (420,297) gives width 420 >
-                            // height 297, so flag is true. A square frame leaves it false.
+                            // height 297, so landscape is true. A square frame leaves it false.
                             if (End.X - Start.X > End.Y - Start.Y)
                             {
-                                flag = true;
+                                landscape = true;
                             }
                             double[] point = Start.ToArray();
                             double[] point2 = End.ToArray();
@@ -102,11 +100,11 @@ namespace syteria
                                         continue;
                                     }
                                     BlockReference blockReference = (BlockReference)transaction.GetObject(objectId, OpenMode.ForRead);
-                                    string name2 = blockReference.Name;
+                                    string blockName = blockReference.Name;
                                     // The first four characters of the label are skipped. Contains
                                     // is a substring test, so any block whose name appears
                                     // anywhere in the rest of the label matches.
-                                    if (!blockNameLabel.Text.Substring(4).Contains(name2))
+                                    if (!blockNameLabel.Text.Substring(4).Contains(blockName))
                                     {
                                         continue;
                                     }
@@ -115,7 +113,6 @@ namespace syteria
                                     foreach (ObjectId item2 in attributeCollection)
                                     {
                                         AttributeReference attributeReference = (AttributeReference)transaction.GetObject(item2, OpenMode.ForRead);
-                                        attributeReference.Tag.Replace("<", "").Replace(">", "");
                                         // The indexer throws KeyNotFoundException for a tag
                                         // missing from the grid. That is not an AutoCAD exception,
                                         // so it skips the commit and ends in the outer catch,
@@ -187,12 +184,11 @@ namespace syteria
                                     {
                                         continue;
                                     }
-                                    Point3d point3d2 = default(Point3d);
-                                    point3d2 = Start.Add(new Vector3d(num * recText.minScaleX, num2 * recText.minScaleY, 0.0));
-                                    Point3d corner = Start.Add(new Vector3d(num * recText.maxScaleX, num2 * recText.maxScaleY, 0.0));
-                                    double[] point4 = corner.ToArray();
-                                    double[] point5 = point3d2.ToArray();
-                                    acadApplication.ZoomWindow(point4, point5);
+                                    Point3d minCorner = Start.Add(new Vector3d(width * recText.minScaleX, height * recText.minScaleY, 0.0));
+                                    Point3d maxCorner = Start.Add(new Vector3d(width * recText.maxScaleX, height * recText.maxScaleY, 0.0));
+                                    double[] maxCoords = maxCorner.ToArray();
+                                    double[] minCoords = minCorner.ToArray();
+                                    acadApplication.ZoomWindow(maxCoords, minCoords);
                                     // Group code -4 brackets the two entity-type (group 0) tests
                                     // into an OR, so either type passes the filter.
                                     TypedValue[] filterlist = new TypedValue[4]
@@ -203,8 +199,8 @@ namespace syteria
                                         new TypedValue(-4, "or>")
                                     };
                                     SelectionFilter filter = new SelectionFilter(filterlist);
-                                    bool flag2 = false;
-                                    PromptSelectionResult promptSelectionResult2 = editor.SelectCrossingWindow(CoordinateConverter.Wcs2Ucs(point3d2), CoordinateConverter.Wcs2Ucs(corner), filter);
+                                    bool foundText = false;
+                                    PromptSelectionResult promptSelectionResult2 = editor.SelectCrossingWindow(CoordinateConverter.Wcs2Ucs(minCorner), CoordinateConverter.Wcs2Ucs(maxCorner), filter);
                                     if (promptSelectionResult2.Status == PromptStatus.OK)
                                     {
                                         ObjectId[] objectIds2 = promptSelectionResult2.Value.GetObjectIds();
@@ -219,14 +215,14 @@ namespace syteria
                                             if (entity is MText)
                                             {
                                                 MText mText = (MText)entity;
-                                                flag2 = true;
+                                                foundText = true;
                                                 text2 = mText.Text;
                                                 text = text + "(桌ヽ洟苔絶増徒❤)" + text2;
                                             }
                                             else if (entity is DBText)
                                             {
                                                 DBText dBText = (DBText)entity;
-                                                flag2 = true;
+                                                foundText = true;
                                                 text2 = dBText.TextString;
                                                 text = text + "(桌ヽ洟苔絶増徒❤)" + text2;
                                             }
@@ -273,11 +269,11 @@ namespace syteria
                                     }
                                     else
                                     {
-                                        flag2 = false;
+                                        foundText = false;
                                     }
                                     // An empty cell still appends a separator, so each separated
                                     // position in text stays in the same order as selectedTexts.
-                                    if (!flag2)
+                                    if (!foundText)
                                     {
                                         text += "(桌ヽ洟苔絶増徒❤)";
                                     }
@@ -302,7 +298,7 @@ namespace syteria
                             // TextWatermark.Text is used as the output folder. The two forms of
                             // the name differ only by the orientation marker. With no folder
                             // chosen the record is still filled but no DWG is written.
-                            fileName = ((!flag) ? (TextWatermark.Text + "/" + fileName + ".dwg") : (TextWatermark.Text + "/" + fileName + "-.dwg"));
+                            fileName = ((!landscape) ? (TextWatermark.Text + "/" + fileName + ".dwg") : (TextWatermark.Text + "/" + fileName + "-.dwg"));
                             if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
                             {
                                 // The new database gets a default drawing skeleton and no
@@ -310,7 +306,6 @@ namespace syteria
                                 Database database2 = new Database(true, false);
                                 try
                                 {
-                                    new IdMapping();
                                     // Copies the selected objects into the new database, using
                                     // point3d (the origin) as the base point. Ignore keeps any
                                     // record already present in the target instead of replacing
