@@ -55,16 +55,16 @@ namespace syteria
                 options.AddAllowedClass(typeof(DBText), false);
                 while (picking)
                 {
-                    PromptEntityResult entity = editor.GetEntity(options);
+                    PromptEntityResult pick = editor.GetEntity(options);
                     // Cancelling any prompt inside the loop ends picking and keeps the records
                     // gathered so far. The loop has no other way out.
-                    if (entity.Status != PromptStatus.OK)
+                    if (pick.Status != PromptStatus.OK)
                     {
                         picking = false;
                         continue;
                     }
-                    Entity entity2 = (Entity)transaction.GetObject(entity.ObjectId, OpenMode.ForRead);
-                    Point3d pickedPoint = entity.PickedPoint;
+                    Entity entity = (Entity)transaction.GetObject(pick.ObjectId, OpenMode.ForRead);
+                    Point3d pickedPoint = pick.PickedPoint;
                     // The test uses the point where the text was clicked, not the text's own
                     // bounds. A text that starts inside the area but runs past it is still
                     // accepted.
@@ -82,14 +82,14 @@ namespace syteria
                     }
                     recText item = new recText();
                     string text = "";
-                    if (entity2 is MText)
+                    if (entity is MText)
                     {
-                        MText mText = (MText)entity2;
+                        MText mText = (MText)entity;
                         text = mText.Text;
                     }
-                    else if (entity2 is DBText)
+                    else if (entity is DBText)
                     {
-                        DBText dBText = (DBText)entity2;
+                        DBText dBText = (DBText)entity;
                         text = dBText.TextString;
                     }
                     bool flag = false;
@@ -125,25 +125,25 @@ namespace syteria
                         picking = false;
                         continue;
                     }
-                    Point3d value = promptPointResult.Value;
-                    PromptCornerOptions pco = new PromptCornerOptions(Language.GetString("PickRelativeTextPostionPointSecondHint"), value);
+                    Point3d boxFirst = promptPointResult.Value;
+                    PromptCornerOptions pco = new PromptCornerOptions(Language.GetString("PickRelativeTextPostionPointSecondHint"), boxFirst);
                     PromptPointResult corner = editor.GetCorner(pco);
                     if (corner.Status != PromptStatus.OK)
                     {
                         picking = false;
                         continue;
                     }
-                    Point3d value2 = corner.Value;
-                    Point3d point3d = new Point3d(Math.Min(value.X, value2.X), Math.Min(value.Y, value2.Y), 0.0);
-                    Point3d point3d2 = new Point3d(Math.Max(value.X, value2.X), Math.Max(value.Y, value2.Y), 0.0);
+                    Point3d boxSecond = corner.Value;
+                    Point3d boxMin = new Point3d(Math.Min(boxFirst.X, boxSecond.X), Math.Min(boxFirst.Y, boxSecond.Y), 0.0);
+                    Point3d boxMax = new Point3d(Math.Max(boxFirst.X, boxSecond.X), Math.Max(boxFirst.Y, boxSecond.Y), 0.0);
                     // Each corner is stored as a fraction of the page area, so it still applies to
                     // a page of another size or place. For a page area from (0,0) to (400,300) and
                     // a title box from (300,0) to (400,50), the fractions are minX 0.75, minY 0,
                     // maxX 1.0 and maxY about 0.167.
-                    item.minScaleX = (point3d.X - minPoint.X) / width;
-                    item.minScaleY = (point3d.Y - minPoint.Y) / height;
-                    item.maxScaleX = (point3d2.X - minPoint.X) / width;
-                    item.maxScaleY = (point3d2.Y - minPoint.Y) / height;
+                    item.minScaleX = (boxMin.X - minPoint.X) / width;
+                    item.minScaleY = (boxMin.Y - minPoint.Y) / height;
+                    item.maxScaleX = (boxMax.X - minPoint.X) / width;
+                    item.maxScaleY = (boxMax.Y - minPoint.Y) / height;
                     list.Add(item);
                 }
             }
@@ -252,15 +252,15 @@ namespace syteria
                 }
                 else if (RadioFileList.Checked)
                 {
-                    foreach (ListViewItem item3 in FileListView.Items)
+                    foreach (ListViewItem fileItem in FileListView.Items)
                     {
-                        string text = item3.Text;
+                        string path = fileItem.Text;
                         // Paths that no longer exist are skipped without a message.
-                        if (System.IO.File.Exists(text))
+                        if (System.IO.File.Exists(path))
                         {
                             // The third argument is the password. The second opens the file
                             // read-only.
-                            drawingDocument = acadApplication.Documents.Open(text, (object)true, (object)"");
+                            drawingDocument = acadApplication.Documents.Open(path, true, "");
                             acadApplication.ZoomExtents();
                             if (RadioWholeExtents.Checked)
                             {
