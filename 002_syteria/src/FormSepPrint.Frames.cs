@@ -32,7 +32,6 @@ namespace syteria
             using (Transaction transaction = database.TransactionManager.StartTransaction())
             {
                
-                    BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
                     BlockTableRecord spaceRecord = (BlockTableRecord)transaction.GetObject(database.CurrentSpaceId, OpenMode.ForRead);
                     List<Autodesk.AutoCAD.DatabaseServices.Line> lines = new List<Autodesk.AutoCAD.DatabaseServices.Line>();
                     SeperateClass seperateClass = new SeperateClass();
@@ -106,12 +105,12 @@ namespace syteria
                             continue;
                         }
                         Autodesk.AutoCAD.DatabaseServices.Line line = lines[i];
-                        bool volumnIsZero = false;
+                        bool baseIsVertical = false;
                         // The base counts as vertical when its X span is under 0.1; otherwise it
                         // is treated as horizontal.
                         if (Math.Abs(line.StartPoint.X - line.EndPoint.X) < 0.1)
                         {
-                            volumnIsZero = true;
+                            baseIsVertical = true;
                         }
                         Autodesk.AutoCAD.DatabaseServices.Line linesRightToLeft = null;
                         Autodesk.AutoCAD.DatabaseServices.Line linesBottomToTop = null;
@@ -148,11 +147,11 @@ namespace syteria
                                 }
                                 // Only a line perpendicular to the base counts as a side:
                                 // horizontal for a vertical base, vertical for a horizontal one.
-                                if (volumnIsZero && Math.Abs(tagLines.StartPoint.Y - tagLines.EndPoint.Y) < 0.01)
+                                if (baseIsVertical && Math.Abs(tagLines.StartPoint.Y - tagLines.EndPoint.Y) < 0.01)
                                 {
                                     linesRightToLeft = tagLines;
                                 }
-                                else if (!volumnIsZero && Math.Abs(tagLines.StartPoint.X - tagLines.EndPoint.X) < 0.01)
+                                else if (!baseIsVertical && Math.Abs(tagLines.StartPoint.X - tagLines.EndPoint.X) < 0.01)
                                 {
                                     linesRightToLeft = tagLines;
                                 }
@@ -171,11 +170,11 @@ namespace syteria
                                 {
                                     linesBottomToTopM = tagLines.StartPoint;
                                 }
-                                if (volumnIsZero && Math.Abs(tagLines.StartPoint.Y - tagLines.EndPoint.Y) < 0.01)
+                                if (baseIsVertical && Math.Abs(tagLines.StartPoint.Y - tagLines.EndPoint.Y) < 0.01)
                                 {
                                     linesBottomToTop = tagLines;
                                 }
-                                else if (!volumnIsZero && Math.Abs(tagLines.StartPoint.X - tagLines.EndPoint.X) < 0.01)
+                                else if (!baseIsVertical && Math.Abs(tagLines.StartPoint.X - tagLines.EndPoint.X) < 0.01)
                                 {
                                     linesBottomToTop = tagLines;
                                 }
@@ -194,7 +193,7 @@ namespace syteria
                         // for a vertical base and the same Y for a horizontal one, within 0.1. For
                         // example, base (0,0)-(0,100) with sides ending at (200,0) and (200,100)
                         // passes, but ending at (200,0) and (190,100) fails.
-                        if ((volumnIsZero && Math.Abs(linesRightToLeftM.X - linesBottomToTopM.X) >= 0.1) || (!volumnIsZero && Math.Abs(linesRightToLeftM.Y - linesBottomToTopM.Y) >= 0.1))
+                        if ((baseIsVertical && Math.Abs(linesRightToLeftM.X - linesBottomToTopM.X) >= 0.1) || (!baseIsVertical && Math.Abs(linesRightToLeftM.Y - linesBottomToTopM.Y) >= 0.1))
                         {
                             continue;
                         }
