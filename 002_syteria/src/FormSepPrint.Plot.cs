@@ -44,7 +44,7 @@ namespace syteria
                 string[] currentMediaNameList = (string[])document.ActiveLayout.GetCanonicalMediaNames();
                 // Becomes true only when the first pass below finds a media name with the wanted
                 // orientation; otherwise the fallback pass runs.
-                bool canSave = false;
+                bool mediaFound = false;
 
                 // Upper-cased so the driver-name checks below match regardless of case.
                 String devicename = ComboTarget.Text.Trim().ToUpper();
@@ -130,7 +130,7 @@ namespace syteria
                                     }
                                    
                                     document.ActiveLayout.CanonicalMediaName = s;
-                                    canSave = true;
+                                    mediaFound = true;
                                     break;
                                 }
 
@@ -138,7 +138,7 @@ namespace syteria
                             // Fallback, used only for a landscape drawing: take the first PORTRAIT
                             // media and rotate it 270°. A portrait drawing with no match keeps the
                             // current media and gets 0°.
-                            if (!canSave)
+                            if (!mediaFound)
                             {
                                 foreach (string s in currentMediaNameList)
                                 {
@@ -194,14 +194,14 @@ namespace syteria
                                 if (s.Contains(sizeOrientation))
                                 {
                                     document.ActiveLayout.CanonicalMediaName = s;
-                                    canSave = true;
+                                    mediaFound = true;
                                     break;
                                 }
 
                             }
                             // This fallback only changes the media; the rotation below still comes
                             // from isLandscape alone.
-                            if (!canSave)
+                            if (!mediaFound)
                             {
                                 foreach (string s in currentMediaNameList)
                                 {
@@ -300,7 +300,7 @@ namespace syteria
                 catch
                 {
                 }
-                ((Autodesk.AutoCAD.Interop.AcadPlot)document.Plot).DisplayPlotPreview(Autodesk.AutoCAD.Interop.Common.AcPreviewMode.acPartialPreview);
+                document.Plot.DisplayPlotPreview(Autodesk.AutoCAD.Interop.Common.AcPreviewMode.acPartialPreview);
 
                 return true;
             }
@@ -330,7 +330,7 @@ namespace syteria
                 // The device must be set before its media list is read.
                 document.ActiveLayout.ConfigName = ComboTarget.Text;
                 string[] currentMediaNameList = (string[])document.ActiveLayout.GetCanonicalMediaNames();
-                bool canSave = false;
+                bool mediaFound = false;
 
                 String devicename = ComboTarget.Text.Trim().ToUpper();
                 // Unlike the preview, orientation here does not come from picked corners.
@@ -399,12 +399,12 @@ namespace syteria
                                     }
                                    
                                     document.ActiveLayout.CanonicalMediaName = s;
-                                    canSave = true;
+                                    mediaFound = true;
                                     break;
                                 }
 
                             }
-                            if (!canSave)
+                            if (!mediaFound)
                             {
                                 foreach (string s in currentMediaNameList)
                                 {
@@ -456,12 +456,12 @@ namespace syteria
                                 if (s.Contains(sizeOrientation))
                                 {
                                     document.ActiveLayout.CanonicalMediaName = s;
-                                    canSave = true;
+                                    mediaFound = true;
                                     break;
                                 }
 
                             }
-                            if (!canSave)
+                            if (!mediaFound)
                             {
                                 foreach (string s in currentMediaNameList)
                                 {
@@ -551,8 +551,8 @@ namespace syteria
                 catch
                 {
                 }
-                ((Autodesk.AutoCAD.Interop.AcadPlot)document.Plot).QuietErrorMode = true;
-                ((Autodesk.AutoCAD.Interop.AcadPlot)document.Plot).NumberOfCopies = copies;
+                document.Plot.QuietErrorMode = true;
+                document.Plot.NumberOfCopies = copies;
                 // Reloads the device information after the device and media changes above, before
                 // the plot is sent.
                 document.ActiveLayout.RefreshPlotDeviceInfo();
@@ -568,7 +568,7 @@ namespace syteria
                         // extension: "A101.dwg" becomes "A101.pdf". A file name shorter than four
                         // characters throws, and the method returns false.
                         String filename = OutputDirectoryBox.Text + "\\" + fileinfo.Name.Substring(0, fileinfo.Name.Length - 4) + ".pdf";
-                        return ((Autodesk.AutoCAD.Interop.AcadPlot)document.Plot).PlotToFile(filename, ComboTarget.Text);
+                        return document.Plot.PlotToFile(filename, ComboTarget.Text);
 
                     }
                     else if (ComboTarget.Text.Trim().ToUpper().Contains("PDF995"))
@@ -576,25 +576,25 @@ namespace syteria
                         FileInfo fileinfo = new System.IO.FileInfo(document.FullName);
                         String filename = OutputDirectoryBox.Text + "\\" + fileinfo.Name.Substring(0, fileinfo.Name.Length - 4) + ".prn";
 
-                        return ((Autodesk.AutoCAD.Interop.AcadPlot)document.Plot).PlotToFile(filename, ComboTarget.Text);
+                        return document.Plot.PlotToFile(filename, ComboTarget.Text);
                     }
                     else if (ComboTarget.Text.Trim().ToUpper().Contains("AUTODESK PDF"))
                     {
                         FileInfo fileinfo = new System.IO.FileInfo(document.FullName);
                         String filename = OutputDirectoryBox.Text + "\\" + fileinfo.Name.Substring(0, fileinfo.Name.Length - 4) + ".ps";
 
-                        return ((Autodesk.AutoCAD.Interop.AcadPlot)document.Plot).PlotToFile(filename, ComboTarget.Text);
+                        return document.Plot.PlotToFile(filename, ComboTarget.Text);
                     }
                     else
                     {
 
                         // Any other device ignores the output folder and plots directly.
-                        return ((Autodesk.AutoCAD.Interop.AcadPlot)document.Plot).PlotToDevice(ComboTarget.Text);
+                        return document.Plot.PlotToDevice(ComboTarget.Text);
                     }
                 }
                 else
                 {
-                    return ((Autodesk.AutoCAD.Interop.AcadPlot)document.Plot).PlotToDevice(ComboTarget.Text);
+                    return document.Plot.PlotToDevice(ComboTarget.Text);
                 }
 
             }
