@@ -45,8 +45,8 @@ namespace syteria
                 thisDrawing.ActiveLayout.ConfigName = ComboTarget.Text;
                 string[] media;
                 media = (string[])thisDrawing.ActiveLayout.GetCanonicalMediaNames();
-                bool fixpaper = false;
-                string tmp = ComboTarget.Text.Trim().ToUpper();
+                bool mediaFound = false;
+                string deviceName = ComboTarget.Text.Trim().ToUpper();
 
                 bool landscape = false;
                 // A window wider than it is tall counts as landscape. A square window counts as
@@ -60,7 +60,7 @@ namespace syteria
                 {
                     // File targets follow the shape of the paper. Other devices, in the else
                     // branch, rotate every landscape window by 270 whatever the paper.
-                    if (tmp.Contains("PDF") || tmp.Contains("D2PDF") || tmp.Contains("FILEDD") || tmp.Contains("BLUEBEAM"))
+                    if (deviceName.Contains("PDF") || deviceName.Contains("D2PDF") || deviceName.Contains("FILEDD") || deviceName.Contains("BLUEBEAM"))
                     {
                         if (UsePaperSizeCheck.Checked)
                         {
@@ -82,7 +82,7 @@ namespace syteria
                             }
 
                         }else{
-                        bool fixScale = false;
+                        bool rotate270 = false;
 
                         // Landscape windows look for A3 and portrait windows for A4, taking the
                         // first media name that contains the label.
@@ -106,28 +106,28 @@ namespace syteria
                                 else if (type == "A4" && o.Contains("210") && o.Contains("297") && o.IndexOf("297") < o.IndexOf("210")) continue;
                                 
                                 thisDrawing.ActiveLayout.CanonicalMediaName = o;
-                                fixpaper = true;
+                                mediaFound = true;
                                 break;
                             }
                         }
                         // No suitable A3 or A4 was found. A landscape window then falls back to
                         // the first A4 name and is rotated 270 to fit. A portrait window keeps the
                         // current media.
-                        if (!fixpaper)
+                        if (!mediaFound)
                         {
                             foreach (string o in media)
                             {
                                 if (o.Contains("A4") && landscape)
                                 {
-                                    fixScale = true;
+                                    rotate270 = true;
                                     thisDrawing.ActiveLayout.CanonicalMediaName = o;
                                     break;
                                 }
                             }
                         }
-                        // fixScale is set only by the A4 fallback. Every other case, including no
+                        // rotate270 is set only by the A4 fallback. Every other case, including no
                         // media change at all, plots at 0.
-                        if (fixScale)
+                        if (rotate270)
                         {
                             thisDrawing.ActiveLayout.PlotRotation = Autodesk.AutoCAD.Interop.Common.AcPlotRotation.ac270degrees;
                         }
@@ -157,11 +157,11 @@ namespace syteria
                                 if (o.Contains(type))
                                 {
                                     thisDrawing.ActiveLayout.CanonicalMediaName = o;
-                                    fixpaper = true;
+                                    mediaFound = true;
                                     break;
                                 }
                             }
-                            if (!fixpaper)
+                            if (!mediaFound)
                             {
                                 foreach (string o in media)
                                 {
@@ -190,26 +190,26 @@ namespace syteria
                     // false.
                     thisDrawing.ActiveLayout.CanonicalMediaName = PaperSizeCombo.Text;
                     string size = PaperSizeCombo.Text;
-                    // SW stays true for every size other than A3 or A4. For those two it is true
+                    // longSideFirst stays true for every size other than A3 or A4. For those two it is true
                     // only when the short side appears after the long side in the name. If a name
-                    // holds neither number, both IndexOf calls return -1 and SW is false.
-                    bool SW = true;
+                    // holds neither number, both IndexOf calls return -1 and longSideFirst is false.
+                    bool longSideFirst = true;
                     if (size.Contains("A3"))
                     {
-                        SW = false;
-                        if (size.IndexOf("297") > size.IndexOf("420")) SW = true;
+                        longSideFirst = false;
+                        if (size.IndexOf("297") > size.IndexOf("420")) longSideFirst = true;
                     }
                     else
                         if (size.Contains("A4"))
                         {
-                            SW = false;
-                            if (size.IndexOf("210") > size.IndexOf("297")) SW = true;
+                            longSideFirst = false;
+                            if (size.IndexOf("210") > size.IndexOf("297")) longSideFirst = true;
                         }
                     // With neither rotation radio checked, the layout keeps whatever rotation it
                     // already had.
                     if (Rotate0Radio.Checked)
                     {
-                        if (SW)
+                        if (longSideFirst)
                             thisDrawing.ActiveLayout.PlotRotation = Autodesk.AutoCAD.Interop.Common.AcPlotRotation.ac0degrees;
                         else
                             thisDrawing.ActiveLayout.PlotRotation = Autodesk.AutoCAD.Interop.Common.AcPlotRotation.ac270degrees;
@@ -217,7 +217,7 @@ namespace syteria
                     else
                         if (Rotate90Radio.Checked)
                         {
-                            if (SW)
+                            if (longSideFirst)
                                 thisDrawing.ActiveLayout.PlotRotation = Autodesk.AutoCAD.Interop.Common.AcPlotRotation.ac270degrees;
                             else
                                 thisDrawing.ActiveLayout.PlotRotation = Autodesk.AutoCAD.Interop.Common.AcPlotRotation.ac0degrees;
@@ -383,18 +383,18 @@ namespace syteria
             {
                 foreach (string file in fileDialog.FileNames)
                 {
-                    bool flag = false;
+                    bool listed = false;
                     // Duplicates are detected by exact, case-sensitive path comparison. The same
                     // file picked again is not added twice.
                     for (int i = 0; i < FileListView.Items.Count; i++)
                     {
                         if (FileListView.Items[i].Text.Equals(file))
                         {
-                            flag = true;
+                            listed = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!listed)
                     {
                         FileListView.Items.Add(file);
                     }
@@ -484,8 +484,8 @@ namespace syteria
         private void RefreshMediaNames(object sender, EventArgs e)
         {
    
-            AcadDocument thisDrawing = (AcadDocument)acadApplication.ActiveDocument;
-            AcadLayout currentPaperSpace = (AcadLayout)thisDrawing.ActiveLayout;
+            AcadDocument thisDrawing = acadApplication.ActiveDocument;
+            AcadLayout currentPaperSpace = thisDrawing.ActiveLayout;
             // Requires a selected target. With SelectedIndex at -1 the indexer throws.
             currentPaperSpace.ConfigName = ComboTarget.Items[ComboTarget.SelectedIndex].ToString();
             string[] media;
