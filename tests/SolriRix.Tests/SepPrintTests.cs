@@ -15,8 +15,8 @@ using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
 namespace SolriRix.Tests
 {
     /// <summary>
-    /// FormSepPrint (jobs 6-10) built as its command builds it after a sign-in, on drawings in the
-    /// stand-in's format, through its own handlers; ClassPrint.Plot (job 13) and the rules behind them.
+    /// FormSepPrint built as its command builds it after a sign-in, on drawings in the
+    /// stand-in's format, through its own handlers; ClassPrint.Plot and the rules behind them.
     /// </summary>
     public class SepPrintTests : IDisposable
     {
