@@ -44,7 +44,7 @@ namespace syteria
                         try
                         {
                             string text = "";
-                            Point3d point3d = default(Point3d);
+                            Point3d basePoint = default(Point3d);
                             double width = End.X - Start.X;
                             double height = End.Y - Start.Y;
                             bool landscape = false;
@@ -55,11 +55,11 @@ namespace syteria
                             {
                                 landscape = true;
                             }
-                            double[] point = Start.ToArray();
-                            double[] point2 = End.ToArray();
+                            double[] startCoords = Start.ToArray();
+                            double[] endCoords = End.ToArray();
                             // Crossing-window selection only finds entities visible on screen, so
                             // the frame is zoomed into view before selecting.
-                            acadApplication.ZoomWindow(point, point2);
+                            acadApplication.ZoomWindow(startCoords, endCoords);
                             ObjectIdCollection objectIdCollection = new ObjectIdCollection();
                             // Editor selection takes UCS points, while Start and End are WCS, so
                             // both corners are converted first.
@@ -307,10 +307,10 @@ namespace syteria
                                 try
                                 {
                                     // Copies the selected objects into the new database, using
-                                    // point3d (the origin) as the base point. Ignore keeps any
+                                    // basePoint (the origin) as the base point. Ignore keeps any
                                     // record already present in the target instead of replacing
                                     // it.
-                                    database.Wblock(database2, objectIdCollection, point3d, DuplicateRecordCloning.Ignore);
+                                    database.Wblock(database2, objectIdCollection, basePoint, DuplicateRecordCloning.Ignore);
                                     // Its objects open through a transaction of its own.
                                     using Transaction transaction2 = database2.TransactionManager.StartTransaction();
                                     // Text styles that Wblock carried over are overwritten with
