@@ -295,7 +295,7 @@ namespace syteria
                 // whatever style sheet the layout already had.
                 try
                 {
-                    document.ActiveLayout.StyleSheet = acadIniFile();
+                    document.ActiveLayout.StyleSheet = PlotStyleTable();
                 }
                 catch
                 {
@@ -546,7 +546,7 @@ namespace syteria
 
                 try
                 {
-                    document.ActiveLayout.StyleSheet = acadIniFile();
+                    document.ActiveLayout.StyleSheet = PlotStyleTable();
                 }
                 catch
                 {

@@ -140,7 +140,7 @@ namespace syteria
         /// <summary>
         /// The plot style table the plug-in plots with (ClassPrint and the window plot use the same).
         /// </summary>
-        private string acadIniFile()
+        private string PlotStyleTable()
         {
             return "monochrome.ctb";
         }
