@@ -85,9 +85,9 @@ namespace syteria
             {
                 this.acadApp = Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication as AcadApplication;
                 AcadLayout activeLayout = this.acadApp.ActiveDocument.ActiveLayout;
-                string[] cur = (string[]) activeLayout.GetPlotDeviceNames();
+                string[] deviceNames = (string[]) activeLayout.GetPlotDeviceNames();
                 this.cmbPlotConfigName.Items.Clear();
-                foreach (string str in cur)
+                foreach (string str in deviceNames)
                     this.cmbPlotConfigName.Items.Add(str);
                 // Setting SelectedIndex raises cmbPlotConfigName_SelectedIndexChanged, which fills
                 // the media list through acadApp, so acadApp must be assigned first. With no plot
@@ -246,33 +246,33 @@ namespace syteria
                             // and rotated 270°. Otherwise rotation is 0°, and with no match the
                             // media is left as it was.
                             bool fallbackA3 = false;
-                            string str1 = "ISO_A4";
+                            string wantedSize = "ISO_A4";
                             if (!drawingHorizontal)
-                                str1 = "ISO_A3";
-                            foreach (string str2 in canonicalMediaNames)
+                                wantedSize = "ISO_A3";
+                            foreach (string mediaName in canonicalMediaNames)
                             {
-                                if (str2.Contains(str1))
+                                if (mediaName.Contains(wantedSize))
                                 {
-                                    if (str1 == "ISO_A4")
+                                    if (wantedSize == "ISO_A4")
                                     {
-                                        if (str2.Contains("竖") && str2.Contains("横") && str2.IndexOf("横") < str2.IndexOf("竖"))
+                                        if (mediaName.Contains("竖") && mediaName.Contains("横") && mediaName.IndexOf("横") < mediaName.IndexOf("竖"))
                                             continue;
                                     }
-                                    else if (str1 == "ISO_A3" && str2.Contains("竖") && str2.Contains("横") && str2.IndexOf("横") < str2.IndexOf("竖"))
+                                    else if (wantedSize == "ISO_A3" && mediaName.Contains("竖") && mediaName.Contains("横") && mediaName.IndexOf("横") < mediaName.IndexOf("竖"))
                                         continue;
-                                    dwg.ActiveLayout.CanonicalMediaName = str2;
+                                    dwg.ActiveLayout.CanonicalMediaName = mediaName;
                                     mediaFound = true;
                                     break;
                                 }
                             }
                             if (!mediaFound)
                             {
-                                foreach (string str2 in canonicalMediaNames)
+                                foreach (string mediaName in canonicalMediaNames)
                                 {
-                                    if (str2.Contains("ISO_A3") & drawingHorizontal)
+                                    if (mediaName.Contains("ISO_A3") & drawingHorizontal)
                                     {
                                         fallbackA3 = true;
-                                        dwg.ActiveLayout.CanonicalMediaName = str2;
+                                        dwg.ActiveLayout.CanonicalMediaName = mediaName;
                                         break;
                                     }
                                 }
@@ -298,22 +298,22 @@ namespace syteria
                         string wantedSize = "ISO_A4";
                         if (!drawingHorizontal)
                             wantedSize = "ISO_A3";
-                        foreach (string upper1 in canonicalMediaNames)
+                        foreach (string mediaName in canonicalMediaNames)
                         {
-                            if (upper1.Contains(wantedSize))
+                            if (mediaName.Contains(wantedSize))
                             {
-                                dwg.ActiveLayout.CanonicalMediaName = upper1;
+                                dwg.ActiveLayout.CanonicalMediaName = mediaName;
                                 mediaFound = true;
                                 break;
                             }
                         }
                         if (!mediaFound)
                         {
-                            foreach (string upper1 in canonicalMediaNames)
+                            foreach (string mediaName in canonicalMediaNames)
                             {
-                                if (upper1.Contains("ISO_A3") & drawingHorizontal)
+                                if (mediaName.Contains("ISO_A3") & drawingHorizontal)
                                 {
-                                    dwg.ActiveLayout.CanonicalMediaName = upper1;
+                                    dwg.ActiveLayout.CanonicalMediaName = mediaName;
                                     break;
                                 }
                             }
@@ -529,9 +529,9 @@ namespace syteria
             // not only in this form.
             AcadLayout activeLayout = this.acadApp.ActiveDocument.ActiveLayout;
             activeLayout.ConfigName = this.cmbPlotConfigName.Items[this.cmbPlotConfigName.SelectedIndex].ToString();
-            string[] cur = (string[]) activeLayout.GetCanonicalMediaNames();
+            string[] mediaNames = (string[]) activeLayout.GetCanonicalMediaNames();
             this.cmbCanonicalMediaName.Items.Clear();
-            foreach (string str in cur)
+            foreach (string str in mediaNames)
             {
                 // Only media whose names contain A1, A3 or A4 are offered.
                 if (str.Contains("A3") || str.Contains("A4") || (str.Contains("A1") || str.Contains("ISO_A4")) || str.Contains("ISO_A3"))
