@@ -196,35 +196,35 @@ namespace syteria
 					// and is caught, giving false. Lowercase "x" is not matched.
 					framesize = framesize.Substring(framesize.IndexOf("X") + 1, framesize.IndexOf("m") - framesize.IndexOf("X"));
 					int num = 0;
-					string text = "";
+					string firstNumber = "";
 					// The first number must start right at the cut; a leading non-digit leaves
-					// text empty and the result false.
+					// firstNumber empty and the result false.
 					for (; num < framesize.Length; num++)
 					{
 						if ((framesize[num] > '9' || framesize[num] < '0') && framesize[num] != '.')
 						{
 							break;
 						}
-						text += framesize[num];
+						firstNumber += framesize[num];
 					}
-					string text2 = "";
+					string secondNumber = "";
 					// Skips any separator, then reads the second number up to the next non-digit.
 					for (; num < framesize.Length; num++)
 					{
 						if ((framesize[num] <= '9' && framesize[num] >= '0') || framesize[num] == '.')
 						{
-							text2 += framesize[num];
+							secondNumber += framesize[num];
 						}
-						else if (text2 != "")
+						else if (secondNumber != "")
 						{
 							break;
 						}
 					}
-					if (text != "" && text2 != "")
+					if (firstNumber != "" && secondNumber != "")
 					{
-						double result2 = 0.0;
-						double result3 = 0.0;
-						if (double.TryParse(text, out result2) && double.TryParse(text2, out result3) && result2 > result3)
+						double first = 0.0;
+						double second = 0.0;
+						if (double.TryParse(firstNumber, out first) && double.TryParse(secondNumber, out second) && first > second)
 						{
 							return true;
 						}
