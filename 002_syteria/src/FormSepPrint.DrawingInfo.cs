@@ -15,7 +15,6 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Interop;
 using App = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.Geometry;
-using RXClass = Autodesk.AutoCAD.Runtime.RXObject;
 namespace syteria
 {
     /// <summary>
