@@ -21,7 +21,7 @@ namespace syteria
             List<string> filterNames = new List<string>();
             // The listed block names only act as a filter when this box is ticked; otherwise the
             // list stays empty.
-            if (checkOptionEnabled.Checked==true)
+            if (namedBlocksCheck.Checked==true)
             {
                 foreach (ListViewItem item in blockListView.Items)
                 {
@@ -45,7 +45,7 @@ namespace syteria
                             string blockName = blockRecord.Name;
                             // The automatic name match takes priority: while it is ticked, the
                             // user's block list is never consulted.
-                            if (autoNumberCheck.Checked == true)
+                            if (a0ToA4BlocksCheck.Checked == true)
                             {
                                 
                                 // This is a plain substring test, so any block whose name contains
@@ -58,7 +58,7 @@ namespace syteria
                                 
 
                             }
-                            else if (checkOptionEnabled.Checked == true && filterNames.Contains(blockName))
+                            else if (namedBlocksCheck.Checked == true && filterNames.Contains(blockName))
                             {
                                 
                                 Extents3d extents3D = seperateClass.getExtents(blockReference);
@@ -71,7 +71,7 @@ namespace syteria
                         {
                             // Polylines are only considered while this box is ticked; the other
                             // branches do not depend on it.
-                            if (fitToPageCheck.Checked==true)
+                            if (rectanglePolylinesCheck.Checked==true)
                             {
                                 Autodesk.AutoCAD.DatabaseServices.Polyline polyline = (Autodesk.AutoCAD.DatabaseServices.Polyline)entity;
                                 if (IsRectangle(polyline))

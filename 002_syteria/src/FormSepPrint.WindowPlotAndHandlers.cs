@@ -290,25 +290,25 @@ namespace syteria
         /// CheckedChanged also fires on unchecking, so this handler acts only for the radio that
         /// became checked.
         /// </summary>
-        private void OnNoSetupChecked(object sender, EventArgs e)
+        private void OnWholeExtentsChecked(object sender, EventArgs e)
         {
             if (RadioWholeExtents.Checked)
             {
                 framesGroup.Enabled = false;
-                groupPlotSetup.Enabled = false;
+                groupFrameRecognition.Enabled = false;
             }
         }
 
         /// <summary>
         /// The frames group is re-enabled only when its option box is also checked, keeping it in
-        /// step with OnPlotOptionChanged.
+        /// step with OnNamedBlocksChanged.
         /// </summary>
-        private void OnSetupChecked(object sender, EventArgs e)
+        private void OnByFrameChecked(object sender, EventArgs e)
         {
-            if (portraitRadio.Checked)
+            if (byFrameRadio.Checked)
             {
-                groupPlotSetup.Enabled = true;
-                if (checkOptionEnabled.Checked)
+                groupFrameRecognition.Enabled = true;
+                if (namedBlocksCheck.Checked)
                     framesGroup.Enabled = true;
 
             }
@@ -317,9 +317,9 @@ namespace syteria
         }
      
 
-        private void OnPlotOptionChanged(object sender, EventArgs e)
+        private void OnNamedBlocksChanged(object sender, EventArgs e)
         {
-            if (checkOptionEnabled.Checked)
+            if (namedBlocksCheck.Checked)
             {
                 framesGroup.Enabled = true;
             }
@@ -357,7 +357,7 @@ namespace syteria
             }
         }
 
-        private void OnNoOutputFolderChecked(object sender, EventArgs e)
+        private void OnActiveDrawingChecked(object sender, EventArgs e)
         {
             if (RadioActiveDrawing.Checked)
             {
@@ -365,7 +365,7 @@ namespace syteria
             }
         }
 
-        private void OnOutputFolderChecked(object sender, EventArgs e)
+        private void OnFileListChecked(object sender, EventArgs e)
         {
             if (RadioFileList.Checked)
             {
@@ -461,7 +461,7 @@ namespace syteria
             }
         }
 
-        private void OnPlotButtonClick(object sender, EventArgs e)
+        private void OnPreviewButtonClick(object sender, EventArgs e)
         {
             RunSeparatePrint();
         }

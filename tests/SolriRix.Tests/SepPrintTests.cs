@@ -185,8 +185,8 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal(new[] { "0,0 420,297", "2000,0 2420,297", "3000,0 3420,297" }, Frames_().Select(Box));
 
             // Listed blocks: the pick fills the list once per name.
-            Check("autoNumberCheck", false);
-            Check("checkOptionEnabled", true);
+            Check("a0ToA4BlocksCheck", false);
+            Check("namedBlocksCheck", true);
             Assert.True(Get<GroupBox>("framesGroup").Enabled);
             Answers("20 1100,100", "20 1100,100", "10 200,200", "");
             Click("OnPickBlockNameClick");
@@ -209,9 +209,9 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Single(files.Items);
 
             // Without polylines only the line rectangle is left; a manual frame is a polyline found again.
-            Check("fitToPageCheck", false);
+            Check("rectanglePolylinesCheck", false);
             Assert.Equal(new[] { "3000,0 3420,297" }, Frames_().Select(Box));
-            Check("fitToPageCheck", true);
+            Check("rectanglePolylinesCheck", true);
             Answers("5420,297", "5000,0");
             Click("OnAddFrameManuallyClick");
             Assert.Contains("5000,0 5420,297", Frames_().Select(Box));
@@ -233,8 +233,8 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Check("UsePaperSizeCheck", true);
             Get<ComboBox>("PaperSizeCombo").SelectedItem = "ISO_A3_(420.00_x_297.00_MM)";
             Check("RadioWholeExtents", true);
-            Assert.False(Get<GroupBox>("groupPlotSetup").Enabled);
-            Click("OnPlotButtonClick");
+            Assert.False(Get<GroupBox>("groupFrameRecognition").Enabled);
+            Click("OnPreviewButtonClick");
             var r = Spooled();
             Assert.Single(r);
             Assert.StartsWith("[preview] acFullPreview", r[0]);
@@ -242,8 +242,8 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal("ISO_A3_(420.00_x_297.00_MM) 270", Plotted(r[0]));
             Assert.True(form.Visible);
 
-            Check("portraitRadio", true);
-            Click("OnPlotButtonClick");
+            Check("byFrameRadio", true);
+            Click("OnPreviewButtonClick");
             r = Spooled();
             Assert.Equal(2, r.Count);
             Assert.All(r, x => Assert.StartsWith("[preview] acPartialPreview", x));
@@ -257,11 +257,11 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             files.Items.Add(Path.Combine(dir, "plan.dwg"));
             files.Items.Add(Path.Combine(dir, "missing.dwg"));
             files.Items.Add(second);
-            Click("OnPlotButtonClick");
+            Click("OnPreviewButtonClick");
             r = Spooled();
             Assert.Equal(new[] { "plan.dwg", "plan.dwg", "second.dwg", "second.dwg" }, r.Select(x => Path.GetFileName(Field(x, "drawing"))));
             Check("RadioWholeExtents", true);
-            Click("OnPlotButtonClick");
+            Click("OnPreviewButtonClick");
             r = Spooled();
             Assert.Equal(new[] { "plan.dwg", "second.dwg" }, r.Select(x => Path.GetFileName(Field(x, "drawing"))));
             Assert.All(r, x => Assert.StartsWith("[preview] acFullPreview", x));
@@ -346,7 +346,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             // Grid mode per frame: the number and name cells picked in a reference frame and given their
             // fields; each frame of a row of four is named from its own cells and has its info row.
             AcApp.DocumentManager.Open(Write(Sheets(4), "sheets.dwg"));
-            Check("portraitRadio", true);
+            Check("byFrameRadio", true);
             Check("CheckExportInfo", true);
             Check("RadioSplitGrid", true);
             Check("suffixCheck", true);
@@ -474,11 +474,11 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Check("RadioFileList", true);
             Check("RadioActiveDrawing", true);
             Assert.False(Get<GroupBox>("filesGroup").Enabled);
-            Check("checkOptionEnabled", true);
+            Check("namedBlocksCheck", true);
             Check("RadioWholeExtents", true);
-            Assert.False(Get<GroupBox>("framesGroup").Enabled || Get<GroupBox>("groupPlotSetup").Enabled);
-            Check("portraitRadio", true);
-            Assert.True(Get<GroupBox>("framesGroup").Enabled && Get<GroupBox>("groupPlotSetup").Enabled);
+            Assert.False(Get<GroupBox>("framesGroup").Enabled || Get<GroupBox>("groupFrameRecognition").Enabled);
+            Check("byFrameRadio", true);
+            Assert.True(Get<GroupBox>("framesGroup").Enabled && Get<GroupBox>("groupFrameRecognition").Enabled);
             Click("OnCancelClick");
             Assert.True(form.IsDisposed);
         }
