@@ -307,17 +307,17 @@ namespace syteria
                             if (isHorizontal)
                             {
                                 //横视角下
-                                srcDwgNames = TextWatermark.Text + '/' + srcDwgNames + ".dwg";
+                                srcDwgNames = TextDwgFolder.Text + '/' + srcDwgNames + ".dwg";
                             }
                             else
                             {
                                 //纵视角下
-                                srcDwgNames = TextWatermark.Text + '/' + srcDwgNames + ".dwg";
+                                srcDwgNames = TextDwgFolder.Text + '/' + srcDwgNames + ".dwg";
 
                             }
 
-                            // TextWatermark.Text is the DWG folder; with none chosen no DWG is written.
-                            if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
+                            // TextDwgFolder.Text is the DWG folder; with none chosen no DWG is written.
+                            if (CheckExportInfo.Checked && TextDwgFolder.Text.Trim().Length > 0)
                             {
 
                                 //保存
@@ -363,10 +363,10 @@ namespace syteria
                                         }
                                     }
                                     tempTrans.Commit();
-                                    // When checkWatermarkText is ticked the file is written in the
+                                    // When checkSaveAs2000 is ticked the file is written in the
                                     // AC1015 (AutoCAD 2000) format; otherwise it is written in
                                     // AC1027.
-                                    if (checkWatermarkText.Checked)
+                                    if (checkSaveAs2000.Checked)
                                     { tempDatabase.SaveAs(srcDwgNames, DwgVersion.AC1015); }
                                     else { tempDatabase.SaveAs(srcDwgNames, (DwgVersion.AC1027)); }
 

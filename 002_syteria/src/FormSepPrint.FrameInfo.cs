@@ -295,11 +295,11 @@ namespace syteria
                             {
                                 fileName = fileName + "(桌ヽ洟苔絶増徒❤)" + dID;
                             }
-                            // TextWatermark.Text is used as the output folder. The two forms of
+                            // TextDwgFolder.Text is used as the output folder. The two forms of
                             // the name differ only by the orientation marker. With no folder
                             // chosen the record is still filled but no DWG is written.
-                            fileName = ((!landscape) ? (TextWatermark.Text + "/" + fileName + ".dwg") : (TextWatermark.Text + "/" + fileName + "-.dwg"));
-                            if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
+                            fileName = ((!landscape) ? (TextDwgFolder.Text + "/" + fileName + ".dwg") : (TextDwgFolder.Text + "/" + fileName + "-.dwg"));
+                            if (CheckExportInfo.Checked && TextDwgFolder.Text.Trim().Length > 0)
                             {
                                 // The new database gets a default drawing skeleton and no
                                 // document, so it can be written without opening it in the editor.
@@ -340,9 +340,9 @@ namespace syteria
                                         }
                                     }
                                     transaction2.Commit();
-                                    // checkWatermarkText selects the older AC1015 DWG format.
+                                    // checkSaveAs2000 selects the older AC1015 DWG format.
                                     // Otherwise the file is saved as AC1027.
-                                    if (checkWatermarkText.Checked)
+                                    if (checkSaveAs2000.Checked)
                                     {
                                         database2.SaveAs(fileName, DwgVersion.AC1015);
                                     }

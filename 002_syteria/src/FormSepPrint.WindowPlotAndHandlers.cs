@@ -327,33 +327,33 @@ namespace syteria
                 framesGroup.Enabled = false;
         }
 
-        private void OnWatermarkToggled(object sender, EventArgs e)
+        private void OnExportInfoToggled(object sender, EventArgs e)
         {
             if (CheckExportInfo.Checked)
             {
-                checkWatermarkText.Enabled = true;
-                TextWatermark.Enabled = true;
-                buttonWatermarkBrowse.Enabled = true;
+                checkSaveAs2000.Enabled = true;
+                TextDwgFolder.Enabled = true;
+                buttonDwgFolderBrowse.Enabled = true;
             }
             else
             {
-                checkWatermarkText.Enabled = false;
-                TextWatermark.Enabled = false;
-                buttonWatermarkBrowse.Enabled = false;
+                checkSaveAs2000.Enabled = false;
+                TextDwgFolder.Enabled = false;
+                buttonDwgFolderBrowse.Enabled = false;
             }
         }
 
-        private void ClearWatermark(object sender, EventArgs e)
+        private void ClearDwgFolder(object sender, EventArgs e)
         {
-            TextWatermark.Text = "";
+            TextDwgFolder.Text = "";
         }
 
-        private void BrowseWatermarkFolder(object sender, EventArgs e)
+        private void BrowseDwgFolder(object sender, EventArgs e)
         {
             folderBrowser.Description = "Select Path";
             if (folderBrowser.ShowDialog() == DialogResult.OK)
             {
-                TextWatermark.Text = folderBrowser.SelectedPath;
+                TextDwgFolder.Text = folderBrowser.SelectedPath;
             }
         }
 

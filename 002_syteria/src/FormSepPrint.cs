@@ -47,12 +47,12 @@ namespace syteria
         private Button addFilesButton;
         private RadioButton byFrameRadio;
         private RadioButton RadioWholeExtents;
-        private CheckBox checkWatermarkText;
-        private Button buttonWatermarkBrowse;
+        private CheckBox checkSaveAs2000;
+        private Button buttonDwgFolderBrowse;
         private CheckBox CheckExportInfo;
         private CheckBox namedBlocksCheck;
         private Button selectTextsButton;
-        private Button clearTextsButton;
+        private Button buttonDwgFolderClear;
         private Button printButton;
         private ListView FileListView;
         private ColumnHeader listHeader;
@@ -95,7 +95,7 @@ namespace syteria
         private Label prefixLabel;
         private Button addPrefixButton;
         private CheckBox suffixCheck;
-        private WaterMarkTextBox TextWatermark;
+        private WaterMarkTextBox TextDwgFolder;
         private DataGridViewTextBoxColumn textColumn;
         private DataGridViewTextBoxColumn valueColumn;
         private DataGridViewComboBoxColumn styleColumn;

@@ -276,7 +276,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Directory.CreateDirectory(dwg);
             Get<TextBox>("OutputDirectoryBox").Text = pdf;
             Check("CheckExportInfo", true);
-            Get<TextBox>("TextWatermark").Text = dwg;
+            Get<TextBox>("TextDwgFolder").Text = dwg;
             Get<TextBox>("TextExportPath").Text = csv;
             return (pdf, dwg, csv);
         }
@@ -311,7 +311,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             // No DWG folder: the info rows are still written, no DWG. A tag left out of the grid stops
             // each frame's record and says so; a spreadsheet that cannot be written says so.
             File.Delete(csv);
-            Get<TextBox>("TextWatermark").Text = "";
+            Get<TextBox>("TextDwgFolder").Text = "";
             Dismissing(() => Click("btnPrint_Click"));
             Assert.Equal(3, File.ReadAllLines(csv).Length);
             Assert.Equal(2, Directory.GetFiles(dwg, "*", SearchOption.AllDirectories).Length);
@@ -459,10 +459,10 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Check("RadioSplitNone", true);
             Assert.False(Shown("GroupBoxGrid"));
             tabs.SelectedTab = Get<TabPage>("settingsTab");
-            Assert.False(Get<TextBox>("TextWatermark").Enabled);
+            Assert.False(Get<TextBox>("TextDwgFolder").Enabled);
             Check("CheckExportInfo", true);
-            Assert.True(Get<TextBox>("TextWatermark").Enabled && Get<Button>("buttonWatermarkBrowse").Enabled && Get<CheckBox>("checkWatermarkText").Enabled);
-            Click("ClearWatermark");
+            Assert.True(Get<TextBox>("TextDwgFolder").Enabled && Get<Button>("buttonDwgFolderBrowse").Enabled && Get<CheckBox>("checkSaveAs2000").Enabled);
+            Click("ClearDwgFolder");
             Assert.False(Shown("PaperSizeCombo"));
             Check("UsePaperSizeCheck", true);
             Assert.True(Shown("PaperSizeCombo") && Shown("labelMediaName"));
