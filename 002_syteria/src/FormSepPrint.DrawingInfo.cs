@@ -296,8 +296,8 @@ namespace syteria
                                 // start still leave separators in the name.
                                 nameFromTexts = nameFromTexts.StartsWith("_") ? nameFromTexts.Substring(1) : nameFromTexts;
                                 // The text read from the areas replaces the source file name only
-                                // when suffixCheck is ticked. Otherwise the source name stays.
-                                if (suffixCheck.Checked)
+                                // when nameByTextCheck is ticked. Otherwise the source name stays.
+                                if (nameByTextCheck.Checked)
                                 {
                                     srcDwgNames = nameFromTexts;
                                 }

@@ -194,7 +194,7 @@ namespace syteria
             int pageSetupScale = 1;
             // A non-number stops the run before the form hides. The scale is only passed on when
             // whole extents are plotted.
-            if (!int.TryParse(NumberTextBox.Text, out pageSetupScale))
+            if (!int.TryParse(CopiesTextBox.Text, out pageSetupScale))
             {
                 MessageBox.Show(Language.GetString("scaleNotANumberHint"));
                 return;

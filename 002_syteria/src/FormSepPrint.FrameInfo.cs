@@ -24,7 +24,7 @@ namespace syteria
         /// <summary>
         /// Reads the title-block fields of the frame between Start and End into drawingInfo. When
         /// CheckExportInfo is checked and a DWG folder is given, it also writes the entities crossing
-        /// that frame to their own DWG there. dID is stored on the record and, unless suffixCheck is
+        /// that frame to their own DWG there. dID is stored on the record and, unless nameByTextCheck is
         /// checked, becomes part of the output file name.
         /// </summary>
         private void CollectDrawingInfo(drawingInfo drawingInfo, Point3d Start, Point3d End, int dID)
@@ -284,10 +284,10 @@ namespace syteria
                             // Drops the last four characters, the ".dwg" extension: "A1.dwg"
                             // becomes "A1". A name shorter than four characters throws here.
                             string fileName = fileInfo.Name.Substring(0, fileInfo.Name.Length - 4);
-                            // With suffixCheck, the output name is built only from the collected
+                            // With nameByTextCheck, the output name is built only from the collected
                             // cell text. Without it, the name is the drawing name plus the
                             // separator and dID.
-                            if (suffixCheck.Checked)
+                            if (nameByTextCheck.Checked)
                             {
                                 fileName = text;
                             }

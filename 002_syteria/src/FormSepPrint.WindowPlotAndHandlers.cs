@@ -437,7 +437,7 @@ namespace syteria
         {
             if (AutoFitRadio.Checked)
             {
-                labelFileOptions.Visible = true;
+                labelPaper.Visible = true;
                 UsePaperSizeCheck.Visible = true;
                 if (UsePaperSizeCheck.Checked)
                 {
@@ -454,7 +454,7 @@ namespace syteria
             else
             {
 
-                labelFileOptions.Visible = false;
+                labelPaper.Visible = false;
                 UsePaperSizeCheck.Visible = false;
                 labelMediaName.Visible = true;
                 PaperSizeCombo.Visible = true;
@@ -503,21 +503,21 @@ namespace syteria
             if (PaperSizeCombo.Items.Count > 0)
                 PaperSizeCombo.SelectedIndex = 0;
 
-            // The output folder is shown only for targets that write files, and NumberTextBox is
+            // The output folder is shown only for targets that write files, and CopiesTextBox is
             // disabled for them.
             if(ComboTarget.Text.Trim().ToUpper().Contains("PDF") || ComboTarget.Text.Trim().ToUpper().Contains("FILEDD") || ComboTarget.Text.Trim().ToUpper().Contains("D2PDF"))
             {
                 labelOutputFolder.Visible = true;
                 OutputDirectoryBox.Visible = true;
                 browseButton.Visible = true;
-                NumberTextBox.Enabled = false;
+                CopiesTextBox.Enabled = false;
             }
             else
             {
                 labelOutputFolder.Visible = false;
                 OutputDirectoryBox.Visible = false;
                 browseButton.Visible = false;
-                NumberTextBox.Enabled = true;
+                CopiesTextBox.Enabled = true;
             }
             
         }

@@ -60,9 +60,9 @@ namespace syteria
         private RadioButton RadioActiveDrawing;
         private Button loadAttributesButton;
         private RadioButton AutoFitRadio;
-        private Label labelFileOptions;
-        private TextBox NumberTextBox;
-        private Label unitLabel;
+        private Label labelPaper;
+        private TextBox CopiesTextBox;
+        private Label copiesLabel;
         private Button browseButton;
         private RadioButton Rotate90Radio;
         private RadioButton Rotate0Radio;
@@ -71,7 +71,7 @@ namespace syteria
         private ComboBox PaperSizeCombo;
         private Label labelMediaName;
         private ComboBox ComboTarget;
-        private Label layoutLabel;
+        private Label printerLabel;
         private GroupBox GroupBoxRange;
         private GroupBox GroupBoxGrid;
         private DataGridView textGrid;
@@ -90,11 +90,11 @@ namespace syteria
         private GroupBox filesGroup;
         private OpenFileDialog fileDialog;
         private CheckBox UsePaperSizeCheck;
-        private GroupBox prefixGroup;
+        private GroupBox splitSaveGroup;
         private TextBox TextExportPath;
-        private Label prefixLabel;
-        private Button addPrefixButton;
-        private CheckBox suffixCheck;
+        private Label infoTableLabel;
+        private Button browseInfoTableButton;
+        private CheckBox nameByTextCheck;
         private WaterMarkTextBox TextDwgFolder;
         private DataGridViewTextBoxColumn textColumn;
         private DataGridViewTextBoxColumn valueColumn;

@@ -165,7 +165,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal(10, media.Count);
             Assert.DoesNotContain(media, m => m.StartsWith("XGA"));
             Assert.Equal("ISO_A0_(841.00_x_1189.00_MM)", Get<ComboBox>("PaperSizeCombo").Text);
-            Assert.True(Shown("OutputDirectoryBox") == false && Get<TextBox>("NumberTextBox").Enabled);
+            Assert.True(Shown("OutputDirectoryBox") == false && Get<TextBox>("CopiesTextBox").Enabled);
 
             Device(Printer);
             Assert.Equal(4, Get<ComboBox>("PaperSizeCombo").Items.Count);
@@ -174,7 +174,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal(30, Get<ComboBox>("PaperSizeCombo").Items.Count);
             Get<TabControl>("mainTabs").SelectedTab = Get<TabPage>("settingsTab");
             Assert.True(Shown("OutputDirectoryBox") && Shown("labelOutputFolder") && Shown("browseButton"));
-            Assert.False(Get<TextBox>("NumberTextBox").Enabled);
+            Assert.False(Get<TextBox>("CopiesTextBox").Enabled);
         }
 
         [Fact]
@@ -327,14 +327,14 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
         {
             Open(TwoFrames);
             var (pdf, dwg, csv) = Export();
-            Get<TextBox>("NumberTextBox").Text = "x";
+            Get<TextBox>("CopiesTextBox").Text = "x";
             Dismissing(() => Click("btnPrint_Click"));
             Assert.Equal(new[] { "比例必须为数字" }, messages);
             Assert.Empty(Directory.GetFiles(pdf));
 
             // Whole drawing: one plot to the folder for the AutoCAD PDF driver, with the copies asked for.
             Device("AutoCAD PDF (General Documentation).pc3");
-            Get<TextBox>("NumberTextBox").Text = "2";
+            Get<TextBox>("CopiesTextBox").Text = "2";
             Check("RadioWholeExtents", true);
             Check("CheckExportInfo", false);
             Dismissing(() => Click("btnPrint_Click"));
@@ -349,7 +349,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Check("byFrameRadio", true);
             Check("CheckExportInfo", true);
             Check("RadioSplitGrid", true);
-            Check("suffixCheck", true);
+            Check("nameByTextCheck", true);
             Answers("0,0", "420,297", "11 341,31", "330,20", "420,50", "12 341,6", "330,0", "420,20", "");
             Click("OnSelectTextsClick");
             var rows = Get<DataGridView>("textGrid").Rows;
@@ -468,7 +468,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.True(Shown("PaperSizeCombo") && Shown("labelMediaName"));
             Check("UsePaperSizeCheck", false);
             Check("Rotate90Radio", true);
-            Assert.True(Shown("PaperSizeCombo") && !Shown("UsePaperSizeCheck") && !Shown("labelFileOptions"));
+            Assert.True(Shown("PaperSizeCombo") && !Shown("UsePaperSizeCheck") && !Shown("labelPaper"));
             Check("AutoFitRadio", true);
             Assert.True(!Shown("PaperSizeCombo") && Shown("UsePaperSizeCheck"));
             Check("RadioFileList", true);
