@@ -96,16 +96,16 @@ namespace syteria
         private Button browseInfoTableButton;
         private CheckBox nameByTextCheck;
         private WaterMarkTextBox TextDwgFolder;
-        private DataGridViewTextBoxColumn textColumn;
-        private DataGridViewTextBoxColumn valueColumn;
-        private DataGridViewComboBoxColumn styleColumn;
-        private DataGridViewTextBoxColumn heightColumn;
+        private DataGridViewTextBoxColumn tagColumn;
+        private DataGridViewTextBoxColumn promptColumn;
+        private DataGridViewComboBoxColumn attributeFieldColumn;
+        private DataGridViewTextBoxColumn minScaleYColumn;
         private DataGridViewButtonColumn deleteColumn;
-        private DataGridViewComboBoxColumn alignColumn;
-        private DataGridViewTextBoxColumn fontColumn;
-        private DataGridViewTextBoxColumn widthColumn;
-        private DataGridViewTextBoxColumn rotationColumn;
-        private DataGridViewTextBoxColumn layerColumn;
+        private DataGridViewComboBoxColumn textFieldColumn;
+        private DataGridViewTextBoxColumn textColumn;
+        private DataGridViewTextBoxColumn minScaleXColumn;
+        private DataGridViewTextBoxColumn maxScaleXColumn;
+        private DataGridViewTextBoxColumn maxScaleYColumn;
         private DataGridViewTextBoxColumn colorColumn;
 
         public FormSepPrint(DateTime created) {
@@ -464,7 +464,7 @@ namespace syteria
         /// </summary>
         private void OnTextFieldChanged(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex >= 0 && e.ColumnIndex == alignColumn.Index)
+            if (e.RowIndex >= 0 && e.ColumnIndex == textFieldColumn.Index)
             {
                 selectedTexts[e.RowIndex].imeName = (string)textGrid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
             }
