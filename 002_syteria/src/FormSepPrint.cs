@@ -108,11 +108,11 @@ namespace syteria
         private DataGridViewTextBoxColumn maxScaleYColumn;
         private DataGridViewTextBoxColumn colorColumn;
 
-        public FormSepPrint(DateTime created) {
+        public FormSepPrint(DateTime openedAt) {
             // Controls must exist before LoadPlotDevices fills ComboTarget.
             InitializeComponent();
             LoadPlotDevices();
-            creationDate = created;
+            creationDate = openedAt;
         }
 
         /// <summary>
