@@ -95,7 +95,7 @@ namespace syteria
                             // Substring throw.
                             srcDwgNames = dwgFile.Name.Substring(0, dwgFile.Name.Length - 4);
 
-                            if (RadioSplitRange.Checked)
+                            if (RadioSplitAttributes.Checked)
                             {
                                 SortedList<string, string> fieldByTag = new SortedList<string, string>();
                                 for (int i = 0; i < attributeGrid.Rows.Count; i++)
@@ -190,7 +190,7 @@ namespace syteria
                                 }
                             }
 
-                            else if (RadioSplitGrid.Checked)
+                            else if (RadioSplitTexts.Checked)
                             {
                                 string nameFromTexts = "";
                                 for (int i = 0; i < selectedTexts.Count; i++)

@@ -151,24 +151,24 @@ namespace syteria
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnRangeRadioChanged(object sender, EventArgs e)
+        private void OnAttributesRadioChanged(object sender, EventArgs e)
         {
             // CheckedChanged also fires on the radio button being cleared. The Checked test makes
             // only the newly chosen option set which group boxes are visible.
-            if (RadioSplitRange.Checked)
+            if (RadioSplitAttributes.Checked)
             {
-                GroupBoxGrid.Visible = false;
-                GroupBoxRange.Visible = true;
+                GroupBoxTexts.Visible = false;
+                GroupBoxAttributes.Visible = true;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnGridRadioChanged(object sender, EventArgs e)
+        private void OnTextsRadioChanged(object sender, EventArgs e)
         {
-            if (RadioSplitGrid.Checked)
+            if (RadioSplitTexts.Checked)
             {
-                GroupBoxGrid.Visible = true;
-                GroupBoxRange.Visible = false;
+                GroupBoxTexts.Visible = true;
+                GroupBoxAttributes.Visible = false;
             }
         }
 
@@ -177,8 +177,8 @@ namespace syteria
         {
             if (RadioSplitNone.Checked)
             {
-                GroupBoxGrid.Visible = false;
-                GroupBoxRange.Visible = false;
+                GroupBoxTexts.Visible = false;
+                GroupBoxAttributes.Visible = false;
             }
         }
 

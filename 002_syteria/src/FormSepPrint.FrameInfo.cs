@@ -75,7 +75,7 @@ namespace syteria
                                 }
                             }
                             TextStyleTable sourceTextStyles = (TextStyleTable)transaction.GetObject(database.TextStyleTableId, OpenMode.ForRead);
-                            if (RadioSplitRange.Checked)
+                            if (RadioSplitAttributes.Checked)
                             {
                                 // Maps each attribute tag in column 0 to a field label in column
                                 // 2, and an empty label maps to "". SortedList.Add throws on a
@@ -172,7 +172,7 @@ namespace syteria
                                     break;
                                 }
                             }
-                            else if (RadioSplitGrid.Checked)
+                            else if (RadioSplitTexts.Checked)
                             {
                                 // Grid mode reads plain text from title-block cells. Each entry
                                 // with an imeName names the field its cell fills, and entries

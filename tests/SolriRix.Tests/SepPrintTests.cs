@@ -286,7 +286,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
         {
             Open(TwoFrames);
             var (pdf, dwg, csv) = Export();
-            Check("RadioSplitRange", true);
+            Check("RadioSplitAttributes", true);
             Answers("10 100,100");
             Click("OnLoadAttributesClick");
             var grid = Get<DataGridView>("attributeGrid");
@@ -348,7 +348,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             AcApp.DocumentManager.Open(Write(Sheets(4), "sheets.dwg"));
             Check("byFrameRadio", true);
             Check("CheckExportInfo", true);
-            Check("RadioSplitGrid", true);
+            Check("RadioSplitTexts", true);
             Check("nameByTextCheck", true);
             Answers("0,0", "420,297", "11 341,31", "330,20", "420,50", "12 341,6", "330,0", "420,20", "");
             Click("OnSelectTextsClick");
@@ -369,7 +369,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
 
             // 属性识别 on the whole drawing: the picked title block's attributes fill the row.
             AcApp.DocumentManager.Open(Write(TwoFrames, "titled.dwg"));
-            Check("RadioSplitRange", true);
+            Check("RadioSplitAttributes", true);
             Answers("10 100,100");
             Click("OnLoadAttributesClick");
             var tags = Get<DataGridView>("attributeGrid").Rows;
@@ -449,15 +449,15 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
 
             // Switches: recognition groups, DWG folder row, paper combo, file group.
             var tabs = Get<TabControl>("mainTabs");
-            Check("RadioSplitRange", true);
+            Check("RadioSplitAttributes", true);
             tabs.SelectedTab = Get<TabPage>("attributesTab");
-            Assert.True(Shown("GroupBoxRange"));
-            Check("RadioSplitGrid", true);
-            Assert.False(Shown("GroupBoxRange"));
+            Assert.True(Shown("GroupBoxAttributes"));
+            Check("RadioSplitTexts", true);
+            Assert.False(Shown("GroupBoxAttributes"));
             tabs.SelectedTab = Get<TabPage>("textsTab");
-            Assert.True(Shown("GroupBoxGrid"));
+            Assert.True(Shown("GroupBoxTexts"));
             Check("RadioSplitNone", true);
-            Assert.False(Shown("GroupBoxGrid"));
+            Assert.False(Shown("GroupBoxTexts"));
             tabs.SelectedTab = Get<TabPage>("settingsTab");
             Assert.False(Get<TextBox>("TextDwgFolder").Enabled);
             Check("CheckExportInfo", true);
