@@ -94,7 +94,7 @@ namespace syteria
                             // Substring throw.
                             srcDwgNames = dwgFile.Name.Substring(0, dwgFile.Name.Length - 4);
 
-                            if (RadioSplitRange.Checked)
+                            if (RadioSplitAttributes.Checked)
                             {
                                 SortedList<string, string> fieldByTag = new SortedList<string, string>();
                                 for (int i = 0; i < attributeGrid.Rows.Count; i++)
@@ -189,7 +189,7 @@ namespace syteria
                                 }
                             }
 
-                            else if (RadioSplitGrid.Checked)
+                            else if (RadioSplitTexts.Checked)
                             {
                                 string nameFromTexts = "";
                                 for (int i = 0; i < selectedTexts.Count; i++)
@@ -295,8 +295,8 @@ namespace syteria
                                 // start still leave separators in the name.
                                 nameFromTexts = nameFromTexts.StartsWith("_") ? nameFromTexts.Substring(1) : nameFromTexts;
                                 // The text read from the areas replaces the source file name only
-                                // when suffixCheck is ticked. Otherwise the source name stays.
-                                if (suffixCheck.Checked)
+                                // when nameByTextCheck is ticked. Otherwise the source name stays.
+                                if (nameByTextCheck.Checked)
                                 {
                                     srcDwgNames = nameFromTexts;
                                 }
@@ -306,17 +306,17 @@ namespace syteria
                             if (isHorizontal)
                             {
                                 //横视角下
-                                srcDwgNames = TextWatermark.Text + '/' + srcDwgNames + ".dwg";
+                                srcDwgNames = TextDwgFolder.Text + '/' + srcDwgNames + ".dwg";
                             }
                             else
                             {
                                 //纵视角下
-                                srcDwgNames = TextWatermark.Text + '/' + srcDwgNames + ".dwg";
+                                srcDwgNames = TextDwgFolder.Text + '/' + srcDwgNames + ".dwg";
 
                             }
 
-                            // TextWatermark.Text is the DWG folder; with none chosen no DWG is written.
-                            if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
+                            // TextDwgFolder.Text is the DWG folder; with none chosen no DWG is written.
+                            if (CheckExportInfo.Checked && TextDwgFolder.Text.Trim().Length > 0)
                             {
 
                                 //保存
@@ -362,10 +362,10 @@ namespace syteria
                                         }
                                     }
                                     tempTrans.Commit();
-                                    // When checkWatermarkText is ticked the file is written in the
+                                    // When checkSaveAs2000 is ticked the file is written in the
                                     // AC1015 (AutoCAD 2000) format; otherwise it is written in
                                     // AC1027.
-                                    if (checkWatermarkText.Checked)
+                                    if (checkSaveAs2000.Checked)
                                     { tempDatabase.SaveAs(srcDwgNames, DwgVersion.AC1015); }
                                     else { tempDatabase.SaveAs(srcDwgNames, (DwgVersion.AC1027)); }
 

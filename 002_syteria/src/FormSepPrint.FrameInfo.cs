@@ -24,7 +24,7 @@ namespace syteria
         /// <summary>
         /// Reads the title-block fields of the frame between Start and End into drawingInfo. When
         /// CheckExportInfo is checked and a DWG folder is given, it also writes the entities crossing
-        /// that frame to their own DWG there. dID is stored on the record and, unless suffixCheck is
+        /// that frame to their own DWG there. dID is stored on the record and, unless nameByTextCheck is
         /// checked, becomes part of the output file name.
         /// </summary>
         private void CollectDrawingInfo(drawingInfo drawingInfo, Point3d Start, Point3d End, int dID)
@@ -75,7 +75,7 @@ namespace syteria
                                 }
                             }
                             TextStyleTable sourceTextStyles = (TextStyleTable)transaction.GetObject(database.TextStyleTableId, OpenMode.ForRead);
-                            if (RadioSplitRange.Checked)
+                            if (RadioSplitAttributes.Checked)
                             {
                                 // Maps each attribute tag in column 0 to a field label in column
                                 // 2, and an empty label maps to "". SortedList.Add throws on a
@@ -172,7 +172,7 @@ namespace syteria
                                     break;
                                 }
                             }
-                            else if (RadioSplitGrid.Checked)
+                            else if (RadioSplitTexts.Checked)
                             {
                                 // Grid mode reads plain text from title-block cells. Each entry
                                 // with an imeName names the field its cell fills, and entries
@@ -284,10 +284,10 @@ namespace syteria
                             // Drops the last four characters, the ".dwg" extension: "A1.dwg"
                             // becomes "A1". A name shorter than four characters throws here.
                             string fileName = fileInfo.Name.Substring(0, fileInfo.Name.Length - 4);
-                            // With suffixCheck, the output name is built only from the collected
+                            // With nameByTextCheck, the output name is built only from the collected
                             // cell text. Without it, the name is the drawing name plus the
                             // separator and dID.
-                            if (suffixCheck.Checked)
+                            if (nameByTextCheck.Checked)
                             {
                                 fileName = text;
                             }
@@ -295,11 +295,11 @@ namespace syteria
                             {
                                 fileName = fileName + "(桌ヽ洟苔絶増徒❤)" + dID;
                             }
-                            // TextWatermark.Text is used as the output folder. The two forms of
+                            // TextDwgFolder.Text is used as the output folder. The two forms of
                             // the name differ only by the orientation marker. With no folder
                             // chosen the record is still filled but no DWG is written.
-                            fileName = ((!landscape) ? (TextWatermark.Text + "/" + fileName + ".dwg") : (TextWatermark.Text + "/" + fileName + "-.dwg"));
-                            if (CheckExportInfo.Checked && TextWatermark.Text.Trim().Length > 0)
+                            fileName = ((!landscape) ? (TextDwgFolder.Text + "/" + fileName + ".dwg") : (TextDwgFolder.Text + "/" + fileName + "-.dwg"));
+                            if (CheckExportInfo.Checked && TextDwgFolder.Text.Trim().Length > 0)
                             {
                                 // The new database gets a default drawing skeleton and no
                                 // document, so it can be written without opening it in the editor.
@@ -340,9 +340,9 @@ namespace syteria
                                         }
                                     }
                                     transaction2.Commit();
-                                    // checkWatermarkText selects the older AC1015 DWG format.
+                                    // checkSaveAs2000 selects the older AC1015 DWG format.
                                     // Otherwise the file is saved as AC1027.
-                                    if (checkWatermarkText.Checked)
+                                    if (checkSaveAs2000.Checked)
                                     {
                                         database2.SaveAs(fileName, DwgVersion.AC1015);
                                     }

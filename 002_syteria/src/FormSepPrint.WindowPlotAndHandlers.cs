@@ -290,25 +290,25 @@ namespace syteria
         /// CheckedChanged also fires on unchecking, so this handler acts only for the radio that
         /// became checked.
         /// </summary>
-        private void OnNoSetupChecked(object sender, EventArgs e)
+        private void OnWholeExtentsChecked(object sender, EventArgs e)
         {
             if (RadioWholeExtents.Checked)
             {
                 framesGroup.Enabled = false;
-                groupPlotSetup.Enabled = false;
+                groupFrameRecognition.Enabled = false;
             }
         }
 
         /// <summary>
         /// The frames group is re-enabled only when its option box is also checked, keeping it in
-        /// step with OnPlotOptionChanged.
+        /// step with OnNamedBlocksChanged.
         /// </summary>
-        private void OnSetupChecked(object sender, EventArgs e)
+        private void OnByFrameChecked(object sender, EventArgs e)
         {
-            if (portraitRadio.Checked)
+            if (byFrameRadio.Checked)
             {
-                groupPlotSetup.Enabled = true;
-                if (checkOptionEnabled.Checked)
+                groupFrameRecognition.Enabled = true;
+                if (namedBlocksCheck.Checked)
                     framesGroup.Enabled = true;
 
             }
@@ -317,9 +317,9 @@ namespace syteria
         }
      
 
-        private void OnPlotOptionChanged(object sender, EventArgs e)
+        private void OnNamedBlocksChanged(object sender, EventArgs e)
         {
-            if (checkOptionEnabled.Checked)
+            if (namedBlocksCheck.Checked)
             {
                 framesGroup.Enabled = true;
             }
@@ -327,37 +327,37 @@ namespace syteria
                 framesGroup.Enabled = false;
         }
 
-        private void OnWatermarkToggled(object sender, EventArgs e)
+        private void OnExportInfoToggled(object sender, EventArgs e)
         {
             if (CheckExportInfo.Checked)
             {
-                checkWatermarkText.Enabled = true;
-                TextWatermark.Enabled = true;
-                buttonWatermarkBrowse.Enabled = true;
+                checkSaveAs2000.Enabled = true;
+                TextDwgFolder.Enabled = true;
+                buttonDwgFolderBrowse.Enabled = true;
             }
             else
             {
-                checkWatermarkText.Enabled = false;
-                TextWatermark.Enabled = false;
-                buttonWatermarkBrowse.Enabled = false;
+                checkSaveAs2000.Enabled = false;
+                TextDwgFolder.Enabled = false;
+                buttonDwgFolderBrowse.Enabled = false;
             }
         }
 
-        private void ClearWatermark(object sender, EventArgs e)
+        private void ClearDwgFolder(object sender, EventArgs e)
         {
-            TextWatermark.Text = "";
+            TextDwgFolder.Text = "";
         }
 
-        private void BrowseWatermarkFolder(object sender, EventArgs e)
+        private void BrowseDwgFolder(object sender, EventArgs e)
         {
             folderBrowser.Description = "Select Path";
             if (folderBrowser.ShowDialog() == DialogResult.OK)
             {
-                TextWatermark.Text = folderBrowser.SelectedPath;
+                TextDwgFolder.Text = folderBrowser.SelectedPath;
             }
         }
 
-        private void OnNoOutputFolderChecked(object sender, EventArgs e)
+        private void OnActiveDrawingChecked(object sender, EventArgs e)
         {
             if (RadioActiveDrawing.Checked)
             {
@@ -365,7 +365,7 @@ namespace syteria
             }
         }
 
-        private void OnOutputFolderChecked(object sender, EventArgs e)
+        private void OnFileListChecked(object sender, EventArgs e)
         {
             if (RadioFileList.Checked)
             {
@@ -437,7 +437,7 @@ namespace syteria
         {
             if (AutoFitRadio.Checked)
             {
-                labelFileOptions.Visible = true;
+                labelPaper.Visible = true;
                 UsePaperSizeCheck.Visible = true;
                 if (UsePaperSizeCheck.Checked)
                 {
@@ -454,14 +454,14 @@ namespace syteria
             else
             {
 
-                labelFileOptions.Visible = false;
+                labelPaper.Visible = false;
                 UsePaperSizeCheck.Visible = false;
                 labelMediaName.Visible = true;
                 PaperSizeCombo.Visible = true;
             }
         }
 
-        private void OnPlotButtonClick(object sender, EventArgs e)
+        private void OnPreviewButtonClick(object sender, EventArgs e)
         {
             RunSeparatePrint();
         }
@@ -503,21 +503,21 @@ namespace syteria
             if (PaperSizeCombo.Items.Count > 0)
                 PaperSizeCombo.SelectedIndex = 0;
 
-            // The output folder is shown only for targets that write files, and NumberTextBox is
+            // The output folder is shown only for targets that write files, and CopiesTextBox is
             // disabled for them.
             if(ComboTarget.Text.Trim().ToUpper().Contains("PDF") || ComboTarget.Text.Trim().ToUpper().Contains("FILEDD") || ComboTarget.Text.Trim().ToUpper().Contains("D2PDF"))
             {
                 labelOutputFolder.Visible = true;
                 OutputDirectoryBox.Visible = true;
                 browseButton.Visible = true;
-                NumberTextBox.Enabled = false;
+                CopiesTextBox.Enabled = false;
             }
             else
             {
                 labelOutputFolder.Visible = false;
                 OutputDirectoryBox.Visible = false;
                 browseButton.Visible = false;
-                NumberTextBox.Enabled = true;
+                CopiesTextBox.Enabled = true;
             }
             
         }

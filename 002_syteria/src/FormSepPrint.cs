@@ -40,19 +40,19 @@ namespace syteria
         private Button removeFrameButton;
         private ListView blockListView;
         private ColumnHeader frameHeader;
-        private GroupBox groupPlotSetup;
-        private CheckBox autoNumberCheck;
-        private CheckBox fitToPageCheck;
+        private GroupBox groupFrameRecognition;
+        private CheckBox a0ToA4BlocksCheck;
+        private CheckBox rectanglePolylinesCheck;
         private CheckBox centerOnPageCheck;
-        private Button browseFolderButton;
-        private RadioButton portraitRadio;
+        private Button addFilesButton;
+        private RadioButton byFrameRadio;
         private RadioButton RadioWholeExtents;
-        private CheckBox checkWatermarkText;
-        private Button buttonWatermarkBrowse;
+        private CheckBox checkSaveAs2000;
+        private Button buttonDwgFolderBrowse;
         private CheckBox CheckExportInfo;
-        private CheckBox checkOptionEnabled;
+        private CheckBox namedBlocksCheck;
         private Button selectTextsButton;
-        private Button clearTextsButton;
+        private Button buttonDwgFolderClear;
         private Button printButton;
         private ListView FileListView;
         private ColumnHeader listHeader;
@@ -60,9 +60,9 @@ namespace syteria
         private RadioButton RadioActiveDrawing;
         private Button loadAttributesButton;
         private RadioButton AutoFitRadio;
-        private Label labelFileOptions;
-        private TextBox NumberTextBox;
-        private Label unitLabel;
+        private Label labelPaper;
+        private TextBox CopiesTextBox;
+        private Label copiesLabel;
         private Button browseButton;
         private RadioButton Rotate90Radio;
         private RadioButton Rotate0Radio;
@@ -71,48 +71,48 @@ namespace syteria
         private ComboBox PaperSizeCombo;
         private Label labelMediaName;
         private ComboBox ComboTarget;
-        private Label layoutLabel;
-        private GroupBox GroupBoxRange;
-        private GroupBox GroupBoxGrid;
+        private Label printerLabel;
+        private GroupBox GroupBoxAttributes;
+        private GroupBox GroupBoxTexts;
         private DataGridView textGrid;
         private Button resetButton;
         private Label blockNameLabel;
         private DataGridView attributeGrid;
-        private Button exportButton;
+        private Button previewButton;
         private RadioButton RadioSplitNone;
-        private RadioButton RadioSplitGrid;
-        private RadioButton RadioSplitRange;
+        private RadioButton RadioSplitTexts;
+        private RadioButton RadioSplitAttributes;
         private ColumnHeader minScaleHeader;
         private ColumnHeader maxScaleHeader;
-        private Button moveUpButton;
-        private Button moveDownButton;
+        private Button removeFilesButton;
+        private Button clearFilesButton;
         private FolderBrowserDialog folderBrowser;
         private GroupBox filesGroup;
         private OpenFileDialog fileDialog;
         private CheckBox UsePaperSizeCheck;
-        private GroupBox prefixGroup;
+        private GroupBox splitSaveGroup;
         private TextBox TextExportPath;
-        private Label prefixLabel;
-        private Button addPrefixButton;
-        private CheckBox suffixCheck;
-        private WaterMarkTextBox TextWatermark;
-        private DataGridViewTextBoxColumn textColumn;
-        private DataGridViewTextBoxColumn valueColumn;
-        private DataGridViewComboBoxColumn styleColumn;
-        private DataGridViewTextBoxColumn heightColumn;
+        private Label infoTableLabel;
+        private Button browseInfoTableButton;
+        private CheckBox nameByTextCheck;
+        private WaterMarkTextBox TextDwgFolder;
+        private DataGridViewTextBoxColumn tagColumn;
+        private DataGridViewTextBoxColumn promptColumn;
+        private DataGridViewComboBoxColumn attributeFieldColumn;
+        private DataGridViewTextBoxColumn minScaleYColumn;
         private DataGridViewButtonColumn deleteColumn;
-        private DataGridViewComboBoxColumn alignColumn;
-        private DataGridViewTextBoxColumn fontColumn;
-        private DataGridViewTextBoxColumn widthColumn;
-        private DataGridViewTextBoxColumn rotationColumn;
-        private DataGridViewTextBoxColumn layerColumn;
+        private DataGridViewComboBoxColumn textFieldColumn;
+        private DataGridViewTextBoxColumn textColumn;
+        private DataGridViewTextBoxColumn minScaleXColumn;
+        private DataGridViewTextBoxColumn maxScaleXColumn;
+        private DataGridViewTextBoxColumn maxScaleYColumn;
         private DataGridViewTextBoxColumn colorColumn;
 
-        public FormSepPrint(DateTime created) {
+        public FormSepPrint(DateTime openedAt) {
             // Controls must exist before LoadPlotDevices fills ComboTarget.
             InitializeComponent();
             LoadPlotDevices();
-            creationDate = created;
+            creationDate = openedAt;
         }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace syteria
         /// </summary>
         private void OnTextFieldChanged(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex >= 0 && e.ColumnIndex == alignColumn.Index)
+            if (e.RowIndex >= 0 && e.ColumnIndex == textFieldColumn.Index)
             {
                 selectedTexts[e.RowIndex].imeName = (string)textGrid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
             }

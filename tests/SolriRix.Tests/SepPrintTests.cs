@@ -165,7 +165,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal(10, media.Count);
             Assert.DoesNotContain(media, m => m.StartsWith("XGA"));
             Assert.Equal("ISO_A0_(841.00_x_1189.00_MM)", Get<ComboBox>("PaperSizeCombo").Text);
-            Assert.True(Shown("OutputDirectoryBox") == false && Get<TextBox>("NumberTextBox").Enabled);
+            Assert.True(Shown("OutputDirectoryBox") == false && Get<TextBox>("CopiesTextBox").Enabled);
 
             Device(Printer);
             Assert.Equal(4, Get<ComboBox>("PaperSizeCombo").Items.Count);
@@ -174,7 +174,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal(30, Get<ComboBox>("PaperSizeCombo").Items.Count);
             Get<TabControl>("mainTabs").SelectedTab = Get<TabPage>("settingsTab");
             Assert.True(Shown("OutputDirectoryBox") && Shown("labelOutputFolder") && Shown("browseButton"));
-            Assert.False(Get<TextBox>("NumberTextBox").Enabled);
+            Assert.False(Get<TextBox>("CopiesTextBox").Enabled);
         }
 
         [Fact]
@@ -185,8 +185,8 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal(new[] { "0,0 420,297", "2000,0 2420,297", "3000,0 3420,297" }, Frames_().Select(Box));
 
             // Listed blocks: the pick fills the list once per name.
-            Check("autoNumberCheck", false);
-            Check("checkOptionEnabled", true);
+            Check("a0ToA4BlocksCheck", false);
+            Check("namedBlocksCheck", true);
             Assert.True(Get<GroupBox>("framesGroup").Enabled);
             Answers("20 1100,100", "20 1100,100", "10 200,200", "");
             Click("OnPickBlockNameClick");
@@ -209,9 +209,9 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Single(files.Items);
 
             // Without polylines only the line rectangle is left; a manual frame is a polyline found again.
-            Check("fitToPageCheck", false);
+            Check("rectanglePolylinesCheck", false);
             Assert.Equal(new[] { "3000,0 3420,297" }, Frames_().Select(Box));
-            Check("fitToPageCheck", true);
+            Check("rectanglePolylinesCheck", true);
             Answers("5420,297", "5000,0");
             Click("OnAddFrameManuallyClick");
             Assert.Contains("5000,0 5420,297", Frames_().Select(Box));
@@ -233,8 +233,8 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Check("UsePaperSizeCheck", true);
             Get<ComboBox>("PaperSizeCombo").SelectedItem = "ISO_A3_(420.00_x_297.00_MM)";
             Check("RadioWholeExtents", true);
-            Assert.False(Get<GroupBox>("groupPlotSetup").Enabled);
-            Click("OnPlotButtonClick");
+            Assert.False(Get<GroupBox>("groupFrameRecognition").Enabled);
+            Click("OnPreviewButtonClick");
             var r = Spooled();
             Assert.Single(r);
             Assert.StartsWith("[preview] acFullPreview", r[0]);
@@ -242,8 +242,8 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Assert.Equal("ISO_A3_(420.00_x_297.00_MM) 270", Plotted(r[0]));
             Assert.True(form.Visible);
 
-            Check("portraitRadio", true);
-            Click("OnPlotButtonClick");
+            Check("byFrameRadio", true);
+            Click("OnPreviewButtonClick");
             r = Spooled();
             Assert.Equal(2, r.Count);
             Assert.All(r, x => Assert.StartsWith("[preview] acPartialPreview", x));
@@ -257,11 +257,11 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             files.Items.Add(Path.Combine(dir, "plan.dwg"));
             files.Items.Add(Path.Combine(dir, "missing.dwg"));
             files.Items.Add(second);
-            Click("OnPlotButtonClick");
+            Click("OnPreviewButtonClick");
             r = Spooled();
             Assert.Equal(new[] { "plan.dwg", "plan.dwg", "second.dwg", "second.dwg" }, r.Select(x => Path.GetFileName(Field(x, "drawing"))));
             Check("RadioWholeExtents", true);
-            Click("OnPlotButtonClick");
+            Click("OnPreviewButtonClick");
             r = Spooled();
             Assert.Equal(new[] { "plan.dwg", "second.dwg" }, r.Select(x => Path.GetFileName(Field(x, "drawing"))));
             Assert.All(r, x => Assert.StartsWith("[preview] acFullPreview", x));
@@ -276,7 +276,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             Directory.CreateDirectory(dwg);
             Get<TextBox>("OutputDirectoryBox").Text = pdf;
             Check("CheckExportInfo", true);
-            Get<TextBox>("TextWatermark").Text = dwg;
+            Get<TextBox>("TextDwgFolder").Text = dwg;
             Get<TextBox>("TextExportPath").Text = csv;
             return (pdf, dwg, csv);
         }
@@ -286,7 +286,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
         {
             Open(TwoFrames);
             var (pdf, dwg, csv) = Export();
-            Check("RadioSplitRange", true);
+            Check("RadioSplitAttributes", true);
             Answers("10 100,100");
             Click("OnLoadAttributesClick");
             var grid = Get<DataGridView>("attributeGrid");
@@ -311,7 +311,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             // No DWG folder: the info rows are still written, no DWG. A tag left out of the grid stops
             // each frame's record and says so; a spreadsheet that cannot be written says so.
             File.Delete(csv);
-            Get<TextBox>("TextWatermark").Text = "";
+            Get<TextBox>("TextDwgFolder").Text = "";
             Dismissing(() => Click("btnPrint_Click"));
             Assert.Equal(3, File.ReadAllLines(csv).Length);
             Assert.Equal(2, Directory.GetFiles(dwg, "*", SearchOption.AllDirectories).Length);
@@ -327,14 +327,14 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
         {
             Open(TwoFrames);
             var (pdf, dwg, csv) = Export();
-            Get<TextBox>("NumberTextBox").Text = "x";
+            Get<TextBox>("CopiesTextBox").Text = "x";
             Dismissing(() => Click("btnPrint_Click"));
             Assert.Equal(new[] { "比例必须为数字" }, messages);
             Assert.Empty(Directory.GetFiles(pdf));
 
             // Whole drawing: one plot to the folder for the AutoCAD PDF driver, with the copies asked for.
             Device("AutoCAD PDF (General Documentation).pc3");
-            Get<TextBox>("NumberTextBox").Text = "2";
+            Get<TextBox>("CopiesTextBox").Text = "2";
             Check("RadioWholeExtents", true);
             Check("CheckExportInfo", false);
             Dismissing(() => Click("btnPrint_Click"));
@@ -346,10 +346,10 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
             // Grid mode per frame: the number and name cells picked in a reference frame and given their
             // fields; each frame of a row of four is named from its own cells and has its info row.
             AcApp.DocumentManager.Open(Write(Sheets(4), "sheets.dwg"));
-            Check("portraitRadio", true);
+            Check("byFrameRadio", true);
             Check("CheckExportInfo", true);
-            Check("RadioSplitGrid", true);
-            Check("suffixCheck", true);
+            Check("RadioSplitTexts", true);
+            Check("nameByTextCheck", true);
             Answers("0,0", "420,297", "11 341,31", "330,20", "420,50", "12 341,6", "330,0", "420,20", "");
             Click("OnSelectTextsClick");
             var rows = Get<DataGridView>("textGrid").Rows;
@@ -369,7 +369,7 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
 
             // 属性识别 on the whole drawing: the picked title block's attributes fill the row.
             AcApp.DocumentManager.Open(Write(TwoFrames, "titled.dwg"));
-            Check("RadioSplitRange", true);
+            Check("RadioSplitAttributes", true);
             Answers("10 100,100");
             Click("OnLoadAttributesClick");
             var tags = Get<DataGridView>("attributeGrid").Rows;
@@ -449,36 +449,36 @@ TEXT {n}3 {500 * n - 480},30 5 ""备注{n}""
 
             // Switches: recognition groups, DWG folder row, paper combo, file group.
             var tabs = Get<TabControl>("mainTabs");
-            Check("RadioSplitRange", true);
+            Check("RadioSplitAttributes", true);
             tabs.SelectedTab = Get<TabPage>("attributesTab");
-            Assert.True(Shown("GroupBoxRange"));
-            Check("RadioSplitGrid", true);
-            Assert.False(Shown("GroupBoxRange"));
+            Assert.True(Shown("GroupBoxAttributes"));
+            Check("RadioSplitTexts", true);
+            Assert.False(Shown("GroupBoxAttributes"));
             tabs.SelectedTab = Get<TabPage>("textsTab");
-            Assert.True(Shown("GroupBoxGrid"));
+            Assert.True(Shown("GroupBoxTexts"));
             Check("RadioSplitNone", true);
-            Assert.False(Shown("GroupBoxGrid"));
+            Assert.False(Shown("GroupBoxTexts"));
             tabs.SelectedTab = Get<TabPage>("settingsTab");
-            Assert.False(Get<TextBox>("TextWatermark").Enabled);
+            Assert.False(Get<TextBox>("TextDwgFolder").Enabled);
             Check("CheckExportInfo", true);
-            Assert.True(Get<TextBox>("TextWatermark").Enabled && Get<Button>("buttonWatermarkBrowse").Enabled && Get<CheckBox>("checkWatermarkText").Enabled);
-            Click("ClearWatermark");
+            Assert.True(Get<TextBox>("TextDwgFolder").Enabled && Get<Button>("buttonDwgFolderBrowse").Enabled && Get<CheckBox>("checkSaveAs2000").Enabled);
+            Click("ClearDwgFolder");
             Assert.False(Shown("PaperSizeCombo"));
             Check("UsePaperSizeCheck", true);
             Assert.True(Shown("PaperSizeCombo") && Shown("labelMediaName"));
             Check("UsePaperSizeCheck", false);
             Check("Rotate90Radio", true);
-            Assert.True(Shown("PaperSizeCombo") && !Shown("UsePaperSizeCheck") && !Shown("labelFileOptions"));
+            Assert.True(Shown("PaperSizeCombo") && !Shown("UsePaperSizeCheck") && !Shown("labelPaper"));
             Check("AutoFitRadio", true);
             Assert.True(!Shown("PaperSizeCombo") && Shown("UsePaperSizeCheck"));
             Check("RadioFileList", true);
             Check("RadioActiveDrawing", true);
             Assert.False(Get<GroupBox>("filesGroup").Enabled);
-            Check("checkOptionEnabled", true);
+            Check("namedBlocksCheck", true);
             Check("RadioWholeExtents", true);
-            Assert.False(Get<GroupBox>("framesGroup").Enabled || Get<GroupBox>("groupPlotSetup").Enabled);
-            Check("portraitRadio", true);
-            Assert.True(Get<GroupBox>("framesGroup").Enabled && Get<GroupBox>("groupPlotSetup").Enabled);
+            Assert.False(Get<GroupBox>("framesGroup").Enabled || Get<GroupBox>("groupFrameRecognition").Enabled);
+            Check("byFrameRadio", true);
+            Assert.True(Get<GroupBox>("framesGroup").Enabled && Get<GroupBox>("groupFrameRecognition").Enabled);
             Click("OnCancelClick");
             Assert.True(form.IsDisposed);
         }
