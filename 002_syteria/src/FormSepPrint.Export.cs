@@ -191,10 +191,10 @@ namespace syteria
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RunExport()
         {
-            int pageSetupScale = 1;
-            // A non-number stops the run before the form hides. The scale is only passed on when
-            // whole extents are plotted.
-            if (!int.TryParse(CopiesTextBox.Text, out pageSetupScale))
+            int copies = 1;
+            // A non-number stops the run before the form hides. The copy count is only passed on
+            // when whole extents are plotted.
+            if (!int.TryParse(CopiesTextBox.Text, out copies))
             {
                 MessageBox.Show(Language.GetString("scaleNotANumberHint"));
                 return;
@@ -217,7 +217,7 @@ namespace syteria
                         // still be exported without plotting.
                         if (ComboTarget.Text != "" && ComboTarget.Text != Language.GetString("NonPageSetup"))
                         {
-                            PlotDocument(drawingDocument, pageSetupScale);
+                            PlotDocument(drawingDocument, copies);
                         }
                         if (CheckExportInfo.Checked)
                         {
@@ -266,7 +266,7 @@ namespace syteria
                             {
                                 if (ComboTarget.Text != "" && ComboTarget.Text != Language.GetString("NonPageSetup"))
                                 {
-                                    PlotDocument(drawingDocument, pageSetupScale);
+                                    PlotDocument(drawingDocument, copies);
                                 }
                                 if (CheckExportInfo.Checked)
                                 {
