@@ -1066,7 +1066,7 @@ using System.Runtime.CompilerServices;
 			this.btnRegisterBlock = new Button();
 			this.button9 = new Button();
 			this.lbSelectedBlockList = new ListView();
-			this.button8 = new ColumnHeader();
+			this.colheaderSelectedBlocks = new ColumnHeader();
 			this.checkBox6 = new CheckBox();
 			this.checkBox5 = new CheckBox();
 			this.checkBox3 = new CheckBox();
@@ -1327,7 +1327,7 @@ using System.Runtime.CompilerServices;
 			this.button9.Click += new EventHandler(button9_Click);
 			this.lbSelectedBlockList.Columns.AddRange(new ColumnHeader[]
 			{
-				this.button8
+				this.colheaderSelectedBlocks
 			});
 			this.lbSelectedBlockList.Location = new Point(6, 20);
 			this.lbSelectedBlockList.Name = "lvTargetBlockList";
@@ -1335,8 +1335,8 @@ using System.Runtime.CompilerServices;
 			this.lbSelectedBlockList.TabIndex = 0;
 			this.lbSelectedBlockList.UseCompatibleStateImageBehavior = false;
 			this.lbSelectedBlockList.View = View.Details;
-			this.button8.Text = "选定图块列表";
-			this.button8.Width = 167;
+			this.colheaderSelectedBlocks.Text = "选定图块列表";
+			this.colheaderSelectedBlocks.Width = 167;
 			this.checkBox6.AutoSize = true;
 			this.checkBox6.Location = new Point(17, 81);
 			this.checkBox6.Name = "checkBox6";
@@ -1794,7 +1794,7 @@ using System.Runtime.CompilerServices;
 
 		private ListView lbSelectedBlockList;
 
-		private ColumnHeader button8;
+		private ColumnHeader colheaderSelectedBlocks;
 
 		private Button btnSetAuto_Manully;
 
