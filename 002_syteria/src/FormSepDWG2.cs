@@ -557,9 +557,9 @@ using System.Runtime.CompilerServices;
 		{
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoSetOutputDir_CheckedChanged(object sender, EventArgs e)
+		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoByAttribute_CheckedChanged(object sender, EventArgs e)
 		{
-			if (this.rdoSetOutputDir.Checked)
+			if (this.rdoByAttribute.Checked)
 			{
 				this.gbSetAuto.Visible = true;
 				this.gb_BlockList.Visible = false;
@@ -712,7 +712,7 @@ using System.Runtime.CompilerServices;
 						{
 							if (xmlNode.SelectSingleNode("fieldpattern") != null)
 							{
-								this.rdoSetOutputDir.Checked = true;
+								this.rdoByAttribute.Checked = true;
 								this.blockName = xmlNode.SelectSingleNode("fieldpattern").Attributes["blockname"].Value;
 								this.lblCurBlockName.Text = "名称：" + this.blockName;
 								XmlNodeList childNodes = xmlNode.SelectSingleNode("fieldpattern").ChildNodes;
@@ -810,9 +810,9 @@ using System.Runtime.CompilerServices;
 						// With fieldpattern or MapNames missing from the file, OutSetting is still
 						// stamped "0" or "1".
 						string outSetting = "0";
-						// rdoSetOutputDir is the "按图块属性" mode and is stored as "0". It becomes ""
+						// rdoByAttribute is the "按图块属性" mode and is stored as "0". It becomes ""
 						// when no block was picked or the grid is empty.
-						if (this.rdoSetOutputDir.Checked)
+						if (this.rdoByAttribute.Checked)
 						{
 							if (this.blockName != "" && this.dataGridView2.Rows.Count > 0)
 							{
@@ -888,10 +888,10 @@ using System.Runtime.CompilerServices;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoSetAttri_CheckedChanged(object sender, EventArgs e)
+		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoByNameText_CheckedChanged(object sender, EventArgs e)
 		{
 			// rdoNewDwg is selectable only in the "按名称文字" mode.
-			if (this.rdoSetAttri.Checked)
+			if (this.rdoByNameText.Checked)
 			{
 				this.rdoNewDwg.Enabled = true;
 				return;
@@ -1073,8 +1073,8 @@ using System.Runtime.CompilerServices;
 			this.checkBox2 = new CheckBox();
 			this.tabPage1 = new TabPage();
 			this.rdoOutputToNewDwg = new RadioButton();
-			this.rdoSetAttri = new RadioButton();
-			this.rdoSetOutputDir = new RadioButton();
+			this.rdoByNameText = new RadioButton();
+			this.rdoByAttribute = new RadioButton();
 			this.gbSetAuto = new GroupBox();
 			this.lsvOutputBlockList = new ListViewEx();
 			this.columnHeader1 = new ColumnHeader();
@@ -1369,8 +1369,8 @@ using System.Runtime.CompilerServices;
 			this.checkBox2.Text = "选项一";
 			this.checkBox2.UseVisualStyleBackColor = true;
 			this.tabPage1.Controls.Add(this.rdoOutputToNewDwg);
-			this.tabPage1.Controls.Add(this.rdoSetAttri);
-			this.tabPage1.Controls.Add(this.rdoSetOutputDir);
+			this.tabPage1.Controls.Add(this.rdoByNameText);
+			this.tabPage1.Controls.Add(this.rdoByAttribute);
 			this.tabPage1.Controls.Add(this.gbSetAuto);
 			this.tabPage1.Controls.Add(this.gb_BlockList);
 			this.tabPage1.Location = new Point(4, 22);
@@ -1387,24 +1387,24 @@ using System.Runtime.CompilerServices;
 			this.rdoOutputToNewDwg.TabIndex = 16;
 			this.rdoOutputToNewDwg.Text = "输出到新图";
 			this.rdoOutputToNewDwg.UseVisualStyleBackColor = true;
-			this.rdoSetAttri.AutoSize = true;
-			this.rdoSetAttri.Checked = true;
-			this.rdoSetAttri.Location = new Point(10, 21);
-			this.rdoSetAttri.Name = "rdoSetAttri";
-			this.rdoSetAttri.Size = new Size(95, 16);
-			this.rdoSetAttri.TabIndex = 15;
-			this.rdoSetAttri.TabStop = true;
-			this.rdoSetAttri.Text = "按名称文字";
-			this.rdoSetAttri.UseVisualStyleBackColor = true;
-			this.rdoSetAttri.CheckedChanged += new EventHandler(rdoSetAttri_CheckedChanged);
-			this.rdoSetOutputDir.AutoSize = true;
-			this.rdoSetOutputDir.Location = new Point(111, 21);
-			this.rdoSetOutputDir.Name = "rdoSetOutputDir";
-			this.rdoSetOutputDir.Size = new Size(95, 16);
-			this.rdoSetOutputDir.TabIndex = 14;
-			this.rdoSetOutputDir.Text = "按图块属性";
-			this.rdoSetOutputDir.UseVisualStyleBackColor = true;
-			this.rdoSetOutputDir.CheckedChanged += new EventHandler(rdoSetOutputDir_CheckedChanged);
+			this.rdoByNameText.AutoSize = true;
+			this.rdoByNameText.Checked = true;
+			this.rdoByNameText.Location = new Point(10, 21);
+			this.rdoByNameText.Name = "rdoByNameText";
+			this.rdoByNameText.Size = new Size(95, 16);
+			this.rdoByNameText.TabIndex = 15;
+			this.rdoByNameText.TabStop = true;
+			this.rdoByNameText.Text = "按名称文字";
+			this.rdoByNameText.UseVisualStyleBackColor = true;
+			this.rdoByNameText.CheckedChanged += new EventHandler(rdoByNameText_CheckedChanged);
+			this.rdoByAttribute.AutoSize = true;
+			this.rdoByAttribute.Location = new Point(111, 21);
+			this.rdoByAttribute.Name = "rdoByAttribute";
+			this.rdoByAttribute.Size = new Size(95, 16);
+			this.rdoByAttribute.TabIndex = 14;
+			this.rdoByAttribute.Text = "按图块属性";
+			this.rdoByAttribute.UseVisualStyleBackColor = true;
+			this.rdoByAttribute.CheckedChanged += new EventHandler(rdoByAttribute_CheckedChanged);
 			this.gbSetAuto.Controls.Add(this.lsvOutputBlockList);
 			this.gbSetAuto.Controls.Add(this.lblCurBlockName);
 			this.gbSetAuto.Controls.Add(this.dataGridView2);
@@ -1744,9 +1744,9 @@ using System.Runtime.CompilerServices;
 
 		private Button btnHelp;
 
-		private RadioButton rdoSetAttri;
+		private RadioButton rdoByNameText;
 
-		private RadioButton rdoSetOutputDir;
+		private RadioButton rdoByAttribute;
 
 		private GroupBox gbSetAuto;
 

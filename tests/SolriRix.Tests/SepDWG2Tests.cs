@@ -176,9 +176,9 @@ TEXT 40 1000,40 5 ""框外""
                 Assert.Equal(("tabPage1", true, true, false), (pages(), on("btnLast"), on("nextButton"), on("btnFinished")));
                 // Step 2 shows the group of the checked mode: 按名称文字 (default), then 按图块属性, then back.
                 Assert.Equal((true, true, false), (shows("btnScanNames"), shows("dataGridView1"), shows("btnGetCur_C3DPatternBlock")));
-                Field<RadioButton>(f, "rdoSetOutputDir").Checked = true;
+                Field<RadioButton>(f, "rdoByAttribute").Checked = true;
                 Assert.Equal((false, true, true), (shows("btnScanNames"), shows("btnGetCur_C3DPatternBlock"), shows("dataGridView2")));
-                Field<RadioButton>(f, "rdoSetAttri").Checked = true;
+                Field<RadioButton>(f, "rdoByNameText").Checked = true;
                 Assert.Equal((true, false), (shows("btnScanNames"), shows("btnGetCur_C3DPatternBlock")));
                 Click(f, "nextButton_Click");
                 Assert.Equal(("tabPage2", true, false, true), (pages(), on("btnLast"), on("nextButton"), on("btnFinished")));
@@ -252,7 +252,7 @@ TEXT 40 1000,40 5 ""框外""
                 Assert.Equal("名称：A3F", Field<Label>(f, "lblCurBlockName").Text);
                 Assert.Equal(new[] { "图号|LINE", "日期|" }, Field<DataGridView>(f, "dataGridView2").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value));
                 // The mode comes back with its mapping, so the next 完成 keeps naming from the attribute.
-                Assert.True(Field<RadioButton>(f, "rdoSetOutputDir").Checked);
+                Assert.True(Field<RadioButton>(f, "rdoByAttribute").Checked);
                 Call(f, "LoadXML");
             }
             Assert.Equal("0", Root(Settings).GetAttribute("OutSetting"));
@@ -455,7 +455,7 @@ TEXT 40 1000,40 5 ""框外""
                 grid.CurrentCell = grid.Rows[0].Cells[0];
                 Pick(Field<ListView>(f, "lsvOutputBlockList"), 1);
                 Click(f, "btnModifyC3DPatternMap_Click");
-                Field<RadioButton>(f, "rdoSetOutputDir").Checked = true;
+                Field<RadioButton>(f, "rdoByAttribute").Checked = true;
                 Click(f, "nextButton_Click");
                 Field<TextBox>(f, "txtOutputDir").Text = output;
                 Assert.Equal(new[] { "输出DWG完成" }, Click(f, "btnFinished_Click"));
