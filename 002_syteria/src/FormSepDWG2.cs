@@ -967,7 +967,7 @@ using System.Runtime.CompilerServices;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]private void btnRegisterBlock_Click(object sender, EventArgs e)
+		[MethodImpl(MethodImplOptions.NoInlining)]private void btnClearAllBlocks_Click(object sender, EventArgs e)
 		{
 			// The first item is removed until the list is empty.
 			for (var i = true; i; )
@@ -1063,7 +1063,7 @@ using System.Runtime.CompilerServices;
 			this.btnSetAuto_Manully = new Button();
 			this.gbSetManully = new GroupBox();
 			this.btnClearUpBlocks = new Button();
-			this.btnRegisterBlock = new Button();
+			this.btnClearAllBlocks = new Button();
 			this.button9 = new Button();
 			this.lbSelectedBlockList = new ListView();
 			this.colheaderSelectedBlocks = new ColumnHeader();
@@ -1294,7 +1294,7 @@ using System.Runtime.CompilerServices;
 			this.btnSetAuto_Manully.UseVisualStyleBackColor = true;
 			this.btnSetAuto_Manully.Click += new EventHandler(btnSetAuto_Manully_Click);
 			this.gbSetManully.Controls.Add(this.btnClearUpBlocks);
-			this.gbSetManully.Controls.Add(this.btnRegisterBlock);
+			this.gbSetManully.Controls.Add(this.btnClearAllBlocks);
 			this.gbSetManully.Controls.Add(this.button9);
 			this.gbSetManully.Controls.Add(this.lbSelectedBlockList);
 			this.gbSetManully.Location = new Point(17, 103);
@@ -1311,13 +1311,13 @@ using System.Runtime.CompilerServices;
 			this.btnClearUpBlocks.Text = "清除";
 			this.btnClearUpBlocks.UseVisualStyleBackColor = true;
 			this.btnClearUpBlocks.Click += new EventHandler(btnClearUpBlocks_Click);
-			this.btnRegisterBlock.Location = new Point(190, 119);
-			this.btnRegisterBlock.Name = "btnRegisterBlock";
-			this.btnRegisterBlock.Size = new Size(53, 25);
-			this.btnRegisterBlock.TabIndex = 2;
-			this.btnRegisterBlock.Text = "全清";
-			this.btnRegisterBlock.UseVisualStyleBackColor = true;
-			this.btnRegisterBlock.Click += new EventHandler(btnRegisterBlock_Click);
+			this.btnClearAllBlocks.Location = new Point(190, 119);
+			this.btnClearAllBlocks.Name = "btnClearAllBlocks";
+			this.btnClearAllBlocks.Size = new Size(53, 25);
+			this.btnClearAllBlocks.TabIndex = 2;
+			this.btnClearAllBlocks.Text = "全清";
+			this.btnClearAllBlocks.UseVisualStyleBackColor = true;
+			this.btnClearAllBlocks.Click += new EventHandler(btnClearAllBlocks_Click);
 			this.button9.Location = new Point(190, 20);
 			this.button9.Name = "button9";
 			this.button9.Size = new Size(53, 25);
@@ -1788,7 +1788,7 @@ using System.Runtime.CompilerServices;
 
 		private Button btnClearUpBlocks;
 
-		private Button btnRegisterBlock;
+		private Button btnClearAllBlocks;
 
 		private Button button9;
 

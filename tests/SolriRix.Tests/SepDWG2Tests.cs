@@ -345,7 +345,7 @@ TEXT 40 1000,40 5 ""框外""
                 Click(f, "btnClearUpBlocks_Click");
                 Assert.Equal(new[] { "TB" }, blocks.Items.Cast<ListViewItem>().Select(i => i.Text));
                 blocks.Items.Add("A3F");
-                Click(f, "btnRegisterBlock_Click");
+                Click(f, "btnClearAllBlocks_Click");
                 Assert.Empty(blocks.Items);
 
                 Answers("1500,300", "1100,10");
