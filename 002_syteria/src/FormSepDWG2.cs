@@ -557,9 +557,9 @@ using System.Runtime.CompilerServices;
 		{
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoSetOutputDir_CheckedChanged(object sender, EventArgs e)
+		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoByAttribute_CheckedChanged(object sender, EventArgs e)
 		{
-			if (this.rdoSetOutputDir.Checked)
+			if (this.rdoByAttribute.Checked)
 			{
 				this.gbSetAuto.Visible = true;
 				this.gb_BlockList.Visible = false;
@@ -712,7 +712,7 @@ using System.Runtime.CompilerServices;
 						{
 							if (xmlNode.SelectSingleNode("fieldpattern") != null)
 							{
-								this.rdoSetOutputDir.Checked = true;
+								this.rdoByAttribute.Checked = true;
 								this.blockName = xmlNode.SelectSingleNode("fieldpattern").Attributes["blockname"].Value;
 								this.lblCurBlockName.Text = "名称：" + this.blockName;
 								XmlNodeList childNodes = xmlNode.SelectSingleNode("fieldpattern").ChildNodes;
@@ -810,9 +810,9 @@ using System.Runtime.CompilerServices;
 						// With fieldpattern or MapNames missing from the file, OutSetting is still
 						// stamped "0" or "1".
 						string outSetting = "0";
-						// rdoSetOutputDir is the "按图块属性" mode and is stored as "0". It becomes ""
+						// rdoByAttribute is the "按图块属性" mode and is stored as "0". It becomes ""
 						// when no block was picked or the grid is empty.
-						if (this.rdoSetOutputDir.Checked)
+						if (this.rdoByAttribute.Checked)
 						{
 							if (this.blockName != "" && this.dataGridView2.Rows.Count > 0)
 							{
@@ -888,10 +888,10 @@ using System.Runtime.CompilerServices;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoSetAttri_CheckedChanged(object sender, EventArgs e)
+		[MethodImpl(MethodImplOptions.NoInlining)]private void rdoByNameText_CheckedChanged(object sender, EventArgs e)
 		{
 			// rdoNewDwg is selectable only in the "按名称文字" mode.
-			if (this.rdoSetAttri.Checked)
+			if (this.rdoByNameText.Checked)
 			{
 				this.rdoNewDwg.Enabled = true;
 				return;
@@ -967,7 +967,7 @@ using System.Runtime.CompilerServices;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]private void btnRegisterBlock_Click(object sender, EventArgs e)
+		[MethodImpl(MethodImplOptions.NoInlining)]private void btnClearAllBlocks_Click(object sender, EventArgs e)
 		{
 			// The first item is removed until the list is empty.
 			for (var i = true; i; )
@@ -1063,18 +1063,18 @@ using System.Runtime.CompilerServices;
 			this.btnSetAuto_Manully = new Button();
 			this.gbSetManully = new GroupBox();
 			this.btnClearUpBlocks = new Button();
-			this.btnRegisterBlock = new Button();
+			this.btnClearAllBlocks = new Button();
 			this.button9 = new Button();
 			this.lbSelectedBlockList = new ListView();
-			this.button8 = new ColumnHeader();
+			this.colheaderSelectedBlocks = new ColumnHeader();
 			this.checkBox6 = new CheckBox();
 			this.checkBox5 = new CheckBox();
 			this.checkBox3 = new CheckBox();
 			this.checkBox2 = new CheckBox();
 			this.tabPage1 = new TabPage();
 			this.rdoOutputToNewDwg = new RadioButton();
-			this.rdoSetAttri = new RadioButton();
-			this.rdoSetOutputDir = new RadioButton();
+			this.rdoByNameText = new RadioButton();
+			this.rdoByAttribute = new RadioButton();
 			this.gbSetAuto = new GroupBox();
 			this.lsvOutputBlockList = new ListViewEx();
 			this.columnHeader1 = new ColumnHeader();
@@ -1294,7 +1294,7 @@ using System.Runtime.CompilerServices;
 			this.btnSetAuto_Manully.UseVisualStyleBackColor = true;
 			this.btnSetAuto_Manully.Click += new EventHandler(btnSetAuto_Manully_Click);
 			this.gbSetManully.Controls.Add(this.btnClearUpBlocks);
-			this.gbSetManully.Controls.Add(this.btnRegisterBlock);
+			this.gbSetManully.Controls.Add(this.btnClearAllBlocks);
 			this.gbSetManully.Controls.Add(this.button9);
 			this.gbSetManully.Controls.Add(this.lbSelectedBlockList);
 			this.gbSetManully.Location = new Point(17, 103);
@@ -1311,13 +1311,13 @@ using System.Runtime.CompilerServices;
 			this.btnClearUpBlocks.Text = "清除";
 			this.btnClearUpBlocks.UseVisualStyleBackColor = true;
 			this.btnClearUpBlocks.Click += new EventHandler(btnClearUpBlocks_Click);
-			this.btnRegisterBlock.Location = new Point(190, 119);
-			this.btnRegisterBlock.Name = "btnRegisterBlock";
-			this.btnRegisterBlock.Size = new Size(53, 25);
-			this.btnRegisterBlock.TabIndex = 2;
-			this.btnRegisterBlock.Text = "全清";
-			this.btnRegisterBlock.UseVisualStyleBackColor = true;
-			this.btnRegisterBlock.Click += new EventHandler(btnRegisterBlock_Click);
+			this.btnClearAllBlocks.Location = new Point(190, 119);
+			this.btnClearAllBlocks.Name = "btnClearAllBlocks";
+			this.btnClearAllBlocks.Size = new Size(53, 25);
+			this.btnClearAllBlocks.TabIndex = 2;
+			this.btnClearAllBlocks.Text = "全清";
+			this.btnClearAllBlocks.UseVisualStyleBackColor = true;
+			this.btnClearAllBlocks.Click += new EventHandler(btnClearAllBlocks_Click);
 			this.button9.Location = new Point(190, 20);
 			this.button9.Name = "button9";
 			this.button9.Size = new Size(53, 25);
@@ -1327,7 +1327,7 @@ using System.Runtime.CompilerServices;
 			this.button9.Click += new EventHandler(button9_Click);
 			this.lbSelectedBlockList.Columns.AddRange(new ColumnHeader[]
 			{
-				this.button8
+				this.colheaderSelectedBlocks
 			});
 			this.lbSelectedBlockList.Location = new Point(6, 20);
 			this.lbSelectedBlockList.Name = "lvTargetBlockList";
@@ -1335,8 +1335,8 @@ using System.Runtime.CompilerServices;
 			this.lbSelectedBlockList.TabIndex = 0;
 			this.lbSelectedBlockList.UseCompatibleStateImageBehavior = false;
 			this.lbSelectedBlockList.View = View.Details;
-			this.button8.Text = "选定图块列表";
-			this.button8.Width = 167;
+			this.colheaderSelectedBlocks.Text = "选定图块列表";
+			this.colheaderSelectedBlocks.Width = 167;
 			this.checkBox6.AutoSize = true;
 			this.checkBox6.Location = new Point(17, 81);
 			this.checkBox6.Name = "checkBox6";
@@ -1369,8 +1369,8 @@ using System.Runtime.CompilerServices;
 			this.checkBox2.Text = "选项一";
 			this.checkBox2.UseVisualStyleBackColor = true;
 			this.tabPage1.Controls.Add(this.rdoOutputToNewDwg);
-			this.tabPage1.Controls.Add(this.rdoSetAttri);
-			this.tabPage1.Controls.Add(this.rdoSetOutputDir);
+			this.tabPage1.Controls.Add(this.rdoByNameText);
+			this.tabPage1.Controls.Add(this.rdoByAttribute);
 			this.tabPage1.Controls.Add(this.gbSetAuto);
 			this.tabPage1.Controls.Add(this.gb_BlockList);
 			this.tabPage1.Location = new Point(4, 22);
@@ -1387,24 +1387,24 @@ using System.Runtime.CompilerServices;
 			this.rdoOutputToNewDwg.TabIndex = 16;
 			this.rdoOutputToNewDwg.Text = "输出到新图";
 			this.rdoOutputToNewDwg.UseVisualStyleBackColor = true;
-			this.rdoSetAttri.AutoSize = true;
-			this.rdoSetAttri.Checked = true;
-			this.rdoSetAttri.Location = new Point(10, 21);
-			this.rdoSetAttri.Name = "rdoSetAttri";
-			this.rdoSetAttri.Size = new Size(95, 16);
-			this.rdoSetAttri.TabIndex = 15;
-			this.rdoSetAttri.TabStop = true;
-			this.rdoSetAttri.Text = "按名称文字";
-			this.rdoSetAttri.UseVisualStyleBackColor = true;
-			this.rdoSetAttri.CheckedChanged += new EventHandler(rdoSetAttri_CheckedChanged);
-			this.rdoSetOutputDir.AutoSize = true;
-			this.rdoSetOutputDir.Location = new Point(111, 21);
-			this.rdoSetOutputDir.Name = "rdoSetOutputDir";
-			this.rdoSetOutputDir.Size = new Size(95, 16);
-			this.rdoSetOutputDir.TabIndex = 14;
-			this.rdoSetOutputDir.Text = "按图块属性";
-			this.rdoSetOutputDir.UseVisualStyleBackColor = true;
-			this.rdoSetOutputDir.CheckedChanged += new EventHandler(rdoSetOutputDir_CheckedChanged);
+			this.rdoByNameText.AutoSize = true;
+			this.rdoByNameText.Checked = true;
+			this.rdoByNameText.Location = new Point(10, 21);
+			this.rdoByNameText.Name = "rdoByNameText";
+			this.rdoByNameText.Size = new Size(95, 16);
+			this.rdoByNameText.TabIndex = 15;
+			this.rdoByNameText.TabStop = true;
+			this.rdoByNameText.Text = "按名称文字";
+			this.rdoByNameText.UseVisualStyleBackColor = true;
+			this.rdoByNameText.CheckedChanged += new EventHandler(rdoByNameText_CheckedChanged);
+			this.rdoByAttribute.AutoSize = true;
+			this.rdoByAttribute.Location = new Point(111, 21);
+			this.rdoByAttribute.Name = "rdoByAttribute";
+			this.rdoByAttribute.Size = new Size(95, 16);
+			this.rdoByAttribute.TabIndex = 14;
+			this.rdoByAttribute.Text = "按图块属性";
+			this.rdoByAttribute.UseVisualStyleBackColor = true;
+			this.rdoByAttribute.CheckedChanged += new EventHandler(rdoByAttribute_CheckedChanged);
 			this.gbSetAuto.Controls.Add(this.lsvOutputBlockList);
 			this.gbSetAuto.Controls.Add(this.lblCurBlockName);
 			this.gbSetAuto.Controls.Add(this.dataGridView2);
@@ -1744,9 +1744,9 @@ using System.Runtime.CompilerServices;
 
 		private Button btnHelp;
 
-		private RadioButton rdoSetAttri;
+		private RadioButton rdoByNameText;
 
-		private RadioButton rdoSetOutputDir;
+		private RadioButton rdoByAttribute;
 
 		private GroupBox gbSetAuto;
 
@@ -1788,13 +1788,13 @@ using System.Runtime.CompilerServices;
 
 		private Button btnClearUpBlocks;
 
-		private Button btnRegisterBlock;
+		private Button btnClearAllBlocks;
 
 		private Button button9;
 
 		private ListView lbSelectedBlockList;
 
-		private ColumnHeader button8;
+		private ColumnHeader colheaderSelectedBlocks;
 
 		private Button btnSetAuto_Manully;
 
