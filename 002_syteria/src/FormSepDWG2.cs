@@ -919,7 +919,7 @@ using System.Runtime.CompilerServices;
 			// holds.
 			Autodesk.AutoCAD.DatabaseServices.TypedValue[] filterList = new Autodesk.AutoCAD.DatabaseServices.TypedValue[]
 			{
-				new Autodesk.AutoCAD.DatabaseServices.TypedValue(0, "INSERT")
+				new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.Start, "INSERT")
 			};
 			SelectionFilter filter = new SelectionFilter(filterList);
 			PromptSelectionResult selection = editor.GetSelection(promptSelectionOptions, filter);

@@ -210,11 +210,11 @@ namespace syteria
                                         // area is zoomed into view before the crossing selection.
                                         acadApp.ZoomWindow(maxCorner, minCorner);
                                         TypedValue[] values = new TypedValue[4] {
-                            new TypedValue(-4,"<OR"),
-                            new TypedValue(0, "MTEXT"),
-                            new TypedValue(0, "TEXT"),
+                            new TypedValue((int)DxfCode.Operator, "<OR"),
+                            new TypedValue((int)DxfCode.Start, "MTEXT"),
+                            new TypedValue((int)DxfCode.Start, "TEXT"),
     
-                            new TypedValue(-4,"OR>")
+                            new TypedValue((int)DxfCode.Operator, "OR>")
                         };
 
                                         SelectionFilter filter = new SelectionFilter(values);

@@ -193,10 +193,10 @@ namespace syteria
                                     // into an OR, so either type passes the filter.
                                     TypedValue[] filterlist = new TypedValue[4]
                                     {
-                                        new TypedValue(-4, "<or"),
-                                        new TypedValue(0, "MTEXT"),
-                                        new TypedValue(0, "TEXT"),
-                                        new TypedValue(-4, "or>")
+                                        new TypedValue((int)DxfCode.Operator, "<or"),
+                                        new TypedValue((int)DxfCode.Start, "MTEXT"),
+                                        new TypedValue((int)DxfCode.Start, "TEXT"),
+                                        new TypedValue((int)DxfCode.Operator, "or>")
                                     };
                                     SelectionFilter filter = new SelectionFilter(filterlist);
                                     bool foundText = false;
