@@ -24,8 +24,8 @@ namespace syteria
         /// <summary>
         /// Reads the title-block fields of the frame between Start and End into drawingInfo. When
         /// CheckExportInfo is checked and a DWG folder is given, it also writes the entities crossing
-        /// that frame to their own DWG there. dID is stored on the record and, unless nameByTextCheck is
-        /// checked, becomes part of the output file name.
+        /// that frame to their own DWG there. dID is stored on the record and, unless nameByTextCheck
+        /// is checked, becomes part of the output file name.
         /// </summary>
         private void CollectDrawingInfo(drawingInfo drawingInfo, Point3d Start, Point3d End, int dID)
         {
@@ -48,9 +48,9 @@ namespace syteria
                             double width = End.X - Start.X;
                             double height = End.Y - Start.Y;
                             bool landscape = false;
-                            // A frame wider than it is tall sets landscape, which later adds "-" before
-                            // the extension. Example: Start (0,0), End (420,297) gives width 420 >
-                            // height 297, so landscape is true. A square frame leaves it false.
+                            // A frame wider than it is tall sets landscape, which later adds "-"
+                            // before the extension. Example: Start (0,0), End (420,297) gives width
+                            // 420 > height 297, so landscape is true. A square frame leaves it false.
                             if (End.X - Start.X > End.Y - Start.Y)
                             {
                                 landscape = true;

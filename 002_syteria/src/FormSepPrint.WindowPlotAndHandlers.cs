@@ -190,9 +190,10 @@ namespace syteria
                     // false.
                     thisDrawing.ActiveLayout.CanonicalMediaName = PaperSizeCombo.Text;
                     string size = PaperSizeCombo.Text;
-                    // longSideFirst stays true for every size other than A3 or A4. For those two it is true
-                    // only when the short side appears after the long side in the name. If a name
-                    // holds neither number, both IndexOf calls return -1 and longSideFirst is false.
+                    // longSideFirst stays true for every size other than A3 or A4. For those two it
+                    // is true only when the short side appears after the long side in the name. If a
+                    // name holds neither number, both IndexOf calls return -1 and longSideFirst is
+                    // false.
                     bool longSideFirst = true;
                     if (size.Contains("A3"))
                     {

@@ -289,8 +289,8 @@ namespace syteria
             // The form is hidden so the user can pick in the drawing. It is shown again after all
             // prompts finish.
             this.Hide();
-            Autodesk.AutoCAD.Geometry.Point3d lowerLeft = new Autodesk.AutoCAD.Geometry.Point3d();
-            Autodesk.AutoCAD.Geometry.Point3d upperRight =  new Autodesk.AutoCAD.Geometry.Point3d();
+            Autodesk.AutoCAD.Geometry.Point3d frameMin = new Autodesk.AutoCAD.Geometry.Point3d();
+            Autodesk.AutoCAD.Geometry.Point3d frameMax =  new Autodesk.AutoCAD.Geometry.Point3d();
             List<recText> pickedTexts = new List<recText>();
             Autodesk.AutoCAD.DatabaseServices.Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
             Autodesk.AutoCAD.EditorInput.Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
@@ -308,14 +308,15 @@ namespace syteria
                     if (pcr.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
                     {
                         Autodesk.AutoCAD.Geometry.Point3d pt2 = pcr.Value;
-                        // Whatever order the corners were picked in, lowerLeft takes the smaller
-                        // X and Y and upperRight the larger. The Z of both is forced to 0.
-                        lowerLeft = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(pt.X, pt2.X), Math.Min(pt.Y, pt2.Y), 0);
-                        upperRight = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(pt.X, pt2.X), Math.Max(pt.Y, pt2.Y), 0);
+                        // Whatever order the corners were picked in, frameMin takes the smaller
+                        // X and Y and frameMax the larger, so frameMin is the lower-left corner and
+                        // frameMax the upper-right. The Z of both is forced to 0.
+                        frameMin = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(pt.X, pt2.X), Math.Min(pt.Y, pt2.Y), 0);
+                        frameMax = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(pt.X, pt2.X), Math.Max(pt.Y, pt2.Y), 0);
                         // When both corners share an X or a Y, this is zero. Double division then
                         // gives infinity or NaN rather than throwing.
-                        double refWidth = upperRight.X - lowerLeft.X;
-                        double refHeight = upperRight.Y - lowerLeft.Y;
+                        double refWidth = frameMax.X - frameMin.X;
+                        double refHeight = frameMax.Y - frameMin.Y;
                         bool picking = true;
                         Autodesk.AutoCAD.EditorInput.PromptEntityOptions peo = new Autodesk.AutoCAD.EditorInput.PromptEntityOptions("\n选择需识别文字：");
                         peo.SetRejectMessage("\n只能选择文字");
@@ -332,7 +333,7 @@ namespace syteria
                                 // The test uses the point where the user clicked, not the text's
                                 // own position. A point lying exactly on the frame edge counts as
                                 // inside.
-                                if (per.PickedPoint.X > upperRight.X || per.PickedPoint.X < lowerLeft.X || per.PickedPoint.Y > upperRight.Y || per.PickedPoint.Y < lowerLeft.Y)
+                                if (per.PickedPoint.X > frameMax.X || per.PickedPoint.X < frameMin.X || per.PickedPoint.Y > frameMax.Y || per.PickedPoint.Y < frameMin.Y)
                                 {
                                     ed.WriteMessage("\n选择文字在参考图框外");
                                     // This restores the normal prompt, because an earlier
@@ -394,8 +395,8 @@ namespace syteria
                                         if (pcr1.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
                                         {
                                             Autodesk.AutoCAD.Geometry.Point3d boxSecond = pcr1.Value;
-                                            Autodesk.AutoCAD.Geometry.Point3d boxLowerLeft = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(boxFirst.X, boxSecond.X), Math.Min(boxFirst.Y, boxSecond.Y), 0);
-                                            Autodesk.AutoCAD.Geometry.Point3d boxUpperRight = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(boxFirst.X, boxSecond.X), Math.Max(boxFirst.Y, boxSecond.Y), 0);
+                                            Autodesk.AutoCAD.Geometry.Point3d boxMin = new Autodesk.AutoCAD.Geometry.Point3d(Math.Min(boxFirst.X, boxSecond.X), Math.Min(boxFirst.Y, boxSecond.Y), 0);
+                                            Autodesk.AutoCAD.Geometry.Point3d boxMax = new Autodesk.AutoCAD.Geometry.Point3d(Math.Max(boxFirst.X, boxSecond.X), Math.Max(boxFirst.Y, boxSecond.Y), 0);
                                             // The picked box is stored as fractions of the
                                             // reference frame, measured from its lower-left
                                             // corner. With the frame from (100,50) to (520,347),
@@ -406,10 +407,10 @@ namespace syteria
                                             // corners are not checked against the frame, so a box
                                             // reaching past the frame yields values below 0 or
                                             // above 1.
-                                            curText.minScaleX = (boxLowerLeft.X - lowerLeft.X)/refWidth ;
-                                            curText.minScaleY = (boxLowerLeft.Y - lowerLeft.Y) / refHeight;
-                                            curText.maxScaleX = (boxUpperRight.X - lowerLeft.X) / refWidth;
-                                            curText.maxScaleY = (boxUpperRight.Y - lowerLeft.Y) / refHeight;
+                                            curText.minScaleX = (boxMin.X - frameMin.X)/refWidth ;
+                                            curText.minScaleY = (boxMin.Y - frameMin.Y) / refHeight;
+                                            curText.maxScaleX = (boxMax.X - frameMin.X) / refWidth;
+                                            curText.maxScaleY = (boxMax.Y - frameMin.Y) / refHeight;
                                             pickedTexts.Add(curText);
 
                                         }
@@ -440,8 +441,8 @@ namespace syteria
             {
                 // These are the reference frame corners used to compute the fractions, so they
                 // must be kept together with selectedTexts.
-                selectionMin = lowerLeft;
-                selectionMax = upperRight;
+                selectionMin = frameMin;
+                selectionMax = frameMax;
                 selectedTexts = pickedTexts;
                 textGrid.Rows.Clear();
                 for (int i = 0; i < selectedTexts.Count; i++)
